@@ -4,7 +4,6 @@ using System.Linq;
 
 using SQLite;
 using ZalvoTra.DAL;
-using ZalvoTra.Helpers;
 
 namespace ZalvoTra
 {
@@ -20,7 +19,7 @@ namespace ZalvoTra
         /// </summary>
         public ActividadesEscolaresDAO()
         {
-            ZalvoTraDatabase db = ZalvoTraDatabase.getInstance(1);
+            SNMobileDatabase db = SNMobileDatabase.getInstance(1);
             conn = db.getConnection();
             locker = db.getLocker();
         }

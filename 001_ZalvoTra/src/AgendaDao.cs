@@ -16,12 +16,12 @@ namespace ZalvoTra
 		SQLiteConnection conn;
 		object locker;
 		/// <summary>
-		/// Every instance uses the same connection and lock from ZalvoTraDatabase, so creating one
+		/// Every instance uses the same connection and lock from SNMobileDatabase, so creating one
 		/// per call, as the controller does, is cheap.
 		/// </summary>
 		public AgendaDao()
 		{
-			ZalvoTraDatabase db = ZalvoTraDatabase.getInstance(1);
+			SNMobileDatabase db = SNMobileDatabase.getInstance(1);
 			conn = db.getConnection();
 			locker = db.getLocker();
 		}

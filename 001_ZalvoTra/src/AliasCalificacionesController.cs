@@ -118,6 +118,12 @@ namespace ZalvoTra
 		}
 
 
+		// Same section as CalificacionesController, so it is shown under the same rule.
+		public override bool mostrarSeccion(bool isEFFM)
+		{
+			return new CalificacionesController().mostrarSeccion(isEFFM);
+		}
+
 		public override void setPosicion(int posicion)
 		{
 			SeccionesController sc = new SeccionesController();

@@ -1,5 +1,5 @@
 using ZalvoTra.AL;
-using ManejadorDeErrores;
+using static ZalvoTra.ManejadorDeErrores;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ZalvoTra.DAL;

@@ -20,7 +20,7 @@ namespace ZalvoTra
         /// </summary>
         public CampoDPDAO()
         {
-            ZalvoTraDatabase dataBase = ZalvoTraDatabase.getInstance();
+            SNMobileDatabase dataBase = SNMobileDatabase.getInstance();
             conn = dataBase.getConnection();
             locker = dataBase.getLocker();
         }

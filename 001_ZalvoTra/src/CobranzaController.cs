@@ -507,7 +507,7 @@ namespace ZalvoTra
                 "&modoOscuro=" + modoOscuro +
                 "&culture=" + utils.GetCultureName();
 			var cloudConfigCtrl = new CloudConfiguracionController();
-			var esPagoParcialAvisosStr = cloudConfigCtrl.getConfigRallaVelCloud().PermitePagoParcialAvisos ? "true" : "false";
+			var esPagoParcialAvisosStr = cloudConfigCtrl.getConfigSchoolNetCloud().PermitePagoParcialAvisos ? "true" : "false";
 			urlParams = urlParams + "&permite_pago_parcial=" + esPagoParcialAvisosStr;
 			urlParams = urlParams + "&user_uuid=" + user.Uuid;
 			urlParams = urlParams + "&src_logo=" + user.LogoColegioURL;

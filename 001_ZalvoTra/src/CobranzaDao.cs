@@ -19,7 +19,7 @@ namespace ZalvoTra
         
         public CobranzaDAO()
         {
-            ZalvoTraDatabase zalvoTraDatabase = ZalvoTraDatabase.getInstance(1);
+            SNMobileDatabase zalvoTraDatabase = SNMobileDatabase.getInstance(1);
             this.conn = zalvoTraDatabase.getConnection();
             this.locker = zalvoTraDatabase.getLocker();
         }
@@ -128,7 +128,7 @@ namespace ZalvoTra
                     DateTime next = now.AddDays(30);
                     switch(Type)
                     {
-                        case PaymentsSummarySectionType.OverDue:
+                        case PaymentsSummarySectionType.OverdueAdvice:
                             // Summary mode uses no ORDER BY, so the two rows are whichever the
                             // table yields first. A charge counts as overdue when its due date is
                             // before now and MontoAPagar is not the exact text "0". Because the

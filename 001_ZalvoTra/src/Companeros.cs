@@ -1,5 +1,4 @@
 using Newtonsoft.Json.Linq;
-using static ZalvoTra.Variables;
 
 namespace ZalvoTra
 {

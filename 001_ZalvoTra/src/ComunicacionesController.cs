@@ -432,7 +432,7 @@ namespace ZalvoTra
             {
                 // Being offline is signalled by throwing rather than by returning null, so callers
                 // must catch DataLayerException.
-                throw new DataLayerException("", Convert.ToInt32(DataLayerException.Error.INTERNET_INEXISTENTE));
+                throw new DataLayerException("", DataLayerException.INTERNET_ERROR);
             }
         }
     }

@@ -20,7 +20,7 @@ namespace ZalvoTra
         {
             // Instance 1 supplies both the connection and the lock object, so all DAOs built on it
             // serialize against each other.
-            ZalvoTraDatabase zalvoTraDatabase = ZalvoTraDatabase.getInstance(1);
+            SNMobileDatabase zalvoTraDatabase = SNMobileDatabase.getInstance(1);
             conn = zalvoTraDatabase.getConnection();
             locker = zalvoTraDatabase.getLocker();
         }

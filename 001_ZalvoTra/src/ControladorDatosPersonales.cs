@@ -79,7 +79,7 @@ namespace ZalvoTra
 					new JProperty("celular",celular),
 				};
 
-				JObject joResponse = conn.PostToAPI(oResponseData, Connection2.actualizar_datos_personales_basico_url);
+				JObject joResponse = conn.PostToAPI(oResponseData, Connection2.actualizar_datos_personales_basico_url, true);
 				if (joResponse == null)
 					return new ManejadorDeErrores.Accion(16);
 

@@ -19,7 +19,7 @@ namespace ZalvoTra
         public DatosPersonalesDao()
         {
 
-            var database = ZalvoTraDatabase.getInstance();
+            var database = SNMobileDatabase.getInstance();
             conn = database.getConnection();
             locker = database.getLocker();
         }

@@ -290,7 +290,7 @@ namespace ZalvoTra
                 int idintranet = user.IdIntranetColegio;
                 int tipo = user.Tipo;
                 int idpersona;
-                if (tipo == Usuario.USUARIO_TIPO_FAMILIAR)
+                if (tipo == LoginController.TIPO_APODERADO)
                 { idpersona = user.IdRelFamiliar; }
                 else
                 { idpersona = user.IdAlumno; }
@@ -495,7 +495,7 @@ namespace ZalvoTra
 
             string codpais = user.CodigoPais;
             string rol = user.Rol;
-            int idpersona = user.Tipo == Usuario.USUARIO_TIPO_FAMILIAR ? user.IdRelFamiliar : user.IdAlumno;
+            int idpersona = user.Tipo == LoginController.TIPO_APODERADO ? user.IdRelFamiliar : user.IdAlumno;
             JArray token = utils.getGenericToken(rol, codpais, idpersona.ToString());
             JObject json_result = conn2.PostToAPI(json, Connection2.extracurricular_delete_cart_activity_url, false, token);
             return this.ManageCartResponse(json_result);
@@ -514,7 +514,7 @@ namespace ZalvoTra
 
             string codpais = user.CodigoPais;
             string rol = user.Rol;
-            int idpersona = user.Tipo == Usuario.USUARIO_TIPO_FAMILIAR ? user.IdRelFamiliar : user.IdAlumno;
+            int idpersona = user.Tipo == LoginController.TIPO_APODERADO ? user.IdRelFamiliar : user.IdAlumno;
             JArray token = utils.getGenericToken(rol, codpais, idpersona.ToString());
             JObject json_result = conn2.PostToAPI(json, Connection2.extracurricular_add_to_cart_url, false, token);
             return this.ManageCartResponse(json_result , activity);
@@ -582,7 +582,7 @@ namespace ZalvoTra
             string rol = user.Rol;
             int idintranet = user.IdIntranetColegio;
             int tipo = user.Tipo;
-            int idpersona = (tipo == Usuario.USUARIO_TIPO_FAMILIAR) ? idpersona = user.IdRelFamiliar : user.IdAlumno;
+            int idpersona = (tipo == LoginController.TIPO_APODERADO) ? idpersona = user.IdRelFamiliar : user.IdAlumno;
             string uuid = user.Uuid;
 
             JObject json = new JObject();
@@ -621,7 +621,7 @@ namespace ZalvoTra
 
             string codpais = user.CodigoPais;
             string rol = user.Rol;
-            int idpersona = user.Tipo == Usuario.USUARIO_TIPO_FAMILIAR ? user.IdRelFamiliar : user.IdAlumno;
+            int idpersona = user.Tipo == LoginController.TIPO_APODERADO ? user.IdRelFamiliar : user.IdAlumno;
             JArray token = utils.getGenericToken(rol, codpais, idpersona.ToString());
             JObject json_result = conn2.PostToAPI(json, Connection2.ec_delete_postulated_or_enrolled_activity_url, false, token);
 
@@ -687,7 +687,7 @@ namespace ZalvoTra
 
             string codpais = user.CodigoPais;
             string rol = user.Rol;
-            int idpersona = user.Tipo == Usuario.USUARIO_TIPO_FAMILIAR ? user.IdRelFamiliar : user.IdAlumno;
+            int idpersona = user.Tipo == LoginController.TIPO_APODERADO ? user.IdRelFamiliar : user.IdAlumno;
             JArray token = utils.getGenericToken(rol, codpais, idpersona.ToString());
             JObject json_result = conn2.PostToAPI(json, Connection2.extracurricular_postulate_or_enroll_activities_url, false, token);
 
@@ -713,7 +713,7 @@ namespace ZalvoTra
         {
             string rol = user.Rol;
             string codpais = user.CodigoPais;
-            string idpersona = (user.Tipo == Usuario.USUARIO_TIPO_FAMILIAR ? user.IdRelFamiliar : user.IdAlumno).ToString();
+            string idpersona = (user.Tipo == LoginController.TIPO_APODERADO ? user.IdRelFamiliar : user.IdAlumno).ToString();
             string tk = utils.getTokenPagoEnLinea(rol, codpais, idpersona.ToString());
             string culture = utils.GetCultureName();
             String queryPrefij;

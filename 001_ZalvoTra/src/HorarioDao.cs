@@ -18,7 +18,7 @@ namespace ZalvoTra
 
         public HorarioDao()
         {
-            ZalvoTraDatabase snmbdd = ZalvoTraDatabase.getInstance(1);
+            SNMobileDatabase snmbdd = SNMobileDatabase.getInstance(1);
             conn = snmbdd.getConnection();
             locker = snmbdd.getLocker();
         }

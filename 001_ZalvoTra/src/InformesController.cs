@@ -1,9 +1,8 @@
 using Autofac;
-using ManejadorDeErrores;
+using static ZalvoTra.ManejadorDeErrores;
 using Newtonsoft.Json.Linq;
 using Plugin.Connectivity;
 using ZalvoTra.AL;
-using ZalvoTra.CrossPlatformUtils;
 using ZalvoTra.DAL;
 using ZalvoTra.NL;
 using System;
@@ -61,7 +60,7 @@ namespace ZalvoTra
             {
                 // The connectivity flag is written to session variables on every call: 1 here, 0
                 // in the offline branch.
-                vs.PutInt(VariablesSesionController.HAS_INTERNET, 1);
+                vs.PutInt(vs.HAS_INTERNET, 1);
 
                 String rol = user.Rol;
                 int idIntranet = user.IdIntranetColegio;
@@ -154,7 +153,7 @@ namespace ZalvoTra
             }
             else
             {
-                vs.PutInt(VariablesSesionController.HAS_INTERNET, 0);
+                vs.PutInt(vs.HAS_INTERNET, 0);
                 return new Accion(Accion.SIN_INTERNET, true, "");
             }
         }
@@ -268,10 +267,10 @@ namespace ZalvoTra
                 {
                     // For a guardian the first test of the inner condition already holds, so this
                     // branch returns true once the RelFam lookup has run.
-                    if (user.Tipo == Usuario.TIPO_APODERADO)
+                    if (user.Tipo == LoginController.TIPO_APODERADO)
                     {
                         RelFam relFam = new RelFamDAO().get();
-                        if (user.Tipo == Usuario.TIPO_APODERADO || user.Tipo == 2 || relFam.ApoAcademico == 1 || relFam.ApoCuenta == 1 || (idIntranet == 4413 && user.Tipo == Usuario.TIPO_APODERADO) || idIntranet == 1071 || idIntranet == 1180 || idIntranet == 1327 || idIntranet == 1145)
+                        if (user.Tipo == LoginController.TIPO_APODERADO || user.Tipo == 2 || relFam.ApoAcademico == 1 || relFam.ApoCuenta == 1 || (idIntranet == 4413 && user.Tipo == LoginController.TIPO_APODERADO) || idIntranet == 1071 || idIntranet == 1180 || idIntranet == 1327 || idIntranet == 1145)
                         {
                             return true;
                         }
@@ -301,7 +300,7 @@ namespace ZalvoTra
         {
             menuDataLayer = new MenuController();
             List<Alumno> alumnos = menuDataLayer.getAlumnos();
-            int idAlumnoSeleccionado = vs.GetInt(VariablesSesionController.ID_ALUMNO, -1);
+            int idAlumnoSeleccionado = vs.GetInt(vs.ID_ALUMNO, -1);
             Alumno alumno;
             if (idAlumnoSeleccionado == -1 || idAlumnoSeleccionado == -2)
             {
@@ -321,7 +320,7 @@ namespace ZalvoTra
                     // Only Publicar == 1 qualifies here, while the check above only rejects 0.
                     if (GetConfig(alumno.NivelNumero).Publicar == 1)
                     {
-                        vs.PutInt(VariablesSesionController.ID_ALUMNO, alumno.Id);
+                        vs.PutInt(vs.ID_ALUMNO, alumno.Id);
                         return alumno;
                     }
                 }

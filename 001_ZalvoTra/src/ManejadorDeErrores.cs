@@ -30,6 +30,15 @@ namespace ZalvoTra
         public const int login_google_vacio = 14;
         public const int login_google_deshabilitado = 15;
 
+        public enum Errores { INTERNET = accion_ninguna }
+
+        public enum ErrorTypes { NoInternet = accion_mostrar_mensaje, AlerdadySynced = accion_ninguna }
+
+        public static class AccionTipoGenerico
+        {
+            public const int GENERIC_ERROR = accion_ninguna;
+        }
+
         private static ManejadorDeErrores instance;
 
         private ManejadorDeErrores() { }
@@ -56,13 +65,19 @@ namespace ZalvoTra
             public bool Procesar;
             public string Mensaje;
 
+            public const int SIN_INTERNET = accion_ninguna;
+            public const int ERROR_INTERNO = accion_mostrar_mensaje;
+
             public Accion()
             {
                 IdAccion = 0;
                 Procesar = true;
                 Mensaje = "";
             }
-            public Accion(int IdAccion, bool Procesar, string Mensaje)
+            public Accion(ErrorTypes tipo, bool procesar = false) : this((int)tipo, procesar, "")
+            {
+            }
+            public Accion(int IdAccion, bool Procesar = true, string Mensaje = "")
             {
                 this.IdAccion = IdAccion;
                 this.Procesar = Procesar;

@@ -17,7 +17,7 @@ namespace ZalvoTra
 		
         public MapaMPADao()
 		{
-            SNMobileDatabase snDatabase = SNMobileDatabase.getInstance(SNMobileDatabase.DATA_SNMOBILE);
+            SNMobileDatabase snDatabase = SNMobileDatabase.getInstance((int)DbTipo.CUENTA);
             conn = snDatabase.getConnection();
             locker = snDatabase.getLocker();
         }

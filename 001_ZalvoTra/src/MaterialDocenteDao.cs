@@ -21,7 +21,7 @@ namespace ZalvoTra
 		/// </summary>
 		public MaterialDocenteDao()
 		{
-			var db = ZalvoTraDatabase.getInstance(1);
+			var db = SNMobileDatabase.getInstance(1);
 			dbConn = db.getConnection();
 			locker = db.getLocker();
 		}

@@ -16,7 +16,7 @@ namespace ZalvoTra
 		public MiCuentaDao()
 		{
 
-			var database = ZalvoTraDatabase.getInstance();
+			var database = SNMobileDatabase.getInstance();
 			this.conn = database.getConnection();
 			this.locker = database.getLocker();
 		}

@@ -15,7 +15,7 @@ namespace ZalvoTra
         public NoticiasDao()
         {
 
-            ZalvoTraDatabase dbConn = ZalvoTraDatabase.getInstance(1);
+            SNMobileDatabase dbConn = SNMobileDatabase.getInstance(1);
             this.conn = dbConn.getConnection();
             locker = dbConn.getLocker();
         }

@@ -15,7 +15,7 @@ namespace ZalvoTra
 
 		public NotificacionDao()
 		{
-			var database = ZalvoTraDatabase.getInstance();
+			var database = SNMobileDatabase.getInstance();
 			this.conn = database.getConnection();
 			this.locker = database.getLocker();
 		}

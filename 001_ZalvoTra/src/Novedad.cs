@@ -6,6 +6,17 @@ namespace ZalvoTra
 {
 	public class Novedad
 	{
+		public const string AGENDA = "agenda";
+		public const string MATERIAL_DOCENTE = "material_docente";
+		public const string AVISODECOBRANZA = "avisodecobranza";
+		public const string ANOTACION = "anotacion";
+		public const string ATRASO = "atraso";
+		public const string INASISTENCIADIARIA = "inasistenciadiaria";
+		public const string INASISTENCIAHORADETALLE = "inasistenciahoradetalle";
+		public const string INASISTENCIAHORAACUMULADA = "inasistenciahoraacumulada";
+		public const string INFORME_ALUMNO = "informe_alumno";
+		public const string ENFERMERIA = "enfermeria";
+
 		public Novedad()
 		{
 		}

@@ -3,7 +3,6 @@ namespace ZalvoTra
 	using System;
 	using System.Linq;
 
-	using Money = ZalvoTra.CurrencyType;
 
     /// <summary>
     /// One row on the payments screen. Type decides which of Advice, Payment or TaxDoc holds the
@@ -32,7 +31,7 @@ namespace ZalvoTra
         // The constructor receives the Advice information.
         public PaymentsSummaryItem (Cobro Advice, bool isOverdue)
 		{
-			Type = isOverdue ? PaymentsSummaryType.Overdue : PaymentsSummaryType.Normal;
+			Type = isOverdue ? PaymentsSummaryType.OverdueAdvice : PaymentsSummaryType.NextAdvice;
 			this.Advice = Advice;
 		}
 

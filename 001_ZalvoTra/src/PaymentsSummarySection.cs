@@ -4,7 +4,6 @@ namespace ZalvoTra
 	using System.Collections.Generic;
 	using System.Linq;
 
-	using Money = ZalvoTra.CurrencyType;
 
     /// <summary>
     /// A group of payment rows. Only the list matching Type is filled; the others stay empty.

@@ -2,7 +2,6 @@ namespace ZalvoTra
 {
 	using System;
 
-	using Money = ZalvoTra.CurrencyType;
 
     /// <summary>
     /// One tab on the payments screen; IsSelected starts false.

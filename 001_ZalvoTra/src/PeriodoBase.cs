@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using ZalvoTra.DAL;
-using SNMobile.Modelos;
 using SQLite;
 
 namespace ZalvoTra

@@ -16,7 +16,7 @@ namespace ZalvoTra
         private Object locker;
         public PermisoDao()
         {
-            var adapter = ZalvoTraDatabase.getInstance(1);
+            var adapter = SNMobileDatabase.getInstance(1);
             conn = adapter.getConnection();
             locker = adapter.getLocker();
         }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using ZalvoTra.NL;
 using ZalvoTra.DAL;
-using ManejadorDeErrores;
+using static ZalvoTra.ManejadorDeErrores;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using System.IO;

@@ -14,7 +14,7 @@ namespace ZalvoTra
 		object locker;
 		public PrefijoDao()
 		{
-			var database = ZalvoTraDatabase.getInstance();
+			var database = SNMobileDatabase.getInstance();
 			this.conn = database.getConnection();
 			this.locker = database.getLocker();
 		}

@@ -1,9 +1,8 @@
 using Autofac;
-using ManejadorDeErrores;
+using static ZalvoTra.ManejadorDeErrores;
 using Newtonsoft.Json.Linq;
 using Plugin.Connectivity;
 using ZalvoTra.AL;
-using ZalvoTra.CrossPlatformUtils;
 using ZalvoTra.DAL;
 using ZalvoTra.NL;
 using System;
@@ -52,7 +51,7 @@ namespace ZalvoTra
             {
                 if (CrossConnectivity.Current.IsConnected)
                 {
-                    vs.PutInt(VariablesSesionController.HAS_INTERNET, 1);
+                    vs.PutInt(vs.HAS_INTERNET, 1);
 
                     String rol = user.Rol;
                     int idIntranet = user.IdIntranetColegio;
@@ -158,7 +157,7 @@ namespace ZalvoTra
                 }
                 else
                 {
-                    vs.PutInt(VariablesSesionController.HAS_INTERNET, 0);
+                    vs.PutInt(vs.HAS_INTERNET, 0);
                     return new Accion(Accion.SIN_INTERNET, true, "");
                 }
             }
@@ -195,7 +194,7 @@ namespace ZalvoTra
         /// </summary>
         public String getAsignaturasStringByProfesor(int idProfesor)
         {
-            int idAlumno = vs.GetInt(VariablesSesionController.ID_ALUMNO, -1);
+            int idAlumno = vs.GetInt(vs.ID_ALUMNO, -1);
             List<Asignatura> asignaturas = getAsignaturasByProfesorByNivel(idProfesor, idAlumno);
             if (asignaturas.Count > 0)
             {
@@ -217,7 +216,7 @@ namespace ZalvoTra
         /// </summary>
         public List<Horario> getHorariosByProfesorByNivel(int idProfesor)
         {
-            int idAlumno = vs.GetInt(VariablesSesionController.ID_ALUMNO, -1);
+            int idAlumno = vs.GetInt(vs.ID_ALUMNO, -1);
             profesorDao = new ProfesorDAO();
             List<Horario> horarios = profesorDao.getHorariosByProfesorByNivel(idProfesor, idAlumno);
             profesorDao = null;
@@ -273,7 +272,7 @@ namespace ZalvoTra
         {
             menuDataLayer = new MenuController();
             List<Alumno> alumnos = menuDataLayer.getAlumnos();
-            int idAlumnoSeleccionado = vs.GetInt(VariablesSesionController.ID_ALUMNO, -1);
+            int idAlumnoSeleccionado = vs.GetInt(vs.ID_ALUMNO, -1);
             Alumno alumno;
             if (idAlumnoSeleccionado == -1 || idAlumnoSeleccionado == -2)
             {
@@ -292,7 +291,7 @@ namespace ZalvoTra
                     alumno = alumnos[i];
                     if (GetConfig(alumno.NivelNumero).Publicar == 1)
                     {
-                        vs.PutInt(VariablesSesionController.ID_ALUMNO, alumno.Id);
+                        vs.PutInt(vs.ID_ALUMNO, alumno.Id);
                         return alumno;
                     }
                 }

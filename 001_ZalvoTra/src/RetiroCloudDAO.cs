@@ -15,7 +15,7 @@ namespace ZalvoTra
 
         public RetiroCloudDAO()
         {
-            ZalvoTraDatabase database = ZalvoTraDatabase.getInstance(1);
+            SNMobileDatabase database = SNMobileDatabase.getInstance(1);
             conn = database.getConnection();
             locker = database.getLocker();
         }

@@ -1,5 +1,4 @@
 using ZalvoTra.NL;
-using SNMobile.PL;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -11,9 +10,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Plugin.Connectivity;
 using ZalvoTra.AL;
-using SNMobile.PL.Views.Generics;
-using MotivoSolicitud = SNMobile.MotivoSolicitud;
-using Alumno = SNMobile.Alumno;
 
 namespace ZalvoTra
 {

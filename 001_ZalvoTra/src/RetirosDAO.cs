@@ -15,7 +15,7 @@ namespace ZalvoTra
         private readonly object locker;
         public RetirosDAO()
         {
-            ZalvoTraDatabase database = ZalvoTraDatabase.getInstance(1);
+            SNMobileDatabase database = SNMobileDatabase.getInstance(1);
             conn = database.getConnection();
             locker = database.getLocker();
         }

@@ -15,7 +15,7 @@ namespace ZalvoTra
 		{
 			// All DAO methods share this connection and lock object, so every query here is
 			// serialized under the same locker.
-			var db = ZalvoTraDatabase.getInstance (1);
+			var db = SNMobileDatabase.getInstance (1);
 			this.conn = db.getConnection ();
 			this.locker = db.getLocker ();
 		}

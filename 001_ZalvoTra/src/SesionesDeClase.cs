@@ -70,7 +70,7 @@ namespace ZalvoTra
 
         public SesionesDeClaseDAO()
         {
-            ZalvoTraDatabase dbCon = ZalvoTraDatabase.getInstance(1);
+            SNMobileDatabase dbCon = SNMobileDatabase.getInstance(1);
             this.dbConn = dbCon.getConnection();
             locker = dbCon.getLocker();
         }

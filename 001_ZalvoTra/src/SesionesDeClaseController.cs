@@ -1,4 +1,3 @@
-using UnicodeNormalization;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -119,7 +118,7 @@ namespace ZalvoTra
             {
                 if (CrossConnectivity.Current.IsConnected)
                 {
-                    vs.PutInt(vs.HAS_INTERNET, (int)Connection2.SYNC.ONLINE_SINCRONIZADO);
+                    vs.PutInt(vs.HAS_INTERNET, 1);
                     string rol = user.Rol;
                     int idintranet = user.IdIntranetColegio;
                     int tipo = user.Tipo;
@@ -131,7 +130,7 @@ namespace ZalvoTra
                     jsonSend["idpersona"] = idPersona;
                     var codigoPais = user.CodigoPais;
                     var tokenResult = utils.getGenericToken(rol, codigoPais, idPersona.ToString());
-                    var jsonResult = conn.PostToAPI(jsonSend, Connection2.sesiones_de_clase_url,tokenArray: tokenResult );
+                    var jsonResult = conn.PostToAPI(jsonSend, Connection2.sesiones_de_clase_url, true, tokenResult);
                     // Shared result for a missing response, a missing "estado", or a missing or
                     // null "contenido". It uses id 2 rather than ID_SECCION.
                     var result = new ManejadorDeErrores.Accion(2, true, "msj_error_conectar_server");

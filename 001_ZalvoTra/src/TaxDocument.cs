@@ -7,7 +7,6 @@ namespace ZalvoTra
 
 	using SQLite;
 
-	using ZalvoTra.Extensions;
 
     /// <summary>
     /// Tax document read from the payments JSON. The -1 defaults remain when a field is missing or

@@ -13,7 +13,7 @@ namespace ZalvoTra {
         private object locker;
 
         public TratamientoDPDAO() {
-            ZalvoTraDatabase dataBase = ZalvoTraDatabase.getInstance();
+            SNMobileDatabase dataBase = SNMobileDatabase.getInstance();
             conn = dataBase.getConnection();
             locker = dataBase.getLocker();
         }

@@ -24,7 +24,7 @@ namespace ZalvoTra
         /// </summary>
         static public string EliminarCaracteres(string s)
         {
-            string normalizedString = UnicodeNormalization.UNorm.Normalize(s, UnicodeNormalization.NormalizationForm.FormD);
+            string normalizedString = s.Normalize(NormalizationForm.FormD);
             StringBuilder stringBuilder = new StringBuilder();
 
             for (int i = 0; i < normalizedString.Length; i++)

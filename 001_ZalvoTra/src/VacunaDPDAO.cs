@@ -17,7 +17,7 @@ namespace ZalvoTra
 
         public VacunaDPDAO()
         {
-            var db = DAL.ZalvoTraDatabase.getInstance(1);
+            var db = DAL.SNMobileDatabase.getInstance(1);
             conn = db.getConnection();
             locker = db.getLocker();
         }

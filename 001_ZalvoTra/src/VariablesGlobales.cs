@@ -31,7 +31,7 @@ namespace ZalvoTra
         public VariablesGlobalesDao()
         {
 
-            ZalvoTraDatabase dbConn = ZalvoTraDatabase.getInstance(1);
+            SNMobileDatabase dbConn = SNMobileDatabase.getInstance(1);
             this.conn = dbConn.getConnection();
 
             locker = dbConn.getLocker();

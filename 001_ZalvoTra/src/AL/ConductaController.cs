@@ -1,12 +1,9 @@
 using Autofac;
-using ManejadorDeErrores;
+using static ZalvoTra.ManejadorDeErrores;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Plugin.Connectivity;
-using Robotics.Mobile.Core.Utils;
-using ZalvoTra.BR;
 using ZalvoTra.DAL;
-using ZalvoTra.Model2;
 using ZalvoTra.NL;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,7 @@ using ZalvoTra.NL;
 using Plugin.Connectivity;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
-using ManejadorDeErrores;
+using static ZalvoTra.ManejadorDeErrores;
 using ZalvoTra.ControllerRealm;
 using System.Threading.Tasks;
 using Autofac;
@@ -83,7 +83,7 @@ namespace ZalvoTra.AL
 						return new Accion (1, false, "msj_error_conectar_server");
 					}
 					JObject estado = (JObject)jsonresponse.GetValue ("estado");
-					Accion accion = ManejadorDeErrores.ManejadorDeErrores.Instance.ProcesarEstado (estado);
+					Accion accion = ManejadorDeErrores.Instance.ProcesarEstado (estado);
 					if (accion.Procesar) {
 						JObject contenidoJSON = (JObject)jsonresponse.GetValue ("contenido");
 						// Stored accounts are wiped only after the status says to proceed, so a
@@ -127,7 +127,7 @@ namespace ZalvoTra.AL
 					gooleColegioDao.borraColegiosGoogle ();
 					usuarioDao.borraUsuarios ();
 					JObject estado = (JObject)jsonresponse.GetValue ("estado");
-					Accion accion = ManejadorDeErrores.ManejadorDeErrores.Instance.ProcesarEstado (estado);
+					Accion accion = ManejadorDeErrores.Instance.ProcesarEstado (estado);
 					if (accion.Procesar) {
 						JObject contenidoJSON = (JObject)jsonresponse.GetValue ("contenido");
 						Usuario nuevo = new Usuario (contenidoJSON.GetValue ("usuario"), false, false);
@@ -240,7 +240,7 @@ namespace ZalvoTra.AL
 					JObject jsonresponse = conn.GetFromAPI (dic, Connection2.recupera_pass_url, null);
 					if (jsonresponse != null) {
 						JObject estado = (JObject)jsonresponse.GetValue ("estado");
-						Accion accion = ManejadorDeErrores.ManejadorDeErrores.Instance.ProcesarEstado (estado);
+						Accion accion = ManejadorDeErrores.Instance.ProcesarEstado (estado);
 						return accion;
 					}
 					// Reached only when the server response was null.
@@ -374,7 +374,7 @@ namespace ZalvoTra.AL
 			if (actual != null && actual.LoginReal != null) {
 				nLogin = actual.LoginReal;
 			}
-			if (!utils.isCALREVO ()) {
+			if (!utils.isEFFM ()) {
 				// Any failure removing the device token is swallowed, including a null session at
 				// actual.Rol, so local cleanup and the callback always run.
 				try {

@@ -1,5 +1,5 @@
 using Autofac;
-using ManejadorDeErrores;
+using static ZalvoTra.ManejadorDeErrores;
 using Newtonsoft.Json.Linq;
 using Plugin.Connectivity;
 using System;
@@ -11,8 +11,6 @@ using ZalvoTra.DAL;
 using ZalvoTra.NL;
 using ZalvoTra.ControllerRealm;
 using System.Globalization;
-using SeguimientoPersonalLibrary.DAL;
-using ZalvoTra.DAL.PortableDAL;
 
 namespace ZalvoTra.AL
 {
@@ -584,7 +582,7 @@ namespace ZalvoTra.AL
         /// </summary>
         public object obtienePermisoValoracion2(string appversion, string sistoperativo)
         {
-            VariablesGlobalesController globalController = new VariablesGlobalesController();
+            ControllerRealm.VariablesGlobalesController globalController = new ControllerRealm.VariablesGlobalesController();
             JObject jsonretorno;
             jsonretorno = new JObject();
             if (CrossConnectivity.Current.IsConnected)

@@ -55,7 +55,7 @@ namespace ZalvoTra.AL
 					return null;
 				}
 			} else {
-				throw new DataLayerException (ErrorCodes.NO_HAY_CONEXION, DataLayerExceptionType.NO_HAY_CONEXION);
+				throw new DataLayerException ("", DataLayerException.INTERNET_ERROR);
 			}	
 		}
 

@@ -179,7 +179,7 @@ namespace ZalvoTra.AL
         /// parse, including one out of range, also returns defValue. A null from the DAO goes to
         /// Parse, throws, and so also gives defValue.
         /// </summary>
-        public int GetInt(string key, int defValue)
+        public int GetInt(string key, int defValue = -1)
         {
             string value = vsDao.Get(key);
             if (value == "")

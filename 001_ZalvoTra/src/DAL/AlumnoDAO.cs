@@ -16,7 +16,7 @@ namespace ZalvoTra.DAL
 
         public AlumnoDAO()
         {            
-            var connection = ZalvoTraDatabase.getInstance((int)DbTipo.CUENTA);
+            var connection = SNMobileDatabase.getInstance((int)DbTipo.CUENTA);
             conn = connection.getConnection();
             locker = connection.getLocker();
         }

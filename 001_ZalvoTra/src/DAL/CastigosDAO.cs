@@ -6,7 +6,7 @@ namespace ZalvoTra.DAL
 {
     /// <summary>
     /// Data access for Castigos rows. Every call runs under the locker shared through
-    /// ZalvoTraDatabase, so it is serialized with the other DAOs that use the same connection.
+    /// SNMobileDatabase, so it is serialized with the other DAOs that use the same connection.
     /// </summary>
     public class CastigosDAO
     {
@@ -15,7 +15,7 @@ namespace ZalvoTra.DAL
 
         public CastigosDAO()
         {
-            ZalvoTraDatabase _Db = ZalvoTraDatabase.getInstance(1);
+            SNMobileDatabase _Db = SNMobileDatabase.getInstance(1);
             conn = _Db.getConnection();
             locker = _Db.getLocker();
         }

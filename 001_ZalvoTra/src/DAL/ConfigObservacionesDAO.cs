@@ -1,5 +1,4 @@
 using SQLite;
-using ZalvoTra.DAL.Config.Observaciones;
 
 using System.Collections.Generic;
 
@@ -18,7 +17,7 @@ namespace ZalvoTra.DAL
         private object locker;
         public ConfigObservacionesDAO()
         {
-            var zalvoTraDatabaseInstance = ZalvoTraDatabase.getInstance(1);
+            var zalvoTraDatabaseInstance = SNMobileDatabase.getInstance(1);
             conn = zalvoTraDatabaseInstance.getConnection();
             locker = zalvoTraDatabaseInstance.getLocker();
         }

@@ -14,7 +14,7 @@ namespace ZalvoTra.DAL
 
         public ConfigProfesoresDAO()
         {
-            ZalvoTraDatabase _Db = ZalvoTraDatabase.getInstance(1);
+            SNMobileDatabase _Db = SNMobileDatabase.getInstance(1);
             conn = _Db.getConnection();
             locker = _Db.getLocker();
         }

@@ -14,7 +14,7 @@ namespace ZalvoTra.DAL
 
         public PeriodoDAO()
         {
-             ZalvoTraDatabase _database = ZalvoTraDatabase.getInstance(1);
+             SNMobileDatabase _database = SNMobileDatabase.getInstance(1);
              conn = _database.getConnection();
              locker = _database.getLocker();
         }

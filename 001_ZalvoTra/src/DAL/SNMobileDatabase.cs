@@ -1,6 +1,7 @@
 using Autofac;
 using System;
 using System.Threading.Tasks;
+using Models = ZalvoTra;
 
 namespace ZalvoTra.DAL
 {

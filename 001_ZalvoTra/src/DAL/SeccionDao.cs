@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using SQLite;
-using ZalvoTra.Services;
 
 namespace ZalvoTra.DAL
 {
@@ -17,7 +16,7 @@ namespace ZalvoTra.DAL
         {
             // Both the connection and the lock come from the same database instance. Other DAOs
             // that take instance 1 therefore share this lock.
-            var zalvoTraDatabaseInstance = ZalvoTraDatabase.getInstance(1);
+            var zalvoTraDatabaseInstance = SNMobileDatabase.getInstance(1);
             conn = zalvoTraDatabaseInstance.getConnection();
             locker = zalvoTraDatabaseInstance.getLocker();
         }

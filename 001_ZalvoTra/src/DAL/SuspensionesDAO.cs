@@ -14,7 +14,7 @@ namespace ZalvoTra.DAL
 
 		public SuspensionesDAO()
 		{
-			ZalvoTraDatabase dbHelper = ZalvoTraDatabase.getInstance (1);
+			SNMobileDatabase dbHelper = SNMobileDatabase.getInstance (1);
 			this.conn = dbHelper.getConnection ();
 			this.locker = dbHelper.getLocker ();
 		}

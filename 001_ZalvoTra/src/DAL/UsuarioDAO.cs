@@ -13,7 +13,7 @@ namespace ZalvoTra.DAL
 
         public UsuarioDAO(int tipo = (int)DbTipo.CUENTA)
         {            
-            var db = ZalvoTraDatabase.getInstance(tipo);
+            var db = SNMobileDatabase.getInstance(tipo);
             conn = db.getConnection();
             locker = db.getLocker();    
         }

@@ -12,7 +12,7 @@ namespace ZalvoTra.DAL
 
         public VariablesSesionDAO()
         {
-             ZalvoTraDatabase _database = ZalvoTraDatabase.getInstance(1);
+             SNMobileDatabase _database = SNMobileDatabase.getInstance(1);
              conn = _database.getConnection();
              locker = _database.getLocker();
         }

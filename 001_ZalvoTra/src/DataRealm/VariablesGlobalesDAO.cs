@@ -20,7 +20,7 @@ namespace ZalvoTra.DataRealm
 
         public string Get(string nombre_variable)
         {
-            IQueryable<VariablesGlobales> lista = realm.All<VariablesGlobales>();
+            IQueryable<ModelsRealm.VariablesGlobales> lista = realm.All<ModelsRealm.VariablesGlobales>();
             
             // First throws when nothing matches; the catch turns that into "", so a stored empty
             // value and a missing one look the same.
@@ -47,7 +47,7 @@ namespace ZalvoTra.DataRealm
             {
                 realm.Write(() =>
                 {
-                    var newVariableGlobal = new VariablesGlobales();
+                    var newVariableGlobal = new ModelsRealm.VariablesGlobales();
 
                     newVariableGlobal.Nombre_Variable = nombre_variable;
                     newVariableGlobal.Valor_Variable = valor_variable;
@@ -60,7 +60,7 @@ namespace ZalvoTra.DataRealm
             {
                 // The match is fetched outside the write transaction and changed inside it; the
                 // project value of an existing entry is never updated.
-                var variableGlobal = realm.All<VariablesGlobales>().Where(v => v.Nombre_Variable == nombre_variable).First();
+                var variableGlobal = realm.All<ModelsRealm.VariablesGlobales>().Where(v => v.Nombre_Variable == nombre_variable).First();
                 realm.Write(() =>
                 {
                     variableGlobal.Valor_Variable = valor_variable;
@@ -70,14 +70,14 @@ namespace ZalvoTra.DataRealm
             }
 
             // Retorno la cantidad de variables globales para ver si funciono el put
-            return realm.All<VariablesGlobales>().Count();
+            return realm.All<ModelsRealm.VariablesGlobales>().Count();
         }
 
         public void Insert(string nombre_variable, string valor_variable, string proyecto)
         {
             realm.Write(() =>
             {
-                var newVariableGlobal = new VariablesGlobales();
+                var newVariableGlobal = new ModelsRealm.VariablesGlobales();
 
                 newVariableGlobal.Nombre_Variable = nombre_variable;
                 newVariableGlobal.Valor_Variable = valor_variable;
@@ -89,7 +89,7 @@ namespace ZalvoTra.DataRealm
 
         public bool VariableGlobalExiste (string nombre_variable)
         {
-            IQueryable<VariablesGlobales> lista = realm.All<VariablesGlobales>();
+            IQueryable<ModelsRealm.VariablesGlobales> lista = realm.All<ModelsRealm.VariablesGlobales>();
 
             if (lista.Where(v => v.Nombre_Variable == nombre_variable).Count() > 0)
             {
