@@ -16,6 +16,12 @@ namespace ZalvoTra
     {
         public const int ID_SECCION = 4;
         public const string CODIGO = "calificaciones";
+
+        /// <summary>
+        /// Values of ConfigVisualizacionCalificaciones.OpcionesHijasDetalle and ColumnasParciales.
+        /// </summary>
+        public enum OpcionesHijasDetalle { SinOpcion = 0, MostrarOpcion = 1 }
+        public enum OpcionesColumnasParciales { SinColumnas = 0, ConColumnas = 1 }
         private CalificacionesDao calificacionDao;
         private CalificacionesPromediosDAO promediosDao;
         private ConfigCalificacionesDAO configDao;

@@ -41,5 +41,10 @@ namespace ZalvoTra
 
         public int ModoAsistencia { get; set; }
 
+        /// <summary>
+        /// Values of ModoAsistencia: daily absences, hourly detail, accumulated hours.
+        /// </summary>
+        public enum tipoInasistencia { Diaria = 1, HoraDetalle = 2, Hora = 3 }
+
     }
 }

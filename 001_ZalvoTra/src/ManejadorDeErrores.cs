@@ -21,6 +21,7 @@ namespace ZalvoTra
         public const int accion_ninguna = 16;
         public const int accion_cerrar_sesion = 1;
         public const int accion_mostrar_mensaje = 2;
+        public const int accion_sesion_bloqueada = 17;
         public const int limiteEnHoras = 24;
         public const int error_mail_envio = 11;
 

@@ -13,10 +13,8 @@ using AndroidX.AppCompat.Widget;
 using static Android.Views.ViewGroup;
 using Button = Android.Widget.Button;
 using Toolbar = AndroidX.AppCompat.Widget.Toolbar;
-using SNMobile.Data.Schema;
 using Android.Content;
 using Android.Runtime;
-using ZalvoTra.AndroidPlatform.AL.UtilesFirebase;
 
 namespace ZalvoTra.AndroidPlatform
 {

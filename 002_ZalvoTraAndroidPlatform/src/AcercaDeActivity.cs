@@ -11,9 +11,7 @@ using Android.Graphics;
 using Android.Views.Animations;
 using Android.Content.PM;
 using SNMobile.Resources.i18n;
-using SNMobile.Constant;
 using Com.Airbnb.Lottie;
-using SNMobile.Model;
 
 namespace ZalvoTra.AndroidPlatform
 {

@@ -20,19 +20,19 @@ namespace ZalvoTra.AndroidPlatform
 {
     public class ActividadesEscolaresAdapter : BaseExpandableListAdapter, View.IOnClickListener, ViewTreeObserver.IOnGlobalLayoutListener
     {
-        private System.EventHandler<ActividadesEscolares> childItemClick;
+        private System.EventHandler<ZalvoTra.ActividadesEscolares> childItemClick;
 
-        List<ActividadesEscolares> _listDataHeader;
-        Dictionary<string, List<ActividadesEscolares>> _listDataChild;
+        List<ZalvoTra.ActividadesEscolares> _listDataHeader;
+        Dictionary<string, List<ZalvoTra.ActividadesEscolares>> _listDataChild;
 
-        public event EventHandler<ActividadesEscolares> ChildItemClick
+        public event EventHandler<ZalvoTra.ActividadesEscolares> ChildItemClick
         {
             add => childItemClick += value;
             remove => childItemClick -= value;
         }
 
 
-        ActividadesEscolares _child;
+        ZalvoTra.ActividadesEscolares _child;
         Activity _context;
         int _groupPosition;
         CultureInfo _provider;
@@ -50,7 +50,7 @@ namespace ZalvoTra.AndroidPlatform
         TextView _textView_fechaEntrega;
         TextView _textView_status;
 
-        Tuple<List<ActividadesEscolares>, Dictionary<string, List<ActividadesEscolares>>> _tuple;
+        Tuple<List<ZalvoTra.ActividadesEscolares>, Dictionary<string, List<ZalvoTra.ActividadesEscolares>>> _tuple;
 
 
         TextView _textView_actividadesFecha;
@@ -62,7 +62,7 @@ namespace ZalvoTra.AndroidPlatform
         /// Same rule as the tuple constructor: every header's UuidTarea must be a key in
         /// listDataChild.
         /// </summary>
-        public ActividadesEscolaresAdapter(List<ActividadesEscolares> listDataHeader, Dictionary<string, List<ActividadesEscolares>> listDataChild, Activity context)
+        public ActividadesEscolaresAdapter(List<ZalvoTra.ActividadesEscolares> listDataHeader, Dictionary<string, List<ZalvoTra.ActividadesEscolares>> listDataChild, Activity context)
         {
             _listDataHeader = listDataHeader;
             _listDataChild = listDataChild;
@@ -75,10 +75,10 @@ namespace ZalvoTra.AndroidPlatform
             Console.WriteLine(JsonConvert.SerializeObject(_listDataChild));
             _provider = new CultureInfo("es-CL");
         }
-        public ActividadesEscolaresAdapter(List<ActividadesEscolares> listData, Activity context)
+        public ActividadesEscolaresAdapter(List<ZalvoTra.ActividadesEscolares> listData, Activity context)
         {
-            _listDataHeader = new List<ActividadesEscolares>();
-            _listDataChild = new Dictionary<string, List<ActividadesEscolares>>();
+            _listDataHeader = new List<ZalvoTra.ActividadesEscolares>();
+            _listDataChild = new Dictionary<string, List<ZalvoTra.ActividadesEscolares>>();
             _context = context;
             _provider = new CultureInfo("es-CL");
 
@@ -91,7 +91,7 @@ namespace ZalvoTra.AndroidPlatform
         /// The caller must give a dictionary with an entry for every header's UuidTarea. A header
         /// without an entry makes GetChildrenCount and the view methods throw KeyNotFoundException.
         /// </summary>
-        public ActividadesEscolaresAdapter(Tuple<List<ActividadesEscolares>, Dictionary<string, List<ActividadesEscolares>>> tuple, Activity activity)
+        public ActividadesEscolaresAdapter(Tuple<List<ZalvoTra.ActividadesEscolares>, Dictionary<string, List<ZalvoTra.ActividadesEscolares>>> tuple, Activity activity)
         {
 
             _provider = new CultureInfo("es-CL");
@@ -112,7 +112,7 @@ namespace ZalvoTra.AndroidPlatform
         /// that item's UuidTarea, so GroupCount, GetChildrenCount and both view methods can look
         /// children up by header.UuidTarea.
         /// </summary>
-        void LoadData(List<ActividadesEscolares> listData)
+        void LoadData(List<ZalvoTra.ActividadesEscolares> listData)
         {
             // Items whose dates are all empty share the null key. The default string comparer puts
             // null below every other key, so with descending order that group comes last.
@@ -128,7 +128,7 @@ namespace ZalvoTra.AndroidPlatform
                 _listDataHeader.Add((from x in item1 select x).First());
 
                 // strore the actividades items in a List.
-                List<ActividadesEscolares> allItems = new List<ActividadesEscolares>();
+                List<ZalvoTra.ActividadesEscolares> allItems = new List<ZalvoTra.ActividadesEscolares>();
                 foreach (var x in item1)
                 {
                     Console.WriteLine("item3 " + x.Titulo);
@@ -148,7 +148,7 @@ namespace ZalvoTra.AndroidPlatform
         /// key. ParseExact throws FormatException unless the text matches "yyyy-MM-dd HH:mm:ss"
         /// exactly.
         /// </summary>
-        string GetYearMonthKey(ActividadesEscolares actividadesEscolares)
+        string GetYearMonthKey(ZalvoTra.ActividadesEscolares actividadesEscolares)
         {
 
             if (string.IsNullOrEmpty(actividadesEscolares.FechaLimite))
@@ -173,7 +173,7 @@ namespace ZalvoTra.AndroidPlatform
                 .ToString("yyyy-MM", _provider);
         }
 
-        void OnChildItemClick(ActividadesEscolares actividadesEscolares)
+        void OnChildItemClick(ZalvoTra.ActividadesEscolares actividadesEscolares)
         {
             childItemClick?.Invoke(this, actividadesEscolares);
         }
@@ -214,7 +214,7 @@ namespace ZalvoTra.AndroidPlatform
         /// Swaps in both collections and redraws. The same header-to-key rule applies as in the
         /// constructors.
         /// </summary>
-        public void UpdateData(Tuple<List<ActividadesEscolares>, Dictionary<string, List<ActividadesEscolares>>> tuple)
+        public void UpdateData(Tuple<List<ZalvoTra.ActividadesEscolares>, Dictionary<string, List<ZalvoTra.ActividadesEscolares>>> tuple)
         {
             _listDataHeader = tuple.Item1;
             _listDataChild = tuple.Item2;
@@ -378,7 +378,7 @@ namespace ZalvoTra.AndroidPlatform
 
 
 
-            ActividadesEscolares child = _listDataHeader[groupPosition];
+            ZalvoTra.ActividadesEscolares child = _listDataHeader[groupPosition];
             int childs = _listDataChild[_listDataHeader[groupPosition].UuidTarea].Count;
 
 

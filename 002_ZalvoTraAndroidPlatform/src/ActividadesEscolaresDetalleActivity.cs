@@ -6,8 +6,6 @@ using Android.Widget;
 using Android.Content;
 using Android.Views;
 using Android.Content.PM;
-using SNMobile.Core;
-using SNMobile.Service;
 using AndroidX.RecyclerView.Widget;
 using AndroidX.AppCompat.Widget;
 using AndroidX.Fragment.App;
@@ -93,7 +91,7 @@ namespace ZalvoTra.AndroidPlatform
         protected override void OnCreate(Bundle savedInstanceState) {
             // Culture and theme are applied before base.OnCreate and SetContentView. A theme set
             // after the layout is inflated would not style the views.
-            Tools.Utils.setContextCulture(this);
+            Utils.setContextCulture(this);
             SetTema();
 
             base.OnCreate(savedInstanceState);
@@ -611,7 +609,7 @@ namespace ZalvoTra.AndroidPlatform
             else
             {
                 DateTime fechaEntrega = Convert.ToDateTime(_textView_fechaEntrega.Text);
-                _textView_fechaEntrega.Text = Tools.Utils.tinyDate2(this, fechaEntrega);
+                _textView_fechaEntrega.Text = Utils.tinyDate2(this, fechaEntrega);
             }
         }
 

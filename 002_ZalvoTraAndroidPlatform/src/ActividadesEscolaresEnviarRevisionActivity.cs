@@ -15,7 +15,6 @@ using AndroidX.AppCompat.App;
 using AndroidX.AppCompat.Widget;
 using AndroidX.Core.Content;
 using AndroidX.RecyclerView.Widget;
-using ZalvoTra.AndroidPlatform.Controladores;
 using Android.Runtime;
 using Android.Views;
 using Android.Views.InputMethods;

@@ -32,7 +32,6 @@ using Android.Text;
 using static AndroidX.AppCompat.App.AlertDialog;
 using Java.Lang;
 using Android.Views.InputMethods;
-using SNMobile.WSConsumer;
 
 namespace ZalvoTra.AndroidPlatform
 {
@@ -67,8 +66,8 @@ namespace ZalvoTra.AndroidPlatform
         private Alumno _alumnoSeleccionado;
         private List<Alumno> _alumnos;
 
-        private List<ActividadesEscolares> _actividadesEscolaresHeader;
-        private Dictionary<string, List<ActividadesEscolares>> _actividadesEscolaresChild;
+        private List<ZalvoTra.ActividadesEscolares> _actividadesEscolaresHeader;
+        private Dictionary<string, List<ZalvoTra.ActividadesEscolares>> _actividadesEscolaresChild;
 
         private Color _colorSeleccionadoCarrusel;
         private Color _colorSeleccionadoTextoCarrusel;
@@ -286,14 +285,14 @@ namespace ZalvoTra.AndroidPlatform
             Console.WriteLine("_expandableListView_ChildClick:2: " + e.ChildPosition.ToString());
             // The child list is looked up by the group's UuidTarea. Each header must have a
             // matching key in the dictionary, or the lookup throws.
-            ActividadesEscolares childItem = _actividadesEscolaresChild[_actividadesEscolaresHeader[e.GroupPosition].UuidTarea][e.ChildPosition];
+            ZalvoTra.ActividadesEscolares childItem = _actividadesEscolaresChild[_actividadesEscolaresHeader[e.GroupPosition].UuidTarea][e.ChildPosition];
             Console.WriteLine("_expandableListView_ChildClick:4: " + childItem.UuidEntregable);
             Intent intent = new Intent(this._thiscontext, typeof(ActividadesEscolaresDetalleActivity));
             intent.PutExtra("UUID_ENTREGABLE", childItem.UuidEntregable);
             this.StartActivity(intent);
         }
 
-        private void ChildItemClick(object sender, ActividadesEscolares e)
+        private void ChildItemClick(object sender, ZalvoTra.ActividadesEscolares e)
         {
             Console.WriteLine("ChildItemClick:2 : " + JsonConvert.SerializeObject(e));
             Intent intent = new Intent(this._thiscontext, typeof(ActividadesEscolaresDetalleActivity));

@@ -11,7 +11,6 @@ using AndroidX.Core.App;
 using AndroidX.Core.Content;
 using Java.IO;
 using ZalvoTra.AL;
-using SNMobile.BD;
 using System;
 using System.Collections.Generic;
 using System.Threading;

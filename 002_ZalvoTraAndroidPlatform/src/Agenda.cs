@@ -5,7 +5,6 @@ using Android.Widget;
 using AndroidX.Fragment.App;
 using System.Collections.Generic;
 using Android.App;
-using SNMobile.Data;
 using System;
 using System.Threading;
 using ZalvoTra.AL;

@@ -10,7 +10,6 @@ using Android.Widget;
 using AndroidX.AppCompat.App;
 using AndroidX.AppCompat.Widget;
 using Newtonsoft.Json.Linq;
-using ZalvoTra.Modelos;
 
 namespace ZalvoTra.AndroidPlatform
 {

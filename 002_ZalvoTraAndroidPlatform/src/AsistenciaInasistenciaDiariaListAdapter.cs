@@ -6,8 +6,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using ZalvoTra.AL.SchoolNet;
-using SNMobile.BD;
 using Android.Graphics;
 using ZalvoTra.AL;
 using Android.Text;

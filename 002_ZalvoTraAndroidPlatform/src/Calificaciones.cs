@@ -9,7 +9,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using ZalvoTra.AL;
-using SNMobile.DL.Menu;
 using AndroidX.Core.Content;
 using Com.Airbnb.Lottie;
 using Android.Graphics;

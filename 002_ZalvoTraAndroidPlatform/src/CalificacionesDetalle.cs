@@ -15,14 +15,12 @@ using Newtonsoft.Json;
 using Android.Content.PM;
 using Android.Webkit;
 using ZalvoTra.AL;
-using ZalvoTra.AL.Controllers;
 
-using SNMobile.Domain;
 using Android.Net;
 
 using Android.Preferences;
 using static Com.Google.Android.Material.Navigation.NavigationView;
-using static ZalvoTra.AL.Controllers.CalificacionesController;
+using static ZalvoTra.CalificacionesController;
 
 namespace ZalvoTra.AndroidPlatform
 {

@@ -13,8 +13,6 @@ using Android.App;
 using Android.Graphics.Drawables;
 using Android.Provider;
 using Android.Database;
-using Util;
-using SNMobile.BL;
 using ZalvoTra.AL;
 using Newtonsoft.Json;
 

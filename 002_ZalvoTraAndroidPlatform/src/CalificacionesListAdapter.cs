@@ -6,9 +6,6 @@ using Android.OS;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using SNMobile.Entity;
-using SNMobile.BL;
-using SNMobile.PL;
 
 namespace ZalvoTra.AndroidPlatform
 {
@@ -81,7 +78,7 @@ namespace ZalvoTra.AndroidPlatform
 
                 string fechaCompleta = "";
             // definiendo la forma de obtener el nombre de asignaturas del alumno
-            if (configCalificaciones.DesignacionNombreInterno == (int)ConfigVisualizacionCalificaciones.opcionDesignacionNombreInterno.SI)
+            if (configCalificaciones.DesignacionNombreInterno == 1)
             {
                 fechaCompleta = fechaCompleta + calificacion.NombreInterno;
             }

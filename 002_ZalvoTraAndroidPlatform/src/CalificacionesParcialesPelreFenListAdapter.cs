@@ -4,7 +4,6 @@ using Android.Views;
 using Android.Widget;
 using Android.Graphics;
 using System;
-using ZalvoTra.com.garvotec.sisacad.emovil.Control;
 using Android.Text;
 using Android.Text.Style;
 using Android.Content.Res;

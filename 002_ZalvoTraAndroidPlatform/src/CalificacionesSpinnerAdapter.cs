@@ -1,7 +1,6 @@
 using Android.Content;
 using Android.Views;
 using Android.Widget;
-using ZalvoTra.com.garvotec.sisacad.emovil.Control;
 using System;
 using System.Collections.Generic;
 

@@ -31,6 +31,7 @@ namespace ZalvoTra.AndroidPlatform
 
 	using ZalvoTra.AL;
 	using ZalvoTra.ControllerRealm;
+	using VariablesGlobalesController = ZalvoTra.ControllerRealm.VariablesGlobalesController;
 
 	public class CobranzaCobros : AndroidX.Fragment.App.Fragment
 	{
@@ -219,7 +220,7 @@ namespace ZalvoTra.AndroidPlatform
                     {
                         return;
                     }
-                } else if(cobranzaController.SelectedTab == PaymentsTabType.TaxDocuments) {
+                } else if(cobranzaController.SelectedTab == PaymentsTabType.TaxDoc) {
                     serviceError = cobranzaController.getTaxDocuments( forceSync );
                     Console.WriteLine(TAG + "getting tax documents, serviceError: " + serviceError);
                     if (haveToCancelTasks == true)
@@ -272,7 +273,7 @@ namespace ZalvoTra.AndroidPlatform
                     }
                     // The Summary and TaxDocuments tabs are handled by the branches above, so in
                     // this branch any tab other than Advices reloads the payments list.
-                    if (cobranzaController.SelectedTab == PaymentsTabType.Advices)
+                    if (cobranzaController.SelectedTab == PaymentsTabType.Advice)
                     {
                         cobranzaController.reloadList<Cobro>(cobrosList);
                     }
@@ -321,7 +322,7 @@ namespace ZalvoTra.AndroidPlatform
                 {
                     switch (cobranzaController.SelectedTab)
                     {
-                        case PaymentsTabType.Advices:
+                        case PaymentsTabType.Advice:
                             if (cobrosList.Count == 0)
                             {
                                 ll_payments_emptystate.Visibility = ViewStates.Visible;
@@ -349,7 +350,7 @@ namespace ZalvoTra.AndroidPlatform
                             }
                             break;
 
-                        case PaymentsTabType.TaxDocuments:
+                        case PaymentsTabType.TaxDoc:
                             if (cobranzaController.TaxDocuments.Count == 0)
                             {
                                 ll_payments_emptystate.Visibility = ViewStates.Visible;
@@ -373,11 +374,11 @@ namespace ZalvoTra.AndroidPlatform
                             if (cobranzaController.ShowAdvices)
                             {
                                 //Overdue advices
-                                summaryList.Add(new PaymentsSummaryItem(summaryOverdueTitle, PaymentsSummaryType.SectionTitle));
+                                summaryList.Add(new PaymentsSummaryItem(summaryOverdueTitle, PaymentsSummaryType.Title));
                                 if (cobranzaController.SummaryOverdueAdvices.Count == 0)
                                 {
                                     summaryList.Add(new PaymentsSummaryItem(summaryOverdueEmtyText,
-                                        PaymentsSummaryType.SectionEmpty));
+                                        PaymentsSummaryType.Emptystate));
                                 }
                                 else
                                 {
@@ -390,10 +391,10 @@ namespace ZalvoTra.AndroidPlatform
                                 }
 
                                 //Next advices
-                                summaryList.Add(new PaymentsSummaryItem(summaryNextTitle, PaymentsSummaryType.SectionTitle));
+                                summaryList.Add(new PaymentsSummaryItem(summaryNextTitle, PaymentsSummaryType.Title));
                                 if (cobranzaController.SummaryNextAdvices.Count == 0)
                                 {
-                                    summaryList.Add(new PaymentsSummaryItem(summaryNextEmpty, PaymentsSummaryType.SectionEmpty));
+                                    summaryList.Add(new PaymentsSummaryItem(summaryNextEmpty, PaymentsSummaryType.Emptystate));
                                 }
                                 else
                                 {
@@ -407,10 +408,10 @@ namespace ZalvoTra.AndroidPlatform
                             if (cobranzaController.ShowPaid)
                             {
                                 //Payments
-                                summaryList.Add(new PaymentsSummaryItem(summaryPaidTitle, PaymentsSummaryType.SectionTitle));
+                                summaryList.Add(new PaymentsSummaryItem(summaryPaidTitle, PaymentsSummaryType.Title));
                                 if (cobranzaController.SummaryPayments.Count == 0)
                                 {
-                                    summaryList.Add(new PaymentsSummaryItem(summaryPaidEmpty, PaymentsSummaryType.SectionEmpty));
+                                    summaryList.Add(new PaymentsSummaryItem(summaryPaidEmpty, PaymentsSummaryType.Emptystate));
                                 }
                                 else
                                 {
@@ -424,10 +425,10 @@ namespace ZalvoTra.AndroidPlatform
                             if (cobranzaController.ShowTaxDocs)
                             {
                                 //Tax documents
-                                summaryList.Add(new PaymentsSummaryItem(summaryDocsTitle, PaymentsSummaryType.SectionTitle));
+                                summaryList.Add(new PaymentsSummaryItem(summaryDocsTitle, PaymentsSummaryType.Title));
                                 if (cobranzaController.SummaryTaxDocuments.Count == 0)
                                 {
-                                    summaryList.Add(new PaymentsSummaryItem(summaryDocsEmpty, PaymentsSummaryType.SectionEmpty));
+                                    summaryList.Add(new PaymentsSummaryItem(summaryDocsEmpty, PaymentsSummaryType.Emptystate));
                                 }
                                 else
                                 {
@@ -464,13 +465,13 @@ namespace ZalvoTra.AndroidPlatform
                     case PaymentsTabType.Summary:
                         tabLayoutCobros.AddTab(tabLayoutCobros.NewTab().SetText(Resources.GetString(Resource.String.summary_title)));
                         break;
-                    case PaymentsTabType.Advices:
+                    case PaymentsTabType.Advice:
                         tabLayoutCobros.AddTab(tabLayoutCobros.NewTab().SetText(Resources.GetString(Resource.String.advices_title)));
                         break;
                     case PaymentsTabType.Paid:
                         tabLayoutCobros.AddTab(tabLayoutCobros.NewTab().SetText(Resources.GetString(Resource.String.paid_title)));
                         break;
-                    case PaymentsTabType.TaxDocuments:
+                    case PaymentsTabType.TaxDoc:
                         tabLayoutCobros.AddTab(tabLayoutCobros.NewTab().SetText(Resources.GetString(Resource.String.tax_documents_title)));
                         break;
                 }

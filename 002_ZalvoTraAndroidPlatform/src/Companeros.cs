@@ -11,7 +11,7 @@ using Android.Views.Animations;
 using Android.Widget;
 using ZalvoTra;
 using System.Threading;
-using ManejadorDeErrores;
+using static ZalvoTra.ManejadorDeErrores;
 using Android.Graphics;
 using ZalvoTra.AL;
 using Com.Airbnb.Lottie;

@@ -32,7 +32,7 @@ namespace ZalvoTra.AndroidPlatform
         ConfigVisualizacionCompaneros configCompaneros;
         ConfigVisualizacionFotografias configFotos;
 
-        Companeros companero;
+        ZalvoTra.Companeros companero;
         ZalvoTra.NL.Connection2 conn;
 
         //Layout container de los detalles

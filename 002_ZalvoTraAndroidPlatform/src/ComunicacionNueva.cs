@@ -10,9 +10,6 @@ using Android.OS;
 using Android.Webkit;
 using Android.Widget;
 using ZalvoTra.AL;
-using SNMobile.BE;
-using SNMobile.DA;
-using SNMobile.Resources;
 
 using System.Text;
 using System.IO;
@@ -28,7 +25,6 @@ using Android.Views;
 using Android.Util;
 using Android.Graphics.Drawables;
 
-using SNMobile.Model;
 using Android.Net;
 
 using System.Threading;
@@ -859,7 +855,7 @@ namespace ZalvoTra.AndroidPlatform
                     return;
                 }
 
-                string mimeType = MimeTypes.GetMimeType(document.Name);
+                string mimeType = Utils.GetMimeType(document.Name);
                 // Builds a data URI of the form "data:<mime>;base64,<payload>". For example, a PDF
                 // becomes "data:application/pdf;base64,..." followed by the encoded bytes.
                 string base64 = "data:" + mimeType + ";base64," + System.Convert.ToBase64String(decodeFile);

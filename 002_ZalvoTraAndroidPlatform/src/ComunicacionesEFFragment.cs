@@ -15,11 +15,9 @@ using Android.Views;
 using Android.App;
 using Android.Views.Animations;
 using Com.Airbnb.Lottie;
-using ManejadorDeErrores;
-using ManejadorDeErrores.Logger;
+using static ZalvoTra.ManejadorDeErrores;
 using Newtonsoft.Json.Linq;
 using ZalvoTra.AL;
-using ZalvoTra.AndroidPlatform.Adapters;
 using static Android.Widget.AdapterView;
 
 namespace ZalvoTra.AndroidPlatform

@@ -16,7 +16,6 @@ using AndroidX.RecyclerView.Widget;
 using AndroidX.SwipeRefreshLayout.Widget;
 using Com.Airbnb.Lottie;
 using ZalvoTra.AL;
-using andEvaGenericList;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -455,7 +454,7 @@ namespace ZalvoTra.AndroidPlatform
                 boolFiltrado = false;
 
                 //Actualización por notificación.
-                if ((string)vs.GetString(vs.COMUNICACION_ORIGEN_APERTURA, "").Equals("push"))
+                if (vs.GetString(vs.COMUNICACION_ORIGEN_APERTURA, "").Equals("push"))
                 {
                     foreach (ComunicacionCloud e in comunicacionesList)
                     {

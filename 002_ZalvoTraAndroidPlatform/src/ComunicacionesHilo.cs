@@ -8,10 +8,6 @@ using Android.Widget;
 using AndroidX.DocumentFile.Provider;
 using AndroidX.RecyclerView.Widget;
 using ZalvoTra.AL;
-using ZalvoTra.BL;
-using ZalvoTra.DB;
-using ZalvoTra.DB.Response;
-using ZalvoTra.DB.DBController;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -440,7 +436,7 @@ namespace ZalvoTra.AndroidPlatform
                     byte[] bytes = Utils.getBytesFromFile(attachmentFile);
                     if (bytes == null)
                         return;
-                    string mimeType = MimeTypes.GetMimeType(document.Name);
+                    string mimeType = Utils.GetMimeType(document.Name);
                     string encodedBase64 = "data:" + mimeType + ";base64," + Convert.ToBase64String(bytes);
 
                     if (repeatItems.Count > 0)

@@ -10,7 +10,6 @@ using Android.Views;
 using Android.Widget;
 using Java.Lang;
 using Java.Text;
-using ZalvoTra.DB;
 
 namespace ZalvoTra.AndroidPlatform
 {

@@ -641,10 +641,10 @@ namespace ZalvoTra.AndroidPlatform
 			ManejadorDeErrores.Accion accion = conductaDataLayer.updateConducta();
 			switch (accion.IdAccion)
 			{
-			case (int)ManejadorDeErrores.PosiblesAcciones.CERRAR_SESION:
+			case ManejadorDeErrores.accion_cerrar_sesion:
 				((ContainerActivity)_activity).closeSession();
 				return false;
-			case (int)ManejadorDeErrores.PosiblesAcciones.MOSTRAR_MENSAJE:
+			case ManejadorDeErrores.accion_mostrar_mensaje:
 				DisplayMessage(accion.Mensaje);
 				break;
 			}

@@ -13,7 +13,6 @@ using Java.Lang;
 using Java.Util;
 using Newtonsoft.Json;
 using Android.Locations;
-using SNMobile.Entity;
 using ZalvoTra.AL;
 using Firebase;
 using Android.Graphics;
@@ -169,8 +168,8 @@ namespace ZalvoTra.AndroidPlatform
             }
 
 
-            if (tipoConductaSel == (int)ConductaController.tipoConducta.anotacion || tipoConductaSel == (int)ConductaController.tipoConducta.felicitacion ||
-                tipoConductaSel == (int)ConductaController.tipoConducta.enviada)
+            if (tipoConductaSel == Conducta.MENU_NEGATIVAS || tipoConductaSel == Conducta.MENU_POSITIVAS ||
+                tipoConductaSel == Conducta.MENU_NEUTRAS)
             {
 
                 anotacion = conductaDataLayer.getAnotacionById(idConductaSel);
@@ -208,7 +207,7 @@ namespace ZalvoTra.AndroidPlatform
                 }
               
             }
-            else if (tipoConductaSel == (int)ConductaController.tipoConducta.suspension)
+            else if (tipoConductaSel == Conducta.MENU_SUSPENSIONES)
             {
                 suspension = conductaDataLayer.getSuspensionById(idConductaSel);
                 if (configConducta.SuspensionesProfesor == 1)

@@ -12,15 +12,13 @@ using Android.Graphics;
 
 
 using ZalvoTra.ControllerRealm;
-using SNMobile.Entity;
+using VariablesGlobalesController = ZalvoTra.ControllerRealm.VariablesGlobalesController;
 using Com.Airbnb.Lottie;
-using static ZalvoTra.Entity.VariablesGlobale;
 using Android.Views;
 using ZalvoTra.AL;
-using static ManejadorDeErrores;
+using static ZalvoTra.ManejadorDeErrores;
 using Google.Android.Material.Navigation;
 using AndroidX.Fragment.App;
-using SNMobile.Web_Services;
 using Android.Content;
 
 using Firebase.Iid;

@@ -14,8 +14,6 @@ using File = System.IO.File;
 using Object = Java.Lang.Object;
 using AlertDialog = Android.App.AlertDialog;
 using Android.Webkit;
-using ZalvoTra.AndroidPlatform.Adapters.ExpandableList;
-using ZalvoTra.AndroidPlatform.ViewModels;
 using Android.Graphics;
 using AndroidX.AppCompat.App;
 using AndroidX.DrawerLayout.Widget;
@@ -97,68 +95,68 @@ namespace ZalvoTra.AndroidPlatform
             lastFocusPosition = 0;
 
             switch (item.Type) {
-                case DatosPersonalesType.text:
-                case DatosPersonalesType.number:
+                case DatosPersonalesType.Text:
+                case DatosPersonalesType.Number:
                     (holder as ViewHolderField).bindText(item, position, focus);
                     break;
-                case DatosPersonalesType.date:
+                case DatosPersonalesType.Date:
                     (holder as ViewHolderField).bindDate(item, position);
                     break;
-                case DatosPersonalesType.list:
+                case DatosPersonalesType.List:
                     (holder as ViewHolderField).bindList(item, position, focus);
                     break;
-                case DatosPersonalesType.textarea:
+                case DatosPersonalesType.Textarea:
                     (holder as ViewHolderField).bindTextarea(item, position, focus);
                     break;
-                case DatosPersonalesType.radio:
+                case DatosPersonalesType.Radio:
                     // The readable text for the current stored value is computed here because it
                     // needs the Context string resources.
                     String interpreted = getRadioInterpretation(item.Field.Tag, item.Field.Valor);
                     (holder as ViewHolderField).bindRadio(item, position, interpreted);
                     break;
-                case DatosPersonalesType.treatment:
+                case DatosPersonalesType.Treatment:
                     (holder as ViewHolderTreatment).bind(item.Treatment);
                     break;
-                case DatosPersonalesType.addTreatment:
+                case DatosPersonalesType.AddTreatment:
                     (holder as ViewHolderAddItem).bind(item.Title, OnNewTreatmentClick);
                     break;
-                case DatosPersonalesType.newTreatmentForm:
+                case DatosPersonalesType.NewTreatmentForm:
                     (holder as ViewHolderNewTreatmentForm).bind(item.Treatment);
                     break;
-                case DatosPersonalesType.contact:
+                case DatosPersonalesType.Contact:
                     (holder as ViewHolderContact).bind(item.Contact);
                     break;
-                case DatosPersonalesType.illness:
+                case DatosPersonalesType.Illness:
                     (holder as ViewHolderIllness).bind(item.Illness.Enfermedad);
                     break;
-                case DatosPersonalesType.allergy:
+                case DatosPersonalesType.Allergy:
                     (holder as ViewHolderAllergy).bind(item.Allergy);
                     break;
-                case DatosPersonalesType.vaccine:
+                case DatosPersonalesType.Vaccine:
                     (holder as ViewHolderVaccine).bind(item.Vaccine);
                     break;
-                case DatosPersonalesType.addIllness:
+                case DatosPersonalesType.AddIllness:
                     (holder as ViewHolderAddItem).bind(item.Title, OnNewIllnessClick);
                     break;
-                case DatosPersonalesType.newIllnessForm:
+                case DatosPersonalesType.NewIllnessForm:
                     (holder as ViewHolderNewIllnessForm).bind(item.SpinnerOptions, item.Illness);
                     break;
-                case DatosPersonalesType.addContact:
+                case DatosPersonalesType.AddContact:
                     (holder as ViewHolderAddItem).bind(item.Title, OnNewContactClick);
                     break;
-                case DatosPersonalesType.newContactForm:
+                case DatosPersonalesType.NewContactForm:
                     (holder as ViewHolderNewContactForm).bind(item.Contact);
                     break;
-                case DatosPersonalesType.addVaccine:
+                case DatosPersonalesType.AddVaccine:
                     (holder as ViewHolderAddItem).bind(item.Title, OnNewVaccineClick);
                     break;
-                case DatosPersonalesType.newVaccineForm:
+                case DatosPersonalesType.NewVaccineForm:
                     (holder as ViewHolderNewVaccineForm).bind(item.SpinnerOptions, item.Vaccine);
                     break;
-                case DatosPersonalesType.addAllergy:
+                case DatosPersonalesType.AddAllergy:
                     (holder as ViewHolderAddItem).bind(item.Title, OnNewAllergyClick);
                     break;
-                case DatosPersonalesType.newAllergyForm:
+                case DatosPersonalesType.NewAllergyForm:
                     (holder as ViewHolderNewAllergyForm).bind(item.SpinnerOptions, item.Allergy);
                     break;
                 // Any type not listed, such as a section title, is bound as a title.
@@ -174,47 +172,47 @@ namespace ZalvoTra.AndroidPlatform
             LayoutInflater inflater = LayoutInflater.From(parent.Context);
 
             switch ((DatosPersonalesType)viewType) {
-                case DatosPersonalesType.list:
-                case DatosPersonalesType.text:
-                case DatosPersonalesType.textarea:
-                case DatosPersonalesType.radio:
-                case DatosPersonalesType.number:
-                case DatosPersonalesType.date:
+                case DatosPersonalesType.List:
+                case DatosPersonalesType.Text:
+                case DatosPersonalesType.Textarea:
+                case DatosPersonalesType.Radio:
+                case DatosPersonalesType.Number:
+                case DatosPersonalesType.Date:
                     View fieldView = inflater.Inflate(Resource.Layout.datos_personales_campo, parent, false);
                     // All field types share one holder and one layout, and the variant is picked
                     // at bind time. The holder receives the adapter's handlers here and attaches
                     // them in its bind methods.
                     return new ViewHolderField(context, fieldView, AfterFieldTextChanged, OnReplicarClick, OnCheckYes, OnCheckNo,
                         ItemSpinnerSelected, AfterOtherTextChanged, OnEnableEditionClick, OnDateClick);
-                case DatosPersonalesType.treatment:
+                case DatosPersonalesType.Treatment:
                     return new ViewHolderTreatment(inflater.Inflate(Resource.Layout.datos_personales_added_treatment, parent, false));
-                case DatosPersonalesType.addTreatment:
-                case DatosPersonalesType.addIllness:
-                case DatosPersonalesType.addContact:
-                case DatosPersonalesType.addVaccine:
-                case DatosPersonalesType.addAllergy:
+                case DatosPersonalesType.AddTreatment:
+                case DatosPersonalesType.AddIllness:
+                case DatosPersonalesType.AddContact:
+                case DatosPersonalesType.AddVaccine:
+                case DatosPersonalesType.AddAllergy:
                     return new ViewHolderAddItem(inflater.Inflate(Resource.Layout.datos_personales_item_nuevo, parent, false));
-                case DatosPersonalesType.newTreatmentForm:
+                case DatosPersonalesType.NewTreatmentForm:
                     return new ViewHolderNewTreatmentForm(inflater.Inflate(Resource.Layout.datos_personales_add_treatment, parent, false),
                         OnTreatmentDateClick, OnDeleteItemClick, AfterNewTreatmentTextChanged);
-                case DatosPersonalesType.contact:
+                case DatosPersonalesType.Contact:
                     return new ViewHolderContact(inflater.Inflate(Resource.Layout.datos_personales_urgencia, parent, false));
-                case DatosPersonalesType.allergy:
+                case DatosPersonalesType.Allergy:
                     return new ViewHolderAllergy(inflater.Inflate(Resource.Layout.datos_personales_alergia, parent, false));
-                case DatosPersonalesType.illness:
+                case DatosPersonalesType.Illness:
                     return new ViewHolderIllness(inflater.Inflate(Resource.Layout.datos_personales_enfermedad, parent, false));
-                case DatosPersonalesType.vaccine:
+                case DatosPersonalesType.Vaccine:
                     return new ViewHolderVaccine(inflater.Inflate(Resource.Layout.datos_personales_vacuna, parent, false));
-                case DatosPersonalesType.newIllnessForm:
+                case DatosPersonalesType.NewIllnessForm:
                     return new ViewHolderNewIllnessForm(inflater.Inflate(Resource.Layout.datos_personales_enfermedad_nueva, parent, false),
                         context, ItemIllnessSelected, OnDeleteItemClick);
-                case DatosPersonalesType.newContactForm:
+                case DatosPersonalesType.NewContactForm:
                     return new ViewHolderNewContactForm(inflater.Inflate(Resource.Layout.datos_personales_nuevo_contacto, parent, false),
                         AfterContactNameChanged, AfterContactRelationChanged, AfterContactPhonesChanged, OnDeleteItemClick);
-                case DatosPersonalesType.newVaccineForm:
+                case DatosPersonalesType.NewVaccineForm:
                     return new ViewHolderNewVaccineForm(inflater.Inflate(Resource.Layout.datos_personales_formulario_nuevo, parent, false),
                         context, ItemVaccineSelected, OnDeleteItemClick, AfterMonthChanged);
-                case DatosPersonalesType.newAllergyForm:
+                case DatosPersonalesType.NewAllergyForm:
                     return new ViewHolderNewAllergyForm(inflater.Inflate(Resource.Layout.datos_personales_formulario_nuevo, parent, false),
                         context, ItemAllergySelected, OnDeleteItemClick, AfterAlergenoChanged);
                 default:
@@ -230,13 +228,13 @@ namespace ZalvoTra.AndroidPlatform
         private void OnNewAllergyClick(object sender, EventArgs e)
         {
             int position = (int)((View)sender).Tag;
-            int newPosition = getNewItemPosition(position, DatosPersonalesType.newAllergyForm);
+            int newPosition = getNewItemPosition(position, DatosPersonalesType.NewAllergyForm);
             DatosPersonalesItem newAllergy = new DatosPersonalesItem(new AlergiasDP { IdAlumno = Items[position].PersonID });
             // Empty strings rather than null. ItemAllergySelected compares TipoAlergia with
             // Equals, and the form holder calls ToString on Alergeno.
             newAllergy.Allergy.TipoAlergia = "";
             newAllergy.Allergy.Alergeno = "";
-            newAllergy.Type = DatosPersonalesType.newAllergyForm;
+            newAllergy.Type = DatosPersonalesType.NewAllergyForm;
             newAllergy.SpinnerOptions = Items[position].SpinnerOptions;
             Items.Insert(newPosition, newAllergy);
             NotifyItemInserted(newPosition);
@@ -244,13 +242,13 @@ namespace ZalvoTra.AndroidPlatform
         private void OnNewVaccineClick(object sender, EventArgs e)
         {
             int position = (int)((View)sender).Tag;
-            int newPosition = getNewItemPosition(position, DatosPersonalesType.newVaccineForm);
+            int newPosition = getNewItemPosition(position, DatosPersonalesType.NewVaccineForm);
             DatosPersonalesItem newVaccine = new DatosPersonalesItem(new VacunaDP { IdAlumno = Items[position].PersonID });
             // Zero months counts as not filled in, as MarkVaccineAsEdited requires Meses != 0.
             newVaccine.Vaccine.Meses = 0;
             // Empty rather than null, because ItemVaccineSelected calls Equals on Vacuna.
             newVaccine.Vaccine.Vacuna = "";
-            newVaccine.Type = DatosPersonalesType.newVaccineForm;
+            newVaccine.Type = DatosPersonalesType.NewVaccineForm;
             newVaccine.SpinnerOptions = Items[position].SpinnerOptions;
             Items.Insert(newPosition, newVaccine);
             NotifyItemInserted(newPosition);
@@ -258,9 +256,9 @@ namespace ZalvoTra.AndroidPlatform
         private void OnNewContactClick(object sender, EventArgs e)
         {
             int position = (int)((View)sender).Tag;
-            int newPosition = getNewItemPosition(position, DatosPersonalesType.newContactForm);
+            int newPosition = getNewItemPosition(position, DatosPersonalesType.NewContactForm);
             DatosPersonalesItem newContact = new DatosPersonalesItem(new ContactoEmergenciaDP { IdAlumno = Items[position].PersonID });
-            newContact.Type = DatosPersonalesType.newContactForm;
+            newContact.Type = DatosPersonalesType.NewContactForm;
             newContact.PersonID = Items[position].PersonID;
             Items.Insert(newPosition, newContact);
             NotifyItemInserted(newPosition);
@@ -268,9 +266,9 @@ namespace ZalvoTra.AndroidPlatform
         private void OnNewIllnessClick(object sender, EventArgs e)
         {
             int position = (int)((View)sender).Tag;
-            int newPosition = getNewItemPosition(position, DatosPersonalesType.newIllnessForm);
+            int newPosition = getNewItemPosition(position, DatosPersonalesType.NewIllnessForm);
             DatosPersonalesItem newIllnes = new DatosPersonalesItem(new EnfermedadesDP { IdAlumno = Items[position].PersonID });
-            newIllnes.Type = DatosPersonalesType.newIllnessForm;
+            newIllnes.Type = DatosPersonalesType.NewIllnessForm;
             newIllnes.SpinnerOptions = Items[position].SpinnerOptions;
             Items.Insert(newPosition, newIllnes);
             NotifyItemInserted(newPosition);
@@ -278,11 +276,11 @@ namespace ZalvoTra.AndroidPlatform
         private void OnNewTreatmentClick(object sender, EventArgs e)
         {
             int position = (int)((View)sender).Tag;
-            int newPosition = getNewItemPosition(position, DatosPersonalesType.newTreatmentForm);
+            int newPosition = getNewItemPosition(position, DatosPersonalesType.NewTreatmentForm);
             // A new treatment starts with today's date in the treatment date format.
             // OnTreatmentDateClick parses that format when opening the picker.
             DatosPersonalesItem newTreatment = new DatosPersonalesItem(new TratamientosDP { IdAlumno = Items[position].PersonID, Fecha=Util.getTreatmentFormatedDate(DateTime.Now) });
-            newTreatment.Type = DatosPersonalesType.newTreatmentForm;
+            newTreatment.Type = DatosPersonalesType.NewTreatmentForm;
             Items.Insert(newPosition, newTreatment);
             NotifyItemInserted(newPosition);
         }
@@ -724,7 +722,7 @@ namespace ZalvoTra.AndroidPlatform
             // The month arrives zero-based. For example, month 0 is January, so DateTime gets 1.
             DateTime newDate = new DateTime(year, month + 1, dayOfMonth);
             String newValue = "";
-            if (Items[lastFocusPosition].Type == DatosPersonalesType.newTreatmentForm)
+            if (Items[lastFocusPosition].Type == DatosPersonalesType.NewTreatmentForm)
             {
                 newValue = Util.getTreatmentFormatedDate(newDate);
                 Items[lastFocusPosition].Treatment.Fecha = newValue;
@@ -839,7 +837,7 @@ namespace ZalvoTra.AndroidPlatform
                 CampoDP field = item.Field;
                 tv_campo.Text = field.Alias;
 
-                if (item.Type == DatosPersonalesType.date)
+                if (item.Type == DatosPersonalesType.Date)
                 {
                     tv_dp_actual.Text = Utils.obtenerFechaCompletaPorCultura2Digitos(context, Util.valueToDateTime(field.Valor));
                 } else {
@@ -921,7 +919,7 @@ namespace ZalvoTra.AndroidPlatform
                 {
                     et_dp_text.RequestFocus();
                 }
-                if (item.Type == DatosPersonalesType.number)
+                if (item.Type == DatosPersonalesType.Number)
                 {
                     et_dp_text.InputType = Android.Text.InputTypes.ClassNumber;
                 }

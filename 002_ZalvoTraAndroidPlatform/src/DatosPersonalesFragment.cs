@@ -303,27 +303,27 @@ namespace ZalvoTra.AndroidPlatform
                     {
                         switch (item.Type)
                         {
-                            case DatosPersonalesType.EditField:
-                            case DatosPersonalesType.EditFieldDescription:
-                            case DatosPersonalesType.EditFieldDetail:
-                            case DatosPersonalesType.EditFieldNumberBmi:
-                            case DatosPersonalesType.EditFieldNumberFirst:
-                            case DatosPersonalesType.EditFieldNumberSeconds:
+                            case DatosPersonalesType.Text:
+                            case DatosPersonalesType.Textarea:
+                            case DatosPersonalesType.List:
+                            case DatosPersonalesType.Radio:
+                            case DatosPersonalesType.Number:
+                            case DatosPersonalesType.Date:
                                 fields.Add(item.Field);
                                 break;
-                            case DatosPersonalesType.EditFieldTreatment:
+                            case DatosPersonalesType.Treatment:
                                 treatments.Add(item.Treatment);
                                 break;
-                            case DatosPersonalesType.EditFieldContact:
+                            case DatosPersonalesType.Contact:
                                 contactosEmergencia.Add(item.Contact);
                                 break;
-                            case DatosPersonalesType.EditFieldAllergy:
+                            case DatosPersonalesType.Allergy:
                                 alergias.Add(item.Allergy);
                                 break;
-                            case DatosPersonalesType.EditFieldIllness:
+                            case DatosPersonalesType.Illness:
                                 enfermedades.Add(item.Illness);
                                 break;
-                            case DatosPersonalesType.EditFieldVaccine:
+                            case DatosPersonalesType.Vaccine:
                                 vacunas.Add(item.Vaccine);
                                 break;
                         }
@@ -605,7 +605,7 @@ namespace ZalvoTra.AndroidPlatform
                         // The add row carries the person's Id so an entry created from it belongs
                         // to the right person.
                         DatosPersonalesItem treatButton = new DatosPersonalesItem(new TratamientosDP());
-                        treatButton.Type = DatosPersonalesType.EditFieldTreatmentAdd;
+                        treatButton.Type = DatosPersonalesType.AddTreatment;
                         treatButton.Title = Context.GetString(Resource.String.dp_agregar_tratamiento);
                         treatButton.PersonID = person.Id;
                         items.Add(treatButton);
@@ -621,7 +621,7 @@ namespace ZalvoTra.AndroidPlatform
                         }
 
                         DatosPersonalesItem contButton = new DatosPersonalesItem(new ContactoEmergenciaDP());
-                        contButton.Type = DatosPersonalesType.EditFieldContactAdd;
+                        contButton.Type = DatosPersonalesType.AddContact;
                         contButton.Title = Context.GetString(Resource.String.dp_agregar_contactourgencia);
                         contButton.PersonID = person.Id;
                         items.Add(contButton);
@@ -640,7 +640,7 @@ namespace ZalvoTra.AndroidPlatform
                         // Allergy, illness and vaccine add rows carry the catalogue options loaded
                         // once before the loop and shared by every person.
                         DatosPersonalesItem allergButton = new DatosPersonalesItem(Context.GetString(Resource.String.dp_agregar_alergia));
-                        allergButton.Type = DatosPersonalesType.EditFieldAllergyAdd;
+                        allergButton.Type = DatosPersonalesType.AddAllergy;
                         allergButton.SpinnerOptions = optionsAlergies;
                         allergButton.PersonID = person.Id;
                         items.Add(allergButton);
@@ -656,7 +656,7 @@ namespace ZalvoTra.AndroidPlatform
                         }
 
                         DatosPersonalesItem illButton = new DatosPersonalesItem(Context.GetString(Resource.String.dp_agregar_enfermedad));
-                        illButton.Type = DatosPersonalesType.EditFieldIllnessAdd;
+                        illButton.Type = DatosPersonalesType.AddIllness;
                         illButton.SpinnerOptions = optionsEnfermedades;
                         illButton.PersonID = person.Id;
                         items.Add(illButton);
@@ -672,7 +672,7 @@ namespace ZalvoTra.AndroidPlatform
                         }
 
                         DatosPersonalesItem vaccineButton = new DatosPersonalesItem(Context.GetString(Resource.String.dp_agregar_vacuna));
-                        vaccineButton.Type = DatosPersonalesType.EditFieldVaccineAdd;
+                        vaccineButton.Type = DatosPersonalesType.AddVaccine;
                         vaccineButton.SpinnerOptions = optionsVacunas;
                         vaccineButton.PersonID = person.Id;
                         items.Add(vaccineButton);
@@ -848,19 +848,19 @@ namespace ZalvoTra.AndroidPlatform
             {
                 case "cl.fenbetor.SchoolNet_Mobile":
                     {
-                        linearLayoutLoadingIndicator.SetBackgroundColor(new Color(ContextCompat.GetColor(Context, ZalvoTra.Android.Resource.Color.colorSecondary)));
+                        linearLayoutLoadingIndicator.SetBackgroundColor(new Color(ContextCompat.GetColor(Context, Resource.Color.colorSecondary)));
                         loadingIndicator.SetAnimation("lottie/sn/loading_schoolnet.json");
                         // -1 makes the loading animation repeat until it is hidden.
                         loadingIndicator.RepeatCount = -1;
 
-                        _colorPrincipal = this.Resources.GetColor(ZalvoTra.Android.Resource.Color.dp_colorPrimary);
-                        _colorFooter = this.Resources.GetColor(ZalvoTra.Android.Resource.Color.dp_colorPrimaryDark);
-                        _colorSeleccionado = this.Resources.GetColor(ZalvoTra.Android.Resource.Color.navigation_colorSelected);
+                        _colorPrincipal = this.Resources.GetColor(Resource.Color.dp_colorPrimary);
+                        _colorFooter = this.Resources.GetColor(Resource.Color.dp_colorPrimaryDark);
+                        _colorSeleccionado = this.Resources.GetColor(Resource.Color.navigation_colorSelected);
 
-                        _colorSeleccionadoCarrusel = this.Resources.GetColor(ZalvoTra.Android.Resource.Color.carrusel_estudiante_selected_item_border);
-                        _colorSeleccionadoTextoCarrusel = this.Resources.GetColor(ZalvoTra.Android.Resource.Color.carrusel_estudiante_selected_item_text);
-                        _colorNoSeleccionadoCarrusel = this.Resources.GetColor(ZalvoTra.Android.Resource.Color.colorAccent);
-                        _colorFondoCarrusel = this.Resources.GetColor(ZalvoTra.Android.Resource.Color.carrusel_estudiante_background);
+                        _colorSeleccionadoCarrusel = this.Resources.GetColor(Resource.Color.carrusel_estudiante_selected_item_border);
+                        _colorSeleccionadoTextoCarrusel = this.Resources.GetColor(Resource.Color.carrusel_estudiante_selected_item_text);
+                        _colorNoSeleccionadoCarrusel = this.Resources.GetColor(Resource.Color.colorAccent);
+                        _colorFondoCarrusel = this.Resources.GetColor(Resource.Color.carrusel_estudiante_background);
 
                         // Custom colours, when enabled, replace the main, footer and selected
                         // colours and the loader set just above; the carousel colours are kept.
@@ -875,12 +875,12 @@ namespace ZalvoTra.AndroidPlatform
                     {
                         // This brand never applies custom colours and does not set the main,
                         // footer or selected colours.
-                        _colorSeleccionadoCarrusel = this.Resources.GetColor(ZalvoTra.Android.Resource.Color.carrusel_estudiante_selected_pelrefen);
-                        _colorSeleccionadoTextoCarrusel = this.Resources.GetColor(ZalvoTra.Android.Resource.Color.carrusel_estudiante_selected_item_text_pelrefen);
-                        _colorNoSeleccionadoCarrusel = this.Resources.GetColor(ZalvoTra.Android.Resource.Color.carrusel_estudiante_not_selected_pelrefen);
-                        _colorFondoCarrusel = this.Resources.GetColor(ZalvoTra.Android.Resource.Color.carrusel_estudiante_background_pelrefen);
+                        _colorSeleccionadoCarrusel = this.Resources.GetColor(Resource.Color.carrusel_estudiante_selected_pelrefen);
+                        _colorSeleccionadoTextoCarrusel = this.Resources.GetColor(Resource.Color.carrusel_estudiante_selected_item_text_pelrefen);
+                        _colorNoSeleccionadoCarrusel = this.Resources.GetColor(Resource.Color.carrusel_estudiante_not_selected_pelrefen);
+                        _colorFondoCarrusel = this.Resources.GetColor(Resource.Color.carrusel_estudiante_background_pelrefen);
 
-                        linearLayoutLoadingIndicator.SetBackgroundColor(new Color(ContextCompat.GetColor(Context, ZalvoTra.Android.Resource.Color.pelrefen_colorPrimaryDark)));
+                        linearLayoutLoadingIndicator.SetBackgroundColor(new Color(ContextCompat.GetColor(Context, Resource.Color.pelrefen_colorPrimaryDark)));
                         loadingIndicator.SetAnimation("lottie/effm/loading_pelrefen.json");
                         loadingIndicator.RepeatCount = -1;
                     }
@@ -888,12 +888,12 @@ namespace ZalvoTra.AndroidPlatform
 
                 default:
                     {
-                        _colorSeleccionadoCarrusel = this.Resources.GetColor(ZalvoTra.Android.Resource.Color.carrusel_estudiante_selected_item_border);
-                        _colorSeleccionadoTextoCarrusel = this.Resources.GetColor(ZalvoTra.Android.Resource.Color.carrusel_estudiante_selected_item_text);
-                        _colorNoSeleccionadoCarrusel = this.Resources.GetColor(ZalvoTra.Android.Resource.Color.colorAccent);
-                        _colorFondoCarrusel = this.Resources.GetColor(ZalvoTra.Android.Resource.Color.carrusel_estudiante_background);
+                        _colorSeleccionadoCarrusel = this.Resources.GetColor(Resource.Color.carrusel_estudiante_selected_item_border);
+                        _colorSeleccionadoTextoCarrusel = this.Resources.GetColor(Resource.Color.carrusel_estudiante_selected_item_text);
+                        _colorNoSeleccionadoCarrusel = this.Resources.GetColor(Resource.Color.colorAccent);
+                        _colorFondoCarrusel = this.Resources.GetColor(Resource.Color.carrusel_estudiante_background);
 
-                        linearLayoutLoadingIndicator.SetBackgroundColor(new Color(ContextCompat.GetColor(Context, ZalvoTra.Android.Resource.Color.colorSecondary)));
+                        linearLayoutLoadingIndicator.SetBackgroundColor(new Color(ContextCompat.GetColor(Context, Resource.Color.colorSecondary)));
                         loadingIndicator.SetAnimation("lottie/sn/loading_schoolnet.json");
                         loadingIndicator.RepeatCount = -1;
 

@@ -9,7 +9,6 @@ using AndroidX.Core.Content;
 using AndroidX.RecyclerView.Widget;
 using Newtonsoft.Json;
 using ZalvoTra.AndroidPlatform;
-using ZalvoTra.AndroidPlatform.Listener;
 
 namespace ZalvoTra.AndroidPlatform
 {

@@ -12,8 +12,6 @@ using ZalvoTra.AL;
 using Android.Preferences;
 using static Android.Graphics.ColorSpace;
 using Android.Graphics;
-using SNMobile.DataModel;
-using Resource = AndroidPlatform.Resource;
 
 namespace ZalvoTra.AndroidPlatform
 {

@@ -8,7 +8,6 @@ using AndroidX.AppCompat.App;
 using AndroidX.Core.Content;
 using AndroidX.RecyclerView.Widget;
 using ZalvoTra.AndroidPlatform;
-using ZalvoTra.AndroidPlatform.Listener;
 
 namespace ZalvoTra.AndroidPlatform
 {

@@ -194,7 +194,7 @@ namespace ZalvoTra.AndroidPlatform
 
             // The first load syncs with the server only when the section reports that it must
             // sync; otherwise it reads local data.
-            ThreadPool.QueueUserWorkItem(o => cargaDatos(new SeccionesController().mustSync((int)SECCIONES_IDS.INFORMES)));
+            ThreadPool.QueueUserWorkItem(o => cargaDatos(new SeccionesController().mustSync(InformesController.ID_SECCION)));
         }
 
         private void refreshHandle(object sender, EventArgs e)
@@ -305,12 +305,12 @@ namespace ZalvoTra.AndroidPlatform
             }
             switch (a.IdAccion)
             {
-                case (int)ManejadorDeErrores.ListaAcciones.CERRAR_SESION:
+                case ManejadorDeErrores.accion_cerrar_sesion:
                     {
                         ((ContainerActivity)_activity).closeSession();
                         return false;
                     }
-                case (int)ManejadorDeErrores.ListaAcciones.MOSTRAR_MENSAJE:
+                case ManejadorDeErrores.accion_mostrar_mensaje:
                     {
                         DisplayMessage(a.Mensaje);
                         break;
@@ -326,14 +326,14 @@ namespace ZalvoTra.AndroidPlatform
             {
                 if (!String.IsNullOrEmpty(message))
                 {
-                    AlertDialog.Builder alert = new AlertDialog.Builder(_activity, ZalvoTra.Resource.Style.Dialog);
+                    AlertDialog.Builder alert = new AlertDialog.Builder(_activity, Resource.Style.Dialog);
                     alert.SetTitle(Resources.GetString(Resource.String.error));
                     alert.SetCancelable(false);
                     // The message is a field name of Resource.String, looked up by reflection. A
                     // name with no matching field makes GetField return null and throws inside the
                     // UI callback.
                     alert.SetMessage(Resources.GetString((int)typeof(Resource.String).GetField(message).GetValue(null)));
-                    alert.SetPositiveButton(ZalvoTra.Resource.String.aceptar, delegate
+                    alert.SetPositiveButton(Resource.String.aceptar, delegate
                     {
                         alert.Dispose();
                     });
@@ -390,7 +390,7 @@ namespace ZalvoTra.AndroidPlatform
                 }
                 _activity.RunOnUiThread(() =>
                     {
-                        Toast.MakeText(_activity, ZalvoTra.Resource.String.esperar_permiso, ToastLength.Long).Show();
+                        Toast.MakeText(_activity, Resource.String.esperar_permiso, ToastLength.Long).Show();
                     });
                 Thread.Sleep(1000);
                 ActivityCompat.RequestPermissions(_activity, new String[] { Android.Manifest.Permission.WriteExternalStorage }, READ_PERMISSION_REQUEST_CODE);
@@ -487,7 +487,7 @@ namespace ZalvoTra.AndroidPlatform
                                 ShowLoading(false);
                                 if (e is ActivityNotFoundException)
                                 {
-                                    Toast.MakeText(_activity, ZalvoTra.Resource.String.app_informes_error_applicacion_no_instalada, ToastLength.Long).Show();
+                                    Toast.MakeText(_activity, Resource.String.app_informes_error_applicacion_no_instalada, ToastLength.Long).Show();
                                 }
                                 Console.WriteLine(e);
 
@@ -500,7 +500,7 @@ namespace ZalvoTra.AndroidPlatform
                 {
                     _activity.RunOnUiThread(() =>
                         {
-                            Toast.MakeText(_activity, ZalvoTra.Resource.String.error_descargar_informe, ToastLength.Long).Show();
+                            Toast.MakeText(_activity, Resource.String.error_descargar_informe, ToastLength.Long).Show();
                             ShowLoading(false);
                         });
 
@@ -511,7 +511,7 @@ namespace ZalvoTra.AndroidPlatform
             {
                 _activity.RunOnUiThread(() =>
                     {
-                        Toast.MakeText(Context, ZalvoTra.Resource.String.error_descargar_informe, ToastLength.Long).Show();
+                        Toast.MakeText(Context, Resource.String.error_descargar_informe, ToastLength.Long).Show();
                     });
             }
             catch (System.Exception e)
@@ -520,12 +520,12 @@ namespace ZalvoTra.AndroidPlatform
                 {
                     _activity.RunOnUiThread(() =>
                         {
-                            Toast.MakeText(Context, ZalvoTra.Resource.String.app_informes_error_applicacion_no_instalada, ToastLength.Long).Show();
+                            Toast.MakeText(Context, Resource.String.app_informes_error_applicacion_no_instalada, ToastLength.Long).Show();
                         });
                 }
                 _activity.RunOnUiThread(() =>
                     {
-                        Toast.MakeText(Context, ZalvoTra.Resource.String.app_informes_error_applicacion_no_instalada, ToastLength.Long).Show();
+                        Toast.MakeText(Context, Resource.String.app_informes_error_applicacion_no_instalada, ToastLength.Long).Show();
                     });
 
                 Console.WriteLine(e);
@@ -565,7 +565,7 @@ namespace ZalvoTra.AndroidPlatform
                                 ShowLoading(false);
                                 if (e is ActivityNotFoundException)
                                 {
-                                    Toast.MakeText(_activity, ZalvoTra.Resource.String.app_informes_error_applicacion_no_instalada, ToastLength.Long).Show();
+                                    Toast.MakeText(_activity, Resource.String.app_informes_error_applicacion_no_instalada, ToastLength.Long).Show();
                                 }
                                 Console.WriteLine(e);
 
@@ -577,7 +577,7 @@ namespace ZalvoTra.AndroidPlatform
                 {
                     _activity.RunOnUiThread(() =>
                         {
-                            Toast.MakeText(_activity, ZalvoTra.Resource.String.error_generar_informe, ToastLength.Long).Show();
+                            Toast.MakeText(_activity, Resource.String.error_generar_informe, ToastLength.Long).Show();
                             ShowLoading(false);
                         });
                 }
@@ -590,12 +590,12 @@ namespace ZalvoTra.AndroidPlatform
                 {
                     _activity.RunOnUiThread(() =>
                         {
-                            Toast.MakeText(Context,  ZalvoTra.Resource.String.app_informes_error_applicacion_no_instalada, ToastLength.Long).Show();
+                            Toast.MakeText(Context,  Resource.String.app_informes_error_applicacion_no_instalada, ToastLength.Long).Show();
                         });
                 }
                 _activity.RunOnUiThread(() =>
                     {
-                        Toast.MakeText(Context, ZalvoTra.Resource.String.app_informes_error_applicacion_no_instalada, ToastLength.Long).Show();
+                        Toast.MakeText(Context, Resource.String.app_informes_error_applicacion_no_instalada, ToastLength.Long).Show();
                     });
 
                 Console.WriteLine(e);
@@ -653,7 +653,7 @@ namespace ZalvoTra.AndroidPlatform
                             }
                             else
                             {
-                                Toast.MakeText(_activity, ZalvoTra.Resource.String.app_informes_error_sin_permisos, ToastLength.Long).Show();
+                                Toast.MakeText(_activity, Resource.String.app_informes_error_sin_permisos, ToastLength.Long).Show();
                             }
 
 
@@ -671,7 +671,7 @@ namespace ZalvoTra.AndroidPlatform
             if (usuario != null)
             {
 
-                if (usuario.Tipo == (int)Constantes.UtilesConstants.TIPO_PADRE)
+                if (usuario.Tipo == LoginController.TIPO_APODERADO)
                 {
                     inflater.Inflate(Resource.Menu.actionbar_menu_informes, menu);
                 }

@@ -1,6 +1,5 @@
 using Android.Content;
 using Android.Content.Res;
-using ZalvoTra.com.garvotec.sisacad.emovil.Control;
 
 namespace ZalvoTra.AndroidPlatform
 {

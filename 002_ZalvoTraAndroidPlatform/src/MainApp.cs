@@ -1,8 +1,6 @@
 using System;
 using Android.App;
 using Android.Runtime;
-using ZalvoTra.AndroidPlatform.Utils;
-using ZalvoTra.Utils;
 using AndroidX.Core.Content;
 using Firebase.Messaging;
 using Android.Content;

@@ -10,7 +10,6 @@ using ZalvoTra.AL;
 using AndroidX.AppCompat.Widget;
 using AndroidX.AppCompat.App;
 using Android.Content.PM;
-using SchoolNetRest;
 
 namespace ZalvoTra.AndroidPlatform
 {
@@ -75,7 +74,7 @@ namespace ZalvoTra.AndroidPlatform
 
                 this.RunOnUiThread(() =>
                 {
-                    int theme = PackageName == Constants.PROD_PACKAGE_NAME_EFFM || PackageName == Constants.PROD_PACKAGE_NAME_EFFM_HUAWEI ?
+                    int theme = PackageName == EnumApp.PELREFEN || PackageName == EnumApp.PELREFEN_HUAWEI ?
                         Resource.Style.pelrefenDialogTheme : Resource.Style.schoolNetDialogTheme;
 
                     loadingDialog = new Android.App.ProgressDialog(this, theme);
@@ -200,11 +199,11 @@ namespace ZalvoTra.AndroidPlatform
         {
             switch (PackageName)
             {
-                case Constants.PROD_PACKAGE_NAME:
+                case EnumApp.SCHOOLNET:
                     SetTheme(Resource.Style.SchoolNetTheme);
                     break;
-                case Constants.PROD_PACKAGE_NAME_EFFM:
-                case Constants.PROD_PACKAGE_NAME_EFFM_HUAWEI:
+                case EnumApp.PELREFEN:
+                case EnumApp.PELREFEN_HUAWEI:
                     SetTheme(Resource.Style.PelreFenTheme);
                     break;
                 default:
@@ -217,7 +216,7 @@ namespace ZalvoTra.AndroidPlatform
         {
             switch (PackageName)
             {
-                case Constants.PROD_PACKAGE_NAME:
+                case EnumApp.SCHOOLNET:
                     mToolbar.SetBackgroundColor(Resources.GetColor(Resource.Color.callout_secondary));
 
                     btnEnviar.SetBackgroundColor(Resources.GetColor(Resource.Color.callout_secondary));
@@ -229,8 +228,8 @@ namespace ZalvoTra.AndroidPlatform
                         SetCustomColors();
                     }
                     break;
-                case Constants.PROD_PACKAGE_NAME_EFFM:
-                case Constants.PROD_PACKAGE_NAME_EFFM_HUAWEI:
+                case EnumApp.PELREFEN:
+                case EnumApp.PELREFEN_HUAWEI:
                     contenedor.SetBackgroundColor(Resources.GetColor(Resource.Color.GrisclaroPelreFenFamilia));
                     mToolbar.SetBackgroundColor(Resources.GetColor(Resource.Color.RosaClaroPelrefen));
 

@@ -4,8 +4,6 @@ using AndroidX.AppCompat.App;
 using AndroidX.AppCompat.Widget;
 using AndroidX.ConstraintLayout.Widget;
 using ZalvoTra.AL;
-using SNMobile.BL;
-using SNMobile.Firebase;
 using Android.Content;
 using Android.Graphics;
 using Android.Runtime;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Android.App;
 using Android.Views;
 using Android.Widget;
-using SNMobile.BL;
 
 namespace ZalvoTra.AndroidPlatform
 {

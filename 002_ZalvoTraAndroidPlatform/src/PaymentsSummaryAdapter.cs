@@ -105,20 +105,20 @@ namespace ZalvoTra.AndroidPlatform
             {
                 // Advice and Pending rows share the same layout and holder. Both read it.Advice
                 // and take the click handler.
-                case PaymentsSummaryType.Advice:
-                case PaymentsSummaryType.Pending:
+                case PaymentsSummaryType.OverdueAdvice:
+                case PaymentsSummaryType.NextAdvice:
                     var advicesHolder = holder as AdvicesHolder;
                     advicesHolder.bind(it.Advice, OnAdviceClick);
                     break;
-                case PaymentsSummaryType.Paid:
+                case PaymentsSummaryType.Payment:
                     var paidHolder = holder as PaidHolder;
                     paidHolder.bind(it.Payment);
                     break;
-                case PaymentsSummaryType.TaxDocuments:
+                case PaymentsSummaryType.TaxDoc:
                     var taxDocsHolder = holder as ViewHolderTaxDoc;
                     taxDocsHolder.bind(it.TaxDoc);
                     break;
-                case PaymentsSummaryType.Empty:
+                case PaymentsSummaryType.Emptystate:
                     var emptyHolder = holder as ViewHolderEmpty;
                     emptyHolder.bind(it.Title);
                     break;
@@ -137,14 +137,14 @@ namespace ZalvoTra.AndroidPlatform
             // OnBindViewHolder casts to, or that cast yields null.
             switch (viewType)
             {
-                case (int)PaymentsSummaryType.Advice:
-                case (int)PaymentsSummaryType.Pending:
+                case (int)PaymentsSummaryType.OverdueAdvice:
+                case (int)PaymentsSummaryType.NextAdvice:
                     return new AdvicesHolder(LayoutInflater.From(parent.Context).Inflate(Resource.Layout.item_advice, parent, false));
-                case (int)PaymentsSummaryType.Paid:
+                case (int)PaymentsSummaryType.Payment:
                     return new PaidHolder(LayoutInflater.From(parent.Context).Inflate(Resource.Layout.item_paid, parent, false));
-                case (int)PaymentsSummaryType.TaxDocuments:
+                case (int)PaymentsSummaryType.TaxDoc:
                     return new ViewHolderTaxDoc(LayoutInflater.From(parent.Context).Inflate(Resource.Layout.item_payment_tax_doc, parent, false));
-                case (int)PaymentsSummaryType.Empty:
+                case (int)PaymentsSummaryType.Emptystate:
                     return new ViewHolderEmpty(LayoutInflater.From(parent.Context).Inflate(Resource.Layout.item_payment_summary_empty, parent, false));
                 default:
                     return new ViewHolderTitle(LayoutInflater.From(parent.Context).Inflate(Resource.Layout.item_payment_title, parent, false));

@@ -10,7 +10,6 @@ using ZalvoTra.AL;
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using static ZalvoTra.AL.NewsController;
 using AndroidX.RecyclerView.Widget;
 using AndroidX.AppCompat.App;
 using AndroidX.AppCompat.Widget;
@@ -20,7 +19,6 @@ using AndroidX.Core.Content;
 using AndroidX.Core.App;
 using static Android.Webkit.WebView;
 using System.Threading;
-using ZalvoTra.AndroidPlatform.Utils;
 using AndroidApplication = AndroidX.Multidex.MultiDexApplication;
 using Android.Preferences;
 using Android.Gms.Common;
@@ -464,14 +462,14 @@ namespace ZalvoTra.AndroidPlatform
 			switch (PackageName)
 			{
 				case "cl.fenbetor.SchoolNet_Mobile":
-					SetTheme(ZalvoTra.Mobile.Droid.Resource.Style.AppFullScreenTheme);
+					SetTheme(Resource.Style.AppFullScreenTheme);
 					break;
 				case"cl.fenbetor.pelrefenfamilia":
 				case "com.fenbetor.pelrefenfamilia.huawei":
-					SetTheme(ZalvoTra.Mobile.Droid.Resource.Style.AppTheme);
+					SetTheme(Resource.Style.AppTheme);
 					break;
 				default:
-					SetTheme(ZalvoTra.Mobile.Droid.Resource.Style.AppFullScreenTheme);
+					SetTheme(Resource.Style.AppFullScreenTheme);
 					break;
 			}
 		}

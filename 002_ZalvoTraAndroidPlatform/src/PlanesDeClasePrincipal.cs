@@ -12,7 +12,6 @@ using Android.Widget;
 using AndroidX.SwipeRefreshLayout.Widget;
 using Com.Airbnb.Lottie;
 using static Android.Widget.AdapterView;
-using Usuario = SNMobile.Communication.Service.DataClasses.Usuario;
 using LoginController = ZalvoTra.AL.LoginController;
 using AndroidX.RecyclerView.Widget;
 using lib_carousel_android;
@@ -151,7 +150,7 @@ namespace ZalvoTra.AndroidPlatform
                     // The photo URL is kept only when the photo config for the child's level is
                     // visible to the guardian. Otherwise null is stored. The list stays
                     // index-aligned with alumnos, the same as mNames, mCourses and mPublic.
-                    mImageUrls.Add(menuDataLayer.getConfigFotos(alumnos[i].NivelNumero).Publicar == (int)ConfigPlanes.CVisible.VISIBLE_PARA_APODERADO ? alumnos[i].Foto : null);
+                    mImageUrls.Add(menuDataLayer.getConfigFotos(alumnos[i].NivelNumero).Publicar == 1 ? alumnos[i].Foto : null);
                     if (alumnoSeleccionado.Id == alumnos[i].Id)
                     {
                         // This is the carousel position of the child who is already selected. It
@@ -313,7 +312,7 @@ namespace ZalvoTra.AndroidPlatform
         {
             try
             {
-                if (vs.GetInt(vs.HAS_INTERNET, (int)BaseActivity.HasInternet.YES) != (int)BaseActivity.HasInternet.YES)
+                if (vs.GetInt(vs.HAS_INTERNET, 1) != 1)
                 {
                     noInternetConnection.Visibility = ViewStates.Visible;
                 }
@@ -336,7 +335,7 @@ namespace ZalvoTra.AndroidPlatform
             Console.WriteLine(TAG + "planes actualizados");
             // A logout action optionally shows a toast, closes the session on the UI thread and
             // returns false. Returning false stops the sync loop in cargaDatos.
-            if (accion.IdAccion == (int)ManejadorDeErrores.ACCION_LOGOUT)
+            if (accion.IdAccion == ManejadorDeErrores.accion_cerrar_sesion)
             {
                 Console.WriteLine(TAG + "cerrar sesión");
                 _activity.RunOnUiThread(() =>
@@ -356,7 +355,7 @@ namespace ZalvoTra.AndroidPlatform
             {
                 // A blocked session shows a non-cancelable dialog and returns false, so the
                 // remaining syncs are stopped.
-                if (accion.IdAccion == (int)ManejadorDeErrores.ACCION_SESION_BLOQUEADA)
+                if (accion.IdAccion == ManejadorDeErrores.accion_sesion_bloqueada)
                 {
                     AndroidX.AppCompat.App.AlertDialog.Builder alert = new AndroidX.AppCompat.App.AlertDialog.Builder(this.Context);
                     alert.SetCancelable(false);
@@ -372,7 +371,7 @@ namespace ZalvoTra.AndroidPlatform
                 {
                     // A message action shows a toast but still returns true, so the sync continues
                     // with the next child.
-                    if (accion.IdAccion == (int)ManejadorDeErrores.ACCION_MOSTRAR_MENSAJE)
+                    if (accion.IdAccion == ManejadorDeErrores.accion_mostrar_mensaje)
                     {
                         if (!string.IsNullOrEmpty(accion.Mensaje))
                         {
@@ -406,7 +405,7 @@ namespace ZalvoTra.AndroidPlatform
                 // A child is switched to only when plans for that child's level are visible to the
                 // guardian. Otherwise the container activity shows its alert and the selection
                 // stays unchanged.
-                if (configPlanes.Publicar == (int)ConfigPlanes.CVisible.VISIBLE_PARA_APODERADO)
+                if (configPlanes.Publicar == 1)
                 {
                     vs.PutInt(vs.ID_ALUMNO, alumno.Id);
                     vs.PutInt(vs.AGENDA_ID_ALUMNO, alumno.Id);

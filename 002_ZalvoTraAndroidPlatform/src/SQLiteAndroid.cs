@@ -6,7 +6,6 @@ using Autofac;
 using ZalvoTra.DAL;
 
 using SQLite;
-using SQLite.Net.Platform.XamarinAndroid;
 
 namespace ZalvoTra.AndroidPlatform
 {
@@ -36,7 +35,6 @@ namespace ZalvoTra.AndroidPlatform
             var path = Path.Combine(documentsPath, sqliteFilename);
             Console.WriteLine("PATH______" + path);
             bool exists = File.Exists(path);
-            SQLitePlatformAndroid platform1 = new SQLitePlatformAndroid();
             SQLiteConnection myconn = new SQLiteConnection(path);
             // Create the connection
             return myconn;

@@ -9,7 +9,6 @@ using Android.Views.Animations;
 using AndroidX.AppCompat.App;
 using AndroidX.SwipeRefreshLayout.Widget;
 using ZalvoTra.AL;
-using SNMobile.DataObjects;
 using Android.Widget;
 using Android.Text;
 using Android.Graphics;

@@ -21,7 +21,6 @@ using AndroidX.Fragment.App;
 using AndroidX.Core.Content;
 using Google.Android.Material.TextField;
 using Google.Android.Material.AppBar;
-using SNMobile.Utils;
 using AndroidX.RecyclerView.Widget;
 using System.Linq;
 using AndroidX.ConstraintLayout.Widget;
@@ -233,7 +232,7 @@ namespace ZalvoTra.AndroidPlatform
             // Initial load off the UI thread. The section's sync flag decides whether the server
             // is called or only stored data is reloaded. The lists are set to empty just above, so
             // the adapter never sees null before the load ends.
-            ThreadPool.QueueUserWorkItem((o) => cargaDatos(new SeccionesController().mustSync((int)SeccionesController.Seccion.Salud), true));
+            ThreadPool.QueueUserWorkItem((o) => cargaDatos(new SeccionesController().mustSync(SaludController.ID_SECCION), true));
 
             refresher.SetColorScheme(Resource.Color.textFullApp);
             refresher.Refresh += refreshHandle;
@@ -270,10 +269,10 @@ namespace ZalvoTra.AndroidPlatform
 
                 switch ((int)result.IdAccion)
                 {
-                    case (int)ManejadorDeErrores.Accion.AccionEnumerator.UNAUTHORIZED:
+                    case ManejadorDeErrores.accion_cerrar_sesion:
                         ((ContainerActivity)_activity).closeSession();
                         break;
-                    case (int)ManejadorDeErrores.Accion.AccionEnumerator.SHOW_MESSAGE:
+                    case ManejadorDeErrores.accion_mostrar_mensaje:
                         DisplayMessage(result.Mensaje);
                         break;
                 }
@@ -534,7 +533,7 @@ namespace ZalvoTra.AndroidPlatform
             Usuario usuario = LoginController.Instance.getSession();
 
             // The health menu is shown only to a logged-in user of the guardian type.
-            if (usuario!=null && usuario.Tipo == Usuario.TIPO_APODERADO)
+            if (usuario!=null && usuario.Tipo == LoginController.TIPO_APODERADO)
             {
                 menuInflater.Inflate(Resource.Menu.menu_salud, menu);
             }

@@ -11,7 +11,6 @@ using ZalvoTra.AL;
 using Android.Preferences;
 using static Android.Graphics.ColorSpace;
 using Android.Graphics;
-using Resource = AndroidPlatform.Resource;
 
 namespace ZalvoTra.AndroidPlatform
 {

@@ -12,7 +12,6 @@ using Android.Widget;
 using AndroidX.AppCompat.Widget;
 using AndroidX.AppCompat.App;
 using Android.Content.PM;
-using SchoolNetRest;
 using Android.Graphics;
 
 namespace ZalvoTra.AndroidPlatform
@@ -140,7 +139,7 @@ namespace ZalvoTra.AndroidPlatform
         /// Reads fechasList from the controller live, so Count and the rows follow whatever the
         /// controller holds when the list redraws.
         /// </summary>
-        public class SCFechasListAdapter : BaseAdapter<SesionesDeClase>
+        public class SCFechasListAdapter : BaseAdapter<ZalvoTra.SesionesDeClase>
         {
             SesionDeClase ct;
             SesionesDeClaseController dataLayer;
@@ -158,7 +157,7 @@ namespace ZalvoTra.AndroidPlatform
                 return position;
             }
 
-            public override SesionesDeClase this[int position]
+            public override ZalvoTra.SesionesDeClase this[int position]
             {
                 get { return dataLayer.fechasList[position]; }
             }
@@ -183,7 +182,7 @@ namespace ZalvoTra.AndroidPlatform
                 // still show the text of an earlier row.
                 if (dataLayer.fechasList != null && dataLayer.fechasList.Count > 0)
                 {
-                    List<SesionesDeClase> fechas;
+                    List<ZalvoTra.SesionesDeClase> fechas;
                     try
                     {
                         // Sorting happens on every row render and again on click, so the row at a
@@ -225,7 +224,7 @@ namespace ZalvoTra.AndroidPlatform
         {
             // This must sort exactly as GetView does, or the click opens a different day from the
             // one shown in the row.
-            List<SesionesDeClase> fechas;
+            List<ZalvoTra.SesionesDeClase> fechas;
             try
             {
                 fechas = dataLayer.fechasList.OrderByDescending(
@@ -277,11 +276,11 @@ namespace ZalvoTra.AndroidPlatform
         {
             switch (PackageName)
             {
-                case Constants.PROD_PACKAGE_NAME:
+                case EnumApp.SCHOOLNET:
                     SetTheme(Resource.Style.SchoolNetTheme);
                     break;
-                case Constants.PROD_PACKAGE_NAME_EFFM:
-                case Constants.PROD_PACKAGE_NAME_EFFM_HUAWEI:
+                case EnumApp.PELREFEN:
+                case EnumApp.PELREFEN_HUAWEI:
                     SetTheme(Resource.Style.PelreFenTheme);
                     break;
                 default:
@@ -298,7 +297,7 @@ namespace ZalvoTra.AndroidPlatform
         {
             switch (PackageName)
             {
-                case Constants.PROD_PACKAGE_NAME:
+                case EnumApp.SCHOOLNET:
                     mToolbar.SetBackgroundColor(Resources.GetColor(Resource.Color.callout_secondary));
                     linearLayoutLoadingIndicator.SetBackgroundColor(new Android.Graphics.Color(AndroidX.Core.Content.ContextCompat.GetColor(this, Resource.Color.callout_secondary)));
                     loadingIndicator.SetAnimation("lottie/sn/loading_schoolnet.json");
@@ -309,8 +308,8 @@ namespace ZalvoTra.AndroidPlatform
                         SetCustomColors();
                     }
                     break;
-                case Constants.PROD_PACKAGE_NAME_EFFM:
-                case Constants.PROD_PACKAGE_NAME_EFFM_HUAWEI:
+                case EnumApp.PELREFEN:
+                case EnumApp.PELREFEN_HUAWEI:
                     linearLayoutSesionesFecha.SetBackgroundColor(Resources.GetColor(Resource.Color.GrisclaroPelreFenFamilia));
                     mToolbar.SetBackgroundColor(Resources.GetColor(Resource.Color.RosaClaroPelrefen));
                     linearLayoutLoadingIndicator.SetBackgroundColor(new Android.Graphics.Color(AndroidX.Core.Content.ContextCompat.GetColor(this, Resource.Color.RosaClaroPelrefen)));

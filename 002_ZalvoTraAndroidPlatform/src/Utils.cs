@@ -19,6 +19,7 @@ using Android.Text.Style;
 using System.Linq;
 using Android.Content.PM;
 using ZalvoTra.ControllerRealm;
+using VariablesGlobalesController = ZalvoTra.ControllerRealm.VariablesGlobalesController;
 using System.Collections.Generic;
 using Android.Graphics;
 using Android.Graphics.Drawables;

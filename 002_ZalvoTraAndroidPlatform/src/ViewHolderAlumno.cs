@@ -8,14 +8,11 @@ using Android.Runtime;
 using Android.Views;
 using AndroidX.CardView.Widget;
 using AndroidX.RecyclerView.Widget;
-using ZalvoTra.ApplicationLogic.Dtos.Response;
 using Android.Provider;
 using lib_carousel_android;
 using Android.Media.Audiofx;
 using AndroidX.Core.Content;
 using Autofac;
-using ZalvoTra.Identity;
-using ZalvoTra.Application.Services.Poco;
 using Android.Widget;
 
 namespace ZalvoTra.AndroidPlatform

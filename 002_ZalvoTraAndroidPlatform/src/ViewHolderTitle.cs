@@ -5,11 +5,9 @@ using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using Google.Android.Material.Button;
 using Newtonsoft.Json;
-using ZalvoTra.CommonClasses;
 using static Android.App.DownloadManager;
 using static AndroidX.CardView.Widget.CardView;
 using static Java.Util.TimeZone;
-using static ZalvoTra.AndroidPlatform.DashboardRootFragment;
 
 namespace ZalvoTra.AndroidPlatform
 {

@@ -11,9 +11,7 @@ using ZalvoTra.AL;
 using ZalvoTra;
 using Com.Airbnb.Lottie;
 using Android.Graphics;
-using ZalvoTra.AL.SchoolNet;
 using System.Threading.Tasks;
-using SNMobile.util;
 
 namespace ZalvoTra.AndroidPlatform
 {

@@ -13,7 +13,6 @@ using Android;
 using Android.Text;
 using Android.Text.Style;
 using AndroidX.AppCompat.Widget;
-using SNMobile.util;
 
 namespace ZalvoTra.AndroidPlatform
 {

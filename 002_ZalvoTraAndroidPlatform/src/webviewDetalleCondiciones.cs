@@ -40,7 +40,7 @@ namespace ZalvoTra.AndroidPlatform
 			// Culture is applied after inflation and before any GetString call, so the title and
 			// every HTML section are taken from the resources of the chosen locale. Text already
 			// inflated from the layout does not pick this up.
-			ZalvoTra.Utils.setContextCulture(this);
+			Utils.setContextCulture(this);
 
             // The toolbar has to be assigned before SetTitleFragment and SetColores run, since
             // both dereference it. SetColores also needs contenedor_unificar_cuenta, which is

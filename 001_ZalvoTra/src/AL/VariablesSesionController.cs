@@ -165,6 +165,7 @@ namespace ZalvoTra.AL
         public string MPA_ID_MAPA = "ID_MAPA";
         public string MPA_ID_SUB_MAPA = "ID_SUB_MAPA";
         public string CAMBIO_CUENTA = "cambio_cuenta";
+        public enum CAMBIO_CUENTA_TYPE { DESDE_SIDEBAR = 1 }
 
         /*** Variables base de datos. ***/
         private VariablesSesionDAO vsDao;
