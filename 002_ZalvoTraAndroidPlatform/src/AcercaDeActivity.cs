@@ -10,7 +10,6 @@ using Android.Graphics.Drawables;
 using Android.Graphics;
 using Android.Views.Animations;
 using Android.Content.PM;
-using SNMobile.Resources.i18n;
 using Com.Airbnb.Lottie;
 
 namespace ZalvoTra.AndroidPlatform

@@ -10,6 +10,7 @@ using Android.Graphics;
 using Google.Android.Material.FloatingActionButton;
 using AndroidX.RecyclerView.Widget;
 using AndroidX.AppCompat.App;
+using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
 using Android.Content;
 using AndroidX.Core.Content;
 using Com.Airbnb.Lottie;

@@ -6,6 +6,7 @@ using AndroidX.Fragment.App;
 using Android.Webkit;
 using Android.Graphics;
 using ZalvoTra.ControllerRealm;
+using VariablesGlobalesController = ZalvoTra.ControllerRealm.VariablesGlobalesController;
 
 namespace ZalvoTra.AndroidPlatform
 {

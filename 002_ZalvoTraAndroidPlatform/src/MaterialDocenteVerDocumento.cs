@@ -16,6 +16,7 @@ using Android.Util;
 using Xamarin.Android.Net;
 using Android.Graphics.Drawables;
 using ZalvoTra.ControllerRealm;
+using VariablesGlobalesController = ZalvoTra.ControllerRealm.VariablesGlobalesController;
 
 namespace ZalvoTra.AndroidPlatform
 {

@@ -5,6 +5,7 @@ using System.Linq;
 using Android.Content;
 using Android.Views;
 using AndroidX.AppCompat.App;
+using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
 using ZalvoTra.AndroidPlatform;
 using AndroidX.RecyclerView.Widget;
 using Android.Widget;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Android.Graphics;
 using Android.Views;
 using AndroidX.AppCompat.App;
+using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
 using AndroidX.RecyclerView.Widget;
 using ZalvoTra.AndroidPlatform;
 using static AndroidX.AppCompat.App.AlertDialog;

@@ -7,6 +7,7 @@ using AndroidX.RecyclerView.Widget;
 using Android.Views;
 using Android.Views.Animations;
 using AndroidX.AppCompat.App;
+using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
 using AndroidX.SwipeRefreshLayout.Widget;
 using ZalvoTra.AL;
 using Android.Widget;

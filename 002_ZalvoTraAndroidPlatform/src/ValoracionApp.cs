@@ -4,6 +4,7 @@ using Android.OS;
 using AndroidX.AppCompat.App;
 using Newtonsoft.Json.Linq;
 using ZalvoTra.ControllerRealm;
+using VariablesGlobalesController = ZalvoTra.ControllerRealm.VariablesGlobalesController;
 
 namespace ZalvoTra.AndroidPlatform
 {
