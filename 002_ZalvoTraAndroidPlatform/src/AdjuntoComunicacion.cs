@@ -294,7 +294,7 @@ namespace ZalvoTra.AndroidPlatform
 
         private void SetCustomColors()
         {
-            LookAndFeel l = LookAndFeelUtils.GenerateLookAndFeel(this);
+            LookAndFeelUtils.LookAndFeelColors l = LookAndFeelUtils.GenerateLookAndFeel(this);
             // ParseColor throws if the configured hex colour is malformed.
             Android.Graphics.Color mColorPrimary = Android.Graphics.Color.ParseColor(l.PrincipalHexColor);
             Window window = Window;

@@ -16,7 +16,6 @@ using static Android.Content.Res.Resources;
 using static AndroidX.Core.View.Accessibility.AccessibilityEventCompat;
 using AndroidX.RecyclerView.Widget;
 using lib_carousel_android;
-using lib_carousel_android.common;
 using System.Linq;
 using AndroidX.AppCompat.App;
 using Android.Graphics.Drawables;

@@ -94,7 +94,7 @@ namespace ZalvoTra.AndroidPlatform
         private TextView textViewTextoAsistencia;
         private TextView itemDesplegarLabel;
         private TextView nitemsDesplegarLabel;
-        private SegmentedGroupV2 segmentoAsistencia;
+        private SegmentedGroup segmentoAsistencia;
         private RadioButton btnInasistencias;
         private RadioButton btnAtrasos;
         private ImageView imageViewIconoAsistencia;
@@ -181,7 +181,7 @@ namespace ZalvoTra.AndroidPlatform
             contenedorSegmentedControl = _rootView.FindViewById<Android.Widget.LinearLayout>(Resource.Id.contenedorSegmentedControl);
             
             _recyclerViewPeriodos = _rootView.FindViewById<RecyclerView>(Resource.Id.rvPeriodos);
-            segmentoAsistencia = _rootView.FindViewById<SegmentedGroupV2>(Resource.Id.segmentoAsistencia);
+            segmentoAsistencia = _rootView.FindViewById<SegmentedGroup>(Resource.Id.segmentoAsistencia);
             btnInasistencias = _rootView.FindViewById<RadioButton>(Resource.Id.btnInasistencias);
             btnInasistencias.Text = Resources.GetString(Resource.String.text_asistencia_inasistencias);
             menuDataLayer = new MenuController();
@@ -958,7 +958,7 @@ namespace ZalvoTra.AndroidPlatform
                                     // and date, so the date is stored as its default ToString
                                     // text.
                                     vs.PutString(vs.INASISTENCIA_HORA_DETALLE_FECHA, inasistenciaHoraDetalle.Fecha.ToString());
-                                    intent = new Intent(this.View.Context, typeof(AsistenciaDetalleInasistenciaHoraDetalleV2));
+                                    intent = new Intent(this.View.Context, typeof(AsistenciaDetalleInasistenciaHoraDetalle));
                                 }
                                 break;
                             case (int)EncabezadoConducta.tipoInasistencia.Hora:

@@ -60,13 +60,13 @@ namespace ZalvoTra.AndroidPlatform
             // returns 0 when no such id exists.
             int resourceToolbarAnimated = Resources.GetIdentifier("action_bar_title", "id", "android");
             TextView mToolbarAnimadoTv = FindViewById<TextView>(resourceToolbarAnimated);
-            mToolbarAnimadoTv.SetTextColor(Android.Graphics.Color.White);
+            mToolbarAnimadoTv?.SetTextColor(Android.Graphics.Color.White);
                 
             // This uses the platform ActionBar, not SupportActionBar, so it depends on the theme
             // providing one.
-            ActionBar.SetDisplayHomeAsUpEnabled(true);
-            ActionBar.SetIcon(null);
-            ActionBar.SetDisplayUseLogoEnabled(false);
+            ActionBar?.SetDisplayHomeAsUpEnabled(true);
+            ActionBar?.SetIcon(null);
+            ActionBar?.SetDisplayUseLogoEnabled(false);
             Title = Resources.GetString(Resource.String.inasistencias);
 
             // Create your application here

@@ -37,7 +37,7 @@ namespace ZalvoTra.AndroidPlatform
         CalificacionesRow calificacionRow;
         CalificacionesController calificacionesDataLayer;
         ProfesoresController profesoresDataLayer;
-        CalificacionesParcialesListAdapter listAdapter;
+        CalificacionesParcialesPelreFenListAdapter listAdapter;
         CalificacionesParcialesPelreFenListAdapter listPelreFenAdapter;
         Profesor profesor;
 
@@ -476,7 +476,7 @@ namespace ZalvoTra.AndroidPlatform
             }
             else
             {
-                listAdapter = new CalificacionesParcialesListAdapter(this, calificacionRow, configCalificacion, this.PackageName, _colorFondoItemCalificacion);
+                listAdapter = new CalificacionesParcialesPelreFenListAdapter(this, calificacionRow, configCalificacion, _colorFondoItemCalificacion);
                 listaCalificaciones.Adapter = listAdapter;
             }
 

@@ -697,7 +697,7 @@ namespace ZalvoTra.AndroidPlatform
 			    {
 			        Console.WriteLine("CobranzaCobro::setAccionBotonPago: crea Intent");
 			        Console.WriteLine("CobranzaCobro::setAccionBotonPago: _urlPagoEnLinea: " + _urlPagoEnLinea);
-			        var intent = new Intent(View.Context, typeof(CobranzaCobroWebView));
+			        var intent = new Intent(View.Context, typeof(ECPaymentWebViewActivity));
 			        intent.PutExtra("UrlInvocacion", _urlPagoEnLinea);
 			        // Setting the flag before the web view opens means the next OnCreateView will
 			        // see that payments need updating.

@@ -503,7 +503,7 @@ namespace ZalvoTra.AndroidPlatform
 
                             vs.PutString(vs.COMUNICACION_ID_PUSH, "");
 
-                            var intent = new Intent(Activity, typeof(ComunicacionesContent));
+                            var intent = new Intent(Activity, typeof(ComunicacionesHilo));
                             fromDetalle = true;
                             StartActivity(intent);
                         }
@@ -611,7 +611,7 @@ namespace ZalvoTra.AndroidPlatform
             // Clearing the push id keeps a later return to this screen from reopening a message
             // through the notification path.
             vs.PutString(vs.COMUNICACION_ID_PUSH, "");
-            var intent = new Intent(Activity, typeof(ComunicacionesContent));
+            var intent = new Intent(Activity, typeof(ComunicacionesHilo));
             fromDetalle = true;
             StartActivity(intent);
         }

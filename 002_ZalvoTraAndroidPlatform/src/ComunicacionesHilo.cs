@@ -183,6 +183,9 @@ namespace ZalvoTra.AndroidPlatform
 
 
             string uuidComunicacion = vs.GetString(vs.COMUNICACION_ID_NUEVA, "");
+            // Opened from ComunicacionesFragment: fetch the message's thread and mark it read before listing it.
+            this.comunicacionCloudController.getHTMLComunicacionMobileServicio(vs.GetString(vs.COMUNICACION_URL_CONTENIDO, ""), vs.GetInt(vs.COMUNICACION_IDPERSONA_SELECCIONADA, 0), idIntranet, vs.GetInt(vs.COMUNICACION_TIPO_SELECCIONADA, 0), uuidComunicacion, this.PackageName);
+            if (vs.GetString(vs.COMUNICACION_LEIDA, "") != "True") this.comunicacionCloudController.postMarcarComoLeidaServicio(uuidComunicacion, idIntranet, vs.GetInt(vs.COMUNICACION_IDPERSONA_SELECCIONADA, 0), vs.GetInt(vs.COMUNICACION_TIPO_SELECCIONADA, 0), this.PackageName);
             this.listaDeHilos = this.comunicacionCloudController.getHilosBD(uuidComunicacion, vs.GetInt(vs.COMUNICACION_IDPERSONA_SELECCIONADA, 0), vs.GetInt(vs.COMUNICACION_TIPO_SELECCIONADA, 0));
 
             if (listaDeHilos.Count > 0)

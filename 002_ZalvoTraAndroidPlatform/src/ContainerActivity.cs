@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using AndroidX.AppCompat.App;
+using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
 using AndroidX.AppCompat.Widget;
 using AndroidX.DrawerLayout.Widget;
 using Android.Content.PM;
@@ -1203,6 +1204,7 @@ namespace ZalvoTra.AndroidPlatform
 
                     Usuario s = loginDataLayer.getSession();
                     vs.PutInt(vs.TIPO_USUARIO, s.Tipo);
+                    base.RunOnUiThread(() => SupportFragmentManager.Fragments.OfType<Home>().FirstOrDefault()?.CargarAlumnos());
                 }
 
             }

@@ -6,6 +6,7 @@ using Android.Text;
 using Android.Views;
 using Android.Widget;
 using AndroidX.AppCompat.App;
+using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
 using AndroidX.Fragment.App;
 using AndroidX.RecyclerView.Widget;
 

@@ -11,6 +11,7 @@ using AndroidX.Core.Content;
 using AndroidX.Fragment.App;
 using AndroidX.RecyclerView.Widget;
 using Java.IO;
+using File = Java.IO.File;
 using ZalvoTra.AL;
 using System;
 using System.Collections.Generic;

@@ -150,7 +150,7 @@ namespace ZalvoTra.AndroidPlatform
             }
         }
 
-        private void ShowGuia(MaterialDocente guiaSeleccionada)
+        private void ShowGuia(ZalvoTra.MaterialDocente guiaSeleccionada)
         {
             RunOnUiThread(() => { ShowLoading(true); });
 
@@ -455,7 +455,7 @@ namespace ZalvoTra.AndroidPlatform
             loadingIndicator.RepeatCount = Android.Animation.ValueAnimator.Infinite;
         }
 
-        public class MDGuiaListAdapter : BaseAdapter<MaterialDocente>
+        public class MDGuiaListAdapter : BaseAdapter<ZalvoTra.MaterialDocente>
         {
 
             MaterialDocenteDetalle ct;
@@ -475,7 +475,7 @@ namespace ZalvoTra.AndroidPlatform
             /// The adapter reads the controller's live list on every call, so replacing that list
             /// changes what the ListView shows without creating a new adapter.
             /// </summary>
-            public override MaterialDocente this[int position] { get { return dataLayer.guiasAsignaturaList[position]; } }
+            public override ZalvoTra.MaterialDocente this[int position] { get { return dataLayer.guiasAsignaturaList[position]; } }
 
             public override int Count {
                 get { return dataLayer.guiasAsignaturaList.Count; }
@@ -496,7 +496,7 @@ namespace ZalvoTra.AndroidPlatform
 
                 if (dataLayer.guiasAsignaturaList != null && dataLayer.guiasAsignaturaList.Count > 0)
                 {
-                    MaterialDocente guia = dataLayer.guiasAsignaturaList[position];
+                    ZalvoTra.MaterialDocente guia = dataLayer.guiasAsignaturaList[position];
 
                     if (!string.IsNullOrEmpty(guia.NombreArchivo))
                     {

@@ -507,7 +507,7 @@ namespace ZalvoTra.AndroidPlatform
 
         private void SetCustomColors()
         {
-            LookAndFeel look = LookAndFeelUtils.GenerateLookAndFeel(this);
+            LookAndFeelUtils.LookAndFeelColors look = LookAndFeelUtils.GenerateLookAndFeel(this);
             // ParseColor throws if PrincipalHexColor is not a valid colour string such as
             // "#RRGGBB".
             Android.Graphics.Color principalHexColor = Android.Graphics.Color.ParseColor(look.PrincipalHexColor);

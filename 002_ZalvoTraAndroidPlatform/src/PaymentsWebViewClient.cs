@@ -6,6 +6,7 @@ using Android.OS;
 using Android.Views;
 using Android.Webkit;
 using AndroidX.AppCompat.App;
+using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
 
 namespace ZalvoTra.AndroidPlatform
 {

@@ -239,7 +239,7 @@ namespace ZalvoTra.AndroidPlatform
 
                     // The dialog is only closed on success. After a failed delete it stays open so
                     // the user can try again or cancel.
-                    var eliminado = await _retirosController.EliminarAutorizadoAsync(autorizado, localNotify: true);
+                    var eliminado = await _retirosController.EliminarAutorizadoAsync(autorizado, true);
 
                     if (eliminado)
                     {

@@ -264,14 +264,14 @@ namespace ZalvoTra.AndroidPlatform
                         alertDialog.Dismiss();
                         _retiroSolicitudesAdapter.fragment.ShowLoading(true);
 
-                        var eliminado = await _retirosController.EliminarSolicitudAsync(solicitud, solicitud.UuidEstudiante, pushNotifiactions: true);
+                        var eliminado = await _retirosController.EliminarSolicitudAsync(solicitud, solicitud.UuidEstudiante, true);
 
                         if (eliminado)
                         {
 
                             // The list is reloaded from the controller after the delete. It is not
                             // removed locally.
-                            _retiroSolicitudesAdapter.Actualizar(_retirosController.GetRetiroSolicitudes(solicitud.UuidEstudiante, pushNotifiactions: true));
+                            _retiroSolicitudesAdapter.Actualizar(_retirosController.GetRetiroSolicitudes(solicitud.UuidEstudiante, true));
                             _retiroSolicitudesAdapter.NotifyDataSetChanged();
                             _retiroSolicitudesAdapter.fragment.ShowLoading(false);
                             Toast.MakeText(activity, Resource.String.salida_alumnos_eliminar_solicitud_exito, ToastLength.Long).Show();

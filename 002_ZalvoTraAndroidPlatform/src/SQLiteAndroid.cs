@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Environment = System.Environment;
 
 using Autofac;
 
@@ -174,7 +175,7 @@ namespace ZalvoTra.AndroidPlatform
                 _connection.DropTable<Informe>();
                 _connection.DropTable<Profesor>();
                 _connection.DropTable<IdAlumnoIdAsignatura>();
-                _connection.DropTable<Horario>();
+                _connection.DropTable<ZalvoTra.Horario>();
                 _connection.DropTable<Resumen>();
                 _connection.DropTable<Subasignatura>();
                 _connection.DropTable<Estadistica>();
@@ -209,7 +210,7 @@ namespace ZalvoTra.AndroidPlatform
 
                 _connection.DropTable<ExtracurricularesActividad>();
 
-                _connection.DropTable<MaterialDocente>();
+                _connection.DropTable<ZalvoTra.MaterialDocente>();
                 _connection.DropTable<ConfigVisualizacionMaterialDocente>();
 
                 _connection.DropTable<SesionesDeClase>();
@@ -223,7 +224,7 @@ namespace ZalvoTra.AndroidPlatform
                 _connection.DropTable<Notificacion>();
                 _connection.DropTable<DispositivosAsociados>();
 
-                _connection.DropTable<Noticias>();
+                _connection.DropTable<ZalvoTra.Noticias>();
                 _connection.DropTable<ConfigVisualizacionNoticias>();
                 _connection.DropTable<AliasCalificaciones>();
 

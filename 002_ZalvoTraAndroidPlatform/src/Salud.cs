@@ -136,7 +136,7 @@ namespace ZalvoTra.AndroidPlatform
             saludDataLayer = new SaludController();
 
             EstadisticasController estadisticasController = new EstadisticasController();
-            String resultado = estadisticasController.registrarEstadistica(SECCION, PANTALLA);
+            estadisticasController.registrarEstadistica(SECCION, PANTALLA);
 
             noInternetConnection = inflater.Inflate(Resource.Layout.no_internet_connection_module, null, false);
             ((ViewGroup)_rootView).AddView(noInternetConnection, 0);

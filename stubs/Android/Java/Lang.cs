@@ -21,8 +21,8 @@ namespace Android.Runtime
 
 namespace Java.Interop
 {
-    /// <summary>Present because the app names the namespace in a using line.</summary>
-    [AttributeUsage(AttributeTargets.Method)] public sealed class ExportAttribute : Attribute { }
+    /// <summary>Marks a method exported to Java by name (a WebView JavaScript interface method).</summary>
+    [AttributeUsage(AttributeTargets.Method)] public sealed class ExportAttribute : Attribute { public ExportAttribute() { } public ExportAttribute(string name) { Name = name; } public string Name { get; } }
 }
 
 namespace Java.Lang

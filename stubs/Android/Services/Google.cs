@@ -108,5 +108,12 @@ namespace Android.Gms.Auth.Api.SignIn
     {
         public bool IsSuccess => Platform.GoogleAccount != null;
         public Android.Gms.Common.Apis.Statuses Status => new(IsSuccess ? 0 : 12501);
+        public GoogleSignInAccount SignInAccount => IsSuccess ? new GoogleSignInAccount(Platform.GoogleAccount) : null;
+    }
+
+    public sealed class GoogleSignInAccount : Java.Lang.Object
+    {
+        internal GoogleSignInAccount(string email) { Email = email; }
+        public string Email { get; }
     }
 }

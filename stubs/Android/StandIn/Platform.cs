@@ -371,6 +371,12 @@ public static class Platform
     public static string IdName(int id) { var (k, n) = ResTable.Entry(id); return n == null ? null : k.StartsWith("android:") ? "android:" + n : n; }
     /// <summary>The value of Resource.Id.name (0 when unknown); "android:home" etc. for framework ids.</summary>
     public static int IdOf(string name) => name.StartsWith("android:") ? ResTable.Id("android:id", name.Substring(8)) : ResTable.Id("id", name);
+    /// <summary>Puts a value over the app's string resource (a resource overlay), e.g. a server setting; null removes it.</summary>
+    public static void OverrideString(string name, string value) { if (value == null) ResTable.overlay.Remove("string/" + name); else ResTable.overlay["string/" + name] = value; }
+    /// <summary>The value of string resource name as the app reads it (null when unknown).</summary>
+    public static string StringResource(string name) { int id = ResTable.Id("string", name); return id == 0 ? null : ResTable.String(id); }
+    /// <summary>The fragments added to a fragment's child manager (none when it has none).</summary>
+    public static IReadOnlyList<Fragment> ChildFragments(Fragment f) => f.Children?.Fragments.ToList() ?? new List<Fragment>();
     /// <summary>Any resource's "kind/name" (e.g. "drawable/logo"); null when unknown.</summary>
     public static string ResourceName(int id) { var (k, n) = ResTable.Entry(id); return n == null ? null : k + "/" + n; }
 

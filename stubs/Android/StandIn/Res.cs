@@ -19,6 +19,8 @@ internal static class ResTable
     static readonly Dictionary<string, int> byName = new();
     static readonly Dictionary<string, string> values = new();
     static readonly Dictionary<string, string[]> arrays = new();
+    /// <summary>Values the host puts over the app's own (a run-time resource overlay), by "kind/name".</summary>
+    internal static readonly Dictionary<string, string> overlay = new();
     static Assembly app;
 
     internal static Assembly App
@@ -107,7 +109,7 @@ internal static class ResTable
     {
         var (k, n) = Entry(id);
         if (n == null || k != kind) throw new Android.Content.Res.Resources.NotFoundException($"Resource ID #0x{id:x}");
-        return values.TryGetValue(kind + "/" + n, out var v) ? v : null;
+        return overlay.TryGetValue(kind + "/" + n, out var v) || values.TryGetValue(kind + "/" + n, out v) ? v : null;
     }
 
     internal static string String(int id) => Value("string", id) ?? throw new Android.Content.Res.Resources.NotFoundException($"String resource ID #0x{id:x}");

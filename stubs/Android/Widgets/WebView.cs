@@ -33,6 +33,8 @@ namespace Android.Webkit
         public sealed class PluginState : Java.Lang.Object { PluginState() { } public static PluginState On { get; } = new(); public static PluginState Off { get; } = new(); }
     }
 
+    [AttributeUsage(AttributeTargets.Method)] public sealed class JavascriptInterfaceAttribute : Attribute { }
+
     public interface IWebResourceRequest : IJavaObject { Android.Net.Uri Url { get; } }
     public interface IValueCallback : IJavaObject { void OnReceiveValue(Java.Lang.Object value); }
     public interface IDownloadListener : IJavaObject { void OnDownloadStart(string url, string userAgent, string contentDisposition, string mimetype, long contentLength); }
