@@ -1,5 +1,6 @@
 // The host of the Android stand-in: starts the app as Android does, then takes actions from a script or standard input and prints each screen.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -135,7 +136,7 @@ static class Program
         int Number(int n) => int.TryParse(Arg(n), out var v) ? v : throw new ActionFailed($"{words[0]}: {words[n]} is not a number");
         switch (words[0])
         {
-            case "tap": Tap(View(Arg(1))); break;
+            case "tap": Tap(Target(Rest(1))); break;
             case "type": Platform.Type(Text(Arg(1)), Rest(2)); break;
             case "enter": Platform.Enter(Text(Arg(1))); break;
             case "item":
@@ -143,10 +144,10 @@ static class Program
                 break;
             case "menu":
                 if (Arg(1) == "home") { if (!Platform.PickMenuItem(Android.Resource.Id.Home)) Note("(nothing handled the home button)"); break; }
-                int id = Id(words[1]);
-                if (Platform.Menu?.FindItem(id) != null) { if (!Platform.PickMenuItem(id)) Note("(nothing handled the menu item)"); }
-                else if (Platform.Find(id) is View v) Tap(v);
-                else throw new ActionFailed($"menu: no item {words[1]} in the menu or on screen");
+                var m = Platform.Menu;
+                var mi = m == null ? null : Enumerable.Range(0, m.Size()).Select(m.GetItem).FirstOrDefault(i => i.IsVisible && (Quoted(Rest(1)) is string title ? i.ToString() == title : i.ItemId == Platform.IdOf(words[1])));
+                if (mi != null) { if (!Platform.PickMenuItem(mi.ItemId)) Note("(nothing handled the menu item)"); }
+                else Tap(Target(Rest(1)));
                 break;
             case "back": Platform.Back(); break;
             case "refresh":
@@ -209,12 +210,48 @@ static class Program
         return true;
     }
 
-    static void Tap(View v)
+    /// <summary>"TEXT" in quotes, or null.</summary>
+    static string Quoted(string s) => s.Length >= 2 && s[0] == '"' && s[^1] == '"' ? s.Substring(1, s.Length - 2) : null;
+
+    /// <summary>The path (root first) to the visible view an action names: an id, or "TEXT" shown by a text view
+    /// (exactly, else as a part); the top dialog's view when a dialog is open, else the screen; list rows included.</summary>
+    static List<View> Target(string what)
     {
-        for (var p = v; p != null; p = p.Parent as View)
-            if (p.Visibility != ViewStates.Visible) { Note("(it is hidden: the tap does nothing)"); return; }
-        if (!v.Enabled) Note("(it is disabled: the tap does nothing)");
-        else if (!Platform.Tap(v) && v is not Android.Widget.CompoundButton) Note("(nothing handled the tap)");
+        if (what.Length == 0) throw new ActionFailed("missing ID or \"TEXT\"");
+        var text = Quoted(what);
+        int id = text == null ? Id(what) : 0;
+        var root = Platform.Dialogs.LastOrDefault() is DialogInfo d ? d.View : Platform.Screen;
+        var path = PathTo(root, v => v.Id == id && id != 0)
+            ?? (text == null ? null : PathTo(root, v => v is Android.Widget.TextView t && t.Text == text) ?? PathTo(root, v => v is Android.Widget.TextView t && t.Text.Contains(text, StringComparison.Ordinal)));
+        if (path != null) return path;
+        if (id != 0 && Platform.Find(id) != null) throw new ActionFailed($"{what} is hidden");
+        throw new ActionFailed($"{what} is not on the screen");
+    }
+
+    static List<View> PathTo(View v, Func<View, bool> match)
+    {
+        if (v == null || v.Visibility != ViewStates.Visible) return null;
+        if (match(v)) return new List<View> { v };
+        foreach (var c in Platform.Children(v))
+            if (PathTo(c, match) is List<View> p) { p.Insert(0, v); return p; }
+        return null;
+    }
+
+    /// <summary>A finger on the view: it, or the nearest parent that takes the click (a list row picks the row).</summary>
+    static void Tap(List<View> path)
+    {
+        if (!path[^1].Enabled) { Note("(it is disabled: the tap does nothing)"); return; }
+        for (int i = path.Count - 1; i >= 0; i--)
+        {
+            var v = path[i];
+            if (i > 0 && path[i - 1] is Android.Widget.AdapterView or AndroidX.RecyclerView.Widget.RecyclerView && path[i - 1] is not Android.Widget.Spinner)
+            {
+                int row = Platform.Rows(path[i - 1]).ToList().IndexOf(v);
+                if (row >= 0) { Platform.PickRow(path[i - 1], row); return; }
+            }
+            if (Platform.Tap(v) || v is Android.Widget.CompoundButton) return;
+        }
+        Note("(nothing handled the tap)");
     }
 
     static void Show() { lastScreen = Screen.Render(true); output.Write(lastScreen); }
@@ -228,7 +265,7 @@ static class Program
     }
 
     static int Id(string name) => Platform.IdOf(name) is int id and not 0 ? id : throw new ActionFailed($"no id named {name} in the app");
-    static View View(string name) => Platform.Find(Id(name)) ?? throw new ActionFailed($"{name} is not on the screen");
+    static View View(string name) => Target(name)[^1];
     static Android.Widget.TextView Text(string name) => View(name) as Android.Widget.TextView ?? throw new ActionFailed($"{name} is not a text field");
 
     /// <summary>A line the host adds to its output (not part of a screen).</summary>
