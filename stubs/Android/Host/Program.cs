@@ -136,7 +136,8 @@ static class Program
         int Number(int n) => int.TryParse(Arg(n), out var v) ? v : throw new ActionFailed($"{words[0]}: {words[n]} is not a number");
         switch (words[0])
         {
-            case "tap": Tap(Target(Rest(1))); break;
+            case "tap": Tap(words.Length == 3 && int.TryParse(words[2], out int nth) ? Nth(words[1], nth) : Target(Rest(1))); break;
+            case "google": Platform.GoogleAccount = Arg(1) == "none" ? null : Arg(1); break;
             case "type": Platform.Type(Text(Arg(1)), Rest(2)); break;
             case "enter": Platform.Enter(Text(Arg(1))); break;
             case "item":
@@ -203,7 +204,7 @@ static class Program
                 Note("(ok)");
                 return true;
             case "quit": return false;
-            default: throw new ActionFailed($"unknown action {words[0]} (tap, type, enter, item, menu, back, refresh, dialog, navigate, pick, notification, push, offline, wait, show, expect, quit)");
+            default: throw new ActionFailed($"unknown action {words[0]} (tap, google, type, enter, item, menu, back, refresh, dialog, navigate, pick, notification, push, offline, wait, show, expect, quit)");
         }
         Idle.Settle();
         Show();
@@ -226,6 +227,22 @@ static class Program
         if (path != null) return path;
         if (id != 0 && Platform.Find(id) != null) throw new ActionFailed($"{what} is hidden");
         throw new ActionFailed($"{what} is not on the screen");
+    }
+
+    /// <summary>The path to the n-th (0-based) visible view with that id, e.g. a button inside list row n.</summary>
+    static List<View> Nth(string name, int n)
+    {
+        int id = Id(name);
+        var found = new List<List<View>>();
+        void Walk(View v, List<View> above)
+        {
+            if (v == null || v.Visibility != ViewStates.Visible) return;
+            var path = new List<View>(above) { v };
+            if (v.Id == id) found.Add(path);
+            foreach (var c in Platform.Children(v)) Walk(c, path);
+        }
+        Walk(Platform.Dialogs.LastOrDefault() is DialogInfo d ? d.View : Platform.Screen, new List<View>());
+        return n >= 0 && n < found.Count ? found[n] : throw new ActionFailed($"{name} {n}: only {found.Count} such views on the screen");
     }
 
     static List<View> PathTo(View v, Func<View, bool> match)

@@ -134,6 +134,7 @@ namespace Android.Webkit
         void Load(string url)
         {
             Url = url;
+            Platform.Post(() => { if (Url != url) return; client?.OnPageStarted(this, url, null); client?.OnPageFinished(this, url); });
         }
         /// <summary>A link followed inside the page: the client may take it over, else the view loads it.</summary>
         internal void Navigate(string url)
