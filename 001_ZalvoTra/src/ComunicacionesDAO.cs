@@ -165,7 +165,7 @@ namespace ZalvoTra
         /// </summary>
         public List<Comunicacion> getByPersona(int idPersona, int tipoUsuario)
         {
-            string query = "select * from Comunicacion as c where c.IdPersona = " + idPersona +" order by substr(c.FechaIngreso,7,4)||\"-\"||substr(c.FechaIngreso,1,2)||\"-\"||substr(c.FechaIngreso,4,2)||\" \"||substr(c.FechaIngreso,12,2)||\":\"||substr(c.FechaIngreso,15,2) desc;";
+            string query = "select * from Comunicacion as c where c.IdPersona = " + idPersona +" order by substr(c.FechaIngreso,7,4)||'-'||substr(c.FechaIngreso,1,2)||'-'||substr(c.FechaIngreso,4,2)||' '||substr(c.FechaIngreso,12,2)||':'||substr(c.FechaIngreso,15,2) desc;";
 
 
             lock (locker)
@@ -177,9 +177,7 @@ namespace ZalvoTra
         //Buscar todas las comunicaciones (Para Director o Secretaría)
         public List<Comunicacion> getByPersona()
         {
-            // date() only parses ISO-like text. If FechaIngreso is in the MM/DD/YYYY form that the
-            // per-person query expects, date() gives NULL and the order is not by date.
-            string query = "select * from Comunicacion as c order by date(c.FechaIngreso) desc;";
+            string query = "select * from Comunicacion as c order by substr(c.FechaIngreso,7,4)||'-'||substr(c.FechaIngreso,1,2)||'-'||substr(c.FechaIngreso,4,2)||' '||substr(c.FechaIngreso,12,2)||':'||substr(c.FechaIngreso,15,2) desc;";
             lock (locker)
             {
                 return conn.Query<Comunicacion>(query);

@@ -312,14 +312,14 @@ namespace ZalvoTra
 		}
 
 		/// <summary>
-		/// BUG REPORTADO
+		/// Marks as read every notice not waiting to be notified, so a push sends only what it brought.
 		/// </summary>
 		/// <returns><c>true</c>, if notificacion was updated, <c>false</c> otherwise.</returns>
 		public bool updateNotificacion()
 		{
 			string sql = "";
 
-			sql = "UPDATE Notificacion set Leido = 1; ";
+			sql = "UPDATE Notificacion set Leido = 1 WHERE PendienteDeNotificar = 0; ";
 
 			lock (locker)
 			{

@@ -306,10 +306,8 @@ namespace ZalvoTra.AndroidPlatform
                 container.Visibility = ViewStates.Gone;
             });
 
-            // The service fetch runs in the background while reloadList reads the local database.
-            ThreadPool.QueueUserWorkItem(o => updateData());
-
-            reloadList();
+            // The service fetch runs in the background; reloadList reads the local database after it.
+            ThreadPool.QueueUserWorkItem(o => { updateData(); reloadList(); });
 
             RunOnUiThread(() =>
             {

@@ -150,7 +150,7 @@ namespace ZalvoTra.AndroidPlatform
             {
                 asuntoText.Text = comunicacion.Asunto;
                 remitenteText.Text = (comunicacion.NombreRemitente + " " + comunicacion.ApellidoRemitente).Trim();
-                fechaText.Text = comunicacion.FechaIngreso;
+                fechaText.Text = DateTime.TryParse(comunicacion.FechaIngreso, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime fecha) ? Utils.tinyDate2(this, fecha) : comunicacion.FechaIngreso;
                 contenidoWebView.LoadDataWithBaseURL(null, string.IsNullOrEmpty(contenido) ? Resources.GetString(Resource.String.error_carga_contenido) : contenido, "text/html", "UTF-8", null);
 
                 if (adjuntos.Count > 0)

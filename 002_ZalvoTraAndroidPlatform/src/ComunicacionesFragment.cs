@@ -192,8 +192,9 @@ namespace ZalvoTra.AndroidPlatform
 
             // The default -1 means that if the flag was never written, the screen does not reload
             // on resume.
-            if (vs.GetInt(vs.COMUNICACION_REFRESH, -1) > 0)
+            if (vs.GetInt(vs.COMUNICACION_REFRESH, -1) > 0 || fromDetalle)
             {
+                fromDetalle = false;
                 resetOffset();
                 // This asks whether the server must be contacted. When it returns false,
                 // cargaDatos only re-reads the messages already stored in the local database.

@@ -290,6 +290,25 @@ namespace ZalvoTra.AndroidPlatform
             }
         }
 
+        /// <summary>
+        /// A push opened while this SingleTask activity lives arrives here, not in OnCreate.
+        /// </summary>
+        protected override void OnNewIntent(Intent intent)
+        {
+            base.OnNewIntent(intent);
+            if (!string.IsNullOrEmpty(intent.GetStringExtra("NOTIFICACIONDETALLE")))
+            {
+                var detalle = new Intent(this, typeof(NotificacionesDetalleActivity));
+                detalle.PutExtra("NOTIFICACIONDETALLE", intent.GetStringExtra("NOTIFICACIONDETALLE"));
+                detalle.PutExtra("NOTIFICACIONMENSAJE", intent.GetStringExtra("NOTIFICACIONMENSAJE"));
+                StartActivity(detalle);
+            }
+            else if (vs.GetString(vs.COMUNICACION_ORIGEN_APERTURA, "").Equals("push"))
+            {
+                selectFragment(7, true, true);
+            }
+        }
+
         protected override void OnResume()
         {
             base.OnResume();
@@ -1581,10 +1600,11 @@ namespace ZalvoTra.AndroidPlatform
                 progress.SetCanceledOnTouchOutside(false);
                 progress.SetCancelable(false);
                 progress.Show();
-            });
-            ThreadPool.QueueUserWorkItem(o =>
-            {
-                loginDataLayer.closeSession(_afterCloseSession);
+                // Started after the UI work already queued (e.g. a section being shown), so no screen reads the tables while they are dropped.
+                ThreadPool.QueueUserWorkItem(o =>
+                {
+                    loginDataLayer.closeSession(_afterCloseSession);
+                });
             });
         }
         /// <summary>

@@ -184,7 +184,8 @@ namespace ZalvoTra.AndroidPlatform
         /// </summary>
         public void recargaDatos(bool forceSync, string calledFrom)
         {
-            if(cargandoDatos)
+            // A forced load is not dropped for a plain one in flight (OnResume's may start first and would lose the sync).
+            if(cargandoDatos && !forceSync)
             {
                 return;
             }
@@ -257,19 +258,19 @@ namespace ZalvoTra.AndroidPlatform
                         Drawable imgBtn34 = Context.GetDrawable(Resource.Drawable.bt_check);
                         Drawable imgBtn35 = Context.GetDrawable(Resource.Drawable.bt_esp_proceso);
 
-                        String textBtn1 = Context.GetString(Resource.String.botonver);
-                        String textBtn2 = Context.GetString(Resource.String.botoninscribirse);
-                        String textBtn4 = Context.GetString(Resource.String.extracurriculares_cta_matriculado);
-                        String textBtn5 = Context.GetString(Resource.String.botonenpostulacion);
-                        String textBtn6 = Context.GetString(Resource.String.extracurriculares_postulación_finalizada);
+                        String textBtn1 = Context.GetString(Resource.String.extracurriculares_cta_agregarcarro);
+                        String textBtn2 = Context.GetString(Resource.String.extracurriculares_cta_encarro);
+                        String textBtn4 = Context.GetString(Resource.String.postular);
+                        String textBtn5 = Context.GetString(Resource.String.botoninscribirse);
+                        String textBtn6 = Context.GetString(Resource.String.extracurriculares_cta_matriculado);
 
                         Drawable imgBtn7 = Context.GetDrawable(Resource.Drawable.extracurriculares_btn_background_2);
-                        String textBtn8 = Context.GetString(Resource.String.extracurriculares_cta_agregarcarro);
-                        String textBtn9 = Context.GetString(Resource.String.extracurriculares_cta_quitarcarro);
-                        String textBtn10 = Context.GetString(Resource.String.extracurriculares_cta_postularyporpagar);
+                        String textBtn8 = Context.GetString(Resource.String.sin_costo);
+                        String textBtn9 = Context.GetString(Resource.String.extracurriculares_sin_informacion);
+                        String textBtn10 = Context.GetString(Resource.String.extracurriculares_fecha_inicio);
 
                         Android.Graphics.Color colorDarkEx = Resources.GetColor(Resource.Color.colorAccOscDark);
-                        String textTitleNormalEX = Context.GetString(Resource.String.extracurricularesdetalleinfocompletacostonormal);
+                        String textTitleNormalEX = Context.GetString(Resource.String.extracurriculares_fecha_cierre);
                         Android.Graphics.Color colorLightEx = Resources.GetColor(Resource.Color.colorAccOscLight);
                         
                         Android.Graphics.Color colorDarkEX = Resources.GetColor(Resource.Color.colorAccentEX);
@@ -537,6 +538,8 @@ namespace ZalvoTra.AndroidPlatform
             {
                 if (data.Extras.GetBoolean(MUST_RELOAD))
                 {
+                    // The result comes just before OnResume; re-armed here so this reload is not dropped as paused work.
+                    haveToCancelTasks = false;
                     ThreadPool.QueueUserWorkItem(o => recargaDatos(true, "OnActivityResult"));
                 }
             }

@@ -71,6 +71,14 @@ namespace ZalvoTra.AndroidPlatform
             {
                 StartActivity(new Intent(this, typeof(miCuenta_cambioCorreo)));
             };
+            // The SN editions reach the password change here; EF ones from Configuración.
+            FindViewById<LinearLayout>(Resource.Id.linearlayoutCambioContrasenaBtn).Click += delegate
+            {
+                if (loginController.getColegiosGoogle().Count > 0)
+                    Toast.MakeText(this, Resource.String.mi_cuenta_olvide_cambio_contrasenia_no_disponible, ToastLength.Long).Show();
+                else
+                    StartActivity(new Intent(this, typeof(miCuenta_cambioContrasena)));
+            };
             btnUnificar.Click += async (sender, e) =>
             {
                 string login = usuario_unificar.Text;

@@ -174,6 +174,7 @@ namespace ZalvoTra.AndroidPlatform
             // Obtenemos el alumno Seleccionado
             _alumnos = _menuDataLayer.getAlumnos();
             _alumnoSeleccionado = _retiroController.GetAlumnoSeleccionado(_alumnos);
+            alumnoUUID = _alumnoSeleccionado?.IDCloudUUIDAlumno;
 
             // If no child matches the selected one, the carousel falls back to the first item.
             int currentAlumno = 0;

@@ -118,19 +118,23 @@ public static class Academico
         "puntos" => (n.Value * 10).ToString("0", Inv),
         _ => Nota(n.Value)
     };
-    static string Color(double? n) => n == null ? null : n < 4 ? "#D32F2F" : "#1565C0";
+    static string Color(double? n) => n == null ? null : n < 4 ? "R" : "A";
+    /// <summary>Photos in section answers go inline as base64: the screens decode them with Utils.base64ToDrawable.</summary>
+    static string FotoB64 => Convert.ToBase64String(Pdf.Png);
 
     /// <summary>Adds the teacher's common name, e-mail and photo to a record with idprofesor.</summary>
     static JsonObject Prof(JsonObject o, HttpContext c)
     {
         var p = Profesor(I(o, "idprofesor"));
-        o["nombrecomunprof"] = p == null ? "" : $"Prof. {S(p, "nombres")} {S(p, "appaterno")}"; o["emailprof"] = S(p, "email"); o["fotoprof"] = p == null ? "" : Foto(c, S(p, "uuid"));
+        o["nombrecomunprof"] = p == null ? "" : $"Prof. {S(p, "nombres")} {S(p, "appaterno")}"; o["emailprof"] = S(p, "email"); o["fotoprof"] = p == null ? "" : FotoB64;
         return o;
     }
     static string Us(string fecha, bool hora = true) => F(fecha).ToString(hora ? "MM/dd/yyyy HH:mm:ss" : "MM/dd/yyyy", Inv);
     static JsonArray PorAlumno(Quien q, Func<JsonObject, IEnumerable<JsonNode>> f) => Arr(q.Alumnos.Select(a => Arr(f(a))));
 
     // ---- conduct and attendance ----
+    /// <summary>The course's attendance mode: 1 daily, 2 hourly detail, 3 accumulated hours (the header counts days or missed classes accordingly).</summary>
+    static int Modo(JsonObject a) => I(Curso(a), "modoasistencia") is int m && m > 0 ? m : 1;
     static JsonObject Encabezado(JsonObject a)
     {
         int id = I(a, "id");
@@ -140,8 +144,8 @@ public static class Academico
             ["idalumno"] = id, ["created_at"] = "2026-03-01 00:00:00", ["updated_at"] = Iso(DateTime.Now), ["anotneg"] = an.Count(x => S(x, "signo") == "-"),
             ["anotpos"] = an.Count(x => S(x, "signo") == "+"), ["anotneutra"] = an.Count(x => S(x, "signo") == "="),
             ["suspensiones"] = DelAlumno("suspensiones", id).Count(), ["castigos"] = DelAlumno("castigos", id).Count(), ["atrasos"] = DelAlumno("atrasos", id).Count(),
-            ["porcasist"] = PorcAsistencia(a, 0), ["totalinasistencias"] = Inasistencias(a, 0).ToString(), ["dts"] = DateTime.Now.ToString("yyyyMMddHHmmss"),
-            ["modoasistencia"] = I(Curso(a), "modoasistencia") is int m && m > 0 ? m : 1,
+            ["porcasist"] = PorcAsistencia(a, 0), ["totalinasistencias"] = (Modo(a) == 1 ? Inasistencias(a, 0) : DelAlumno("inasistenciashora", id).Count(x => F(S(x, "fecha")) <= Hoy)).ToString(), ["dts"] = DateTime.Now.ToString("yyyyMMddHHmmss"),
+            ["modoasistencia"] = Modo(a),
             ["porcasist_aldia"] = PorcAsistencia(a, 0), ["totalinasistencias_aldia"] = Inasistencias(a, 0).ToString()
         };
         for (int p = 1; p <= 5; p++) o["porcasistperiodo" + p] = PorcAsistencia(a, p);
@@ -184,11 +188,11 @@ public static class Academico
                     ["nombreinterno"] = S(s, "nombreinterno"), ["fecha"] = S(x, "fecha") + " 00:00:00", ["nombreprofesor"] = NombreProfesor(I(s, "idprofesor"))
                 });
             })),
-            ["inasistenciahoraacumulada"] = PorAlumno(q, a => L("periodos").SelectMany(p => AsignaturasDe(a).Select(s =>
+            // Period 0 (the app's summary entry) carries the year's totals.
+            ["inasistenciahoraacumulada"] = PorAlumno(q, a => L("periodos").Select(p => I(p, "numero")).Prepend(0).SelectMany(per => AsignaturasDe(a).Select(s =>
             {
-                int per = I(p, "numero");
                 var (i, f) = Rango(per);
-                return Con(Fechas(S(p, "fechainicio")), new()
+                return Con(Fechas(Iso(i)), new()
                 {
                     ["idalumno"] = I(a, "id"), ["idasignatura"] = I(s, "id"), ["periodo"] = per, ["nombreinterno"] = S(s, "nombreinterno"), ["horassemanales"] = I(s, "horas"),
                     ["numero"] = DelAlumno("inasistenciashora", I(a, "id")).Count(x => I(x, "idasignatura") == I(s, "id") && En(S(x, "fecha"), per)),
@@ -209,7 +213,7 @@ public static class Academico
         {
             ["alum_id"] = I(a, "id"), ["alum_nombres"] = S(a, "nombres"), ["alum_appaterno"] = S(a, "appaterno"), ["alum_apmaterno"] = S(a, "apmaterno"),
             ["alum_telefono"] = S(a, "telefono"), ["alum_fechanacimiento"] = S(a, "fechanacimiento"), ["alum_direccion"] = S(a, "direccion"), ["alum_comuna"] = S(a, "comuna"),
-            ["alum_nombrecompleto"] = Nombre(a), ["alum_email"] = S(a, "email"), ["alum_celular"] = S(a, "telefono"), ["alum_sexo"] = S(a, "sexo"), ["alum_curso"] = S(a, "curso"), ["alum_curso_real"] = S(a, "curso"), ["alum_nivelnumero"] = I(a, "nivelnumero"), ["alum_foto"] = Foto(c, S(a, "uuid"))
+            ["alum_nombrecompleto"] = Nombre(a), ["alum_email"] = S(a, "email"), ["alum_celular"] = S(a, "telefono"), ["alum_sexo"] = S(a, "sexo"), ["alum_curso"] = S(a, "curso"), ["alum_curso_real"] = S(a, "curso"), ["alum_nivelnumero"] = I(a, "nivelnumero"), ["alum_foto"] = FotoB64
         };
         foreach (var (k, rel) in new[] { ("madre", "madre"), ("padre", "padre") })
         {
@@ -242,14 +246,14 @@ public static class Academico
             : Notas(id, asig, periodo).Select(x => (n: (double?)Dbl(x, "nota"), nombre: S(x, "nombre"), fecha: S(x, "fecha"))).ToList();
         var o = new JsonObject
         {
-            ["idasignatura"] = asig, ["codigo_porcentaje_coef"] = 0, ["nombreoficial"] = S(s, "nombreoficial"), ["nombreinterno"] = S(s, "nombreinterno"),
+            ["idasignatura"] = asig, ["codigo_porcentaje_coef"] = 2, ["nombreoficial"] = S(s, "nombreoficial"), ["nombreinterno"] = S(s, "nombreinterno"),
             ["incidepromoficial"] = 1, ["incideprominterno"] = 1, ["ordengeneral"] = S(s, "orden"), ["esmadre"] = subs.Count > 0 ? 1 : 0, ["eshija"] = 0,
             ["desplegaresfuerzo"] = 0, ["desplegarexpa"] = 0, ["desplegarexx"] = 0, ["desplegarcp"] = 0, ["desplegarpond"] = 1, ["nivel"] = I(a, "nivelnumero"), ["nombres"] = Nombre(a)
         };
         for (int i = 0; i < parciales.Count && i < 14; i++)
         {
             var (n, nombre, fecha) = parciales[i];
-            o["parcial" + (i + 1)] = Valor(n, tipo); o["origenparcial" + (i + 1)] = 1; o["colorparcial" + (i + 1)] = Color(n); o["fechaparcial" + (i + 1)] = fecha;
+            o["parcial" + (i + 1)] = Valor(n, tipo); o["origenparcial" + (i + 1)] = subs.Count > 0 ? -1 : 1; o["colorparcial" + (i + 1)] = Color(n); o["fechaparcial" + (i + 1)] = fecha;
             o["ponderacion" + (i + 1)] = (100 / parciales.Count).ToString(); o["coeficiente" + (i + 1)] = "1"; o["nombre" + (i + 1)] = nombre;
         }
         var anual = Promedio(id, asig, 0);
@@ -335,7 +339,7 @@ public static class Academico
             ["asignaturas"] = Arr(asigs.Select(s => new JsonObject { ["id"] = I(s, "id"), ["nombreoficial"] = S(s, "nombreoficial"), ["idprofesor"] = I(s, "idprofesor"), ["nivelnumero"] = I(s, "nivel") })),
             ["profesores"] = Arr(profs.Select(p => new JsonObject
             {
-                ["id"] = I(p, "id"), ["nombres"] = S(p, "nombres"), ["appaterno"] = S(p, "appaterno"), ["apmaterno"] = S(p, "apmaterno"), ["email"] = S(p, "email"), ["foto"] = Foto(c, S(p, "uuid"))
+                ["id"] = I(p, "id"), ["nombres"] = S(p, "nombres"), ["appaterno"] = S(p, "appaterno"), ["apmaterno"] = S(p, "apmaterno"), ["email"] = S(p, "email"), ["foto"] = FotoB64
             })),
             ["horarios"] = Arr(q.Alumnos.SelectMany(a => DelCurso("horario", a)).Distinct().Select(h => new JsonObject
             {
@@ -537,9 +541,11 @@ public static class Academico
     static IResult AdjuntoPlan(HttpContext c)
     {
         int.TryParse(Q(c, "internalfileid"), out int id);
-        var x = L("planesadjuntos").FirstOrDefault(a => I(a, "internalfileid") == id && S(a, "reftype") != "URL");
+        var x = L("planesadjuntos").FirstOrDefault(a => I(a, "internalfileid") == id);
         if (x == null) return Results.NotFound();
         var p = L("planes").First(y => I(y, "idplan") == I(x, "idplan"));
-        return Results.File(Pdf.Crear(S(Colegio, "nombre"), S(x, "descripcion"), S(p, "nombre"), S(p, "curso")), "application/pdf", S(x, "nombre"));
+        // An internet reference comes as a document holding its link.
+        string enlace = S(x, "reftype") == "URL" ? Base(c) + S(x, "url") : "";
+        return Results.File(Pdf.Crear(S(Colegio, "nombre"), S(x, "descripcion"), S(p, "nombre"), S(p, "curso"), enlace), "application/pdf", S(x, "nombre"));
     }
 }

@@ -42,7 +42,7 @@ public static class Comunicaciones
         return new JsonObject
         {
             ["id_comunicacion"] = I(m, "id"), ["asunto"] = S(m, "asunto"), ["adjunto"] = (m["adjuntos"] as JsonArray).Count, ["importancia"] = I(m, "importancia"),
-            ["fecha_ingreso"] = S(m, "fecha"), ["estado"] = L("leidas").Any(x => S(x, "login") == login && I(x, "id") == I(m, "id")) ? 2 : 1,
+            ["fecha_ingreso"] = F(S(m, "fecha")).ToString("s", Inv), ["estado"] = L("leidas").Any(x => S(x, "login") == login && I(x, "id") == I(m, "id")) ? 2 : 1,
             ["nombre"] = S(p, "nombres"), ["apellido"] = S(p, "appaterno"), ["mail_replayto"] = S(p, "email"), ["usuarioct"] = I(m, "idprofesor")
         };
     }
@@ -163,14 +163,14 @@ public static class Comunicaciones
         return Cloud.Resp(c, new JsonObject { ["error"] = null });
     }
 
-    /// <summary>Files sent as base64 are kept as uploaded bytes under comunicaciones/&lt;uuid&gt;.</summary>
+    /// <summary>Files sent as base64 (the app sends data URIs) are kept as uploaded bytes under comunicaciones/&lt;uuid&gt;.</summary>
     static JsonArray Archivos(JsonObject b)
     {
         var r = new JsonArray();
         foreach (var f in Objs(b["files"]))
         {
             string uuid = Nuevo();
-            D["subidos"]["comunicaciones/" + uuid] = new JsonObject { ["mime"] = S(f, "type"), ["datos"] = S(f, "b64") ?? "" };
+            D["subidos"]["comunicaciones/" + uuid] = new JsonObject { ["mime"] = S(f, "type"), ["datos"] = (S(f, "b64") ?? "").Split(',')[^1] };
             r.Add(new JsonObject { ["uuid"] = uuid, ["nombre"] = S(f, "name"), ["tipo"] = S(f, "type") });
         }
         return r;

@@ -208,13 +208,15 @@ public static class Cuenta
         ["fechainicio"] = S(p, "fechainicio"), ["fechatermino"] = S(p, "fechatermino"), ["dts"] = "20260301000000", ["orden"] = I(p, "numero")
     })));
 
-    /// <summary>One configmodulos item per level: the school's template with every module's level key set.</summary>
+    /// <summary>One configmodulos item per level: the school's template with every module's level key set, then the level's course overrides (cursos[].config).</summary>
     public static JsonObject Config(int nivel)
     {
         var o = Copy(D["configmodulos"]).AsObject();
         foreach (var k in new[] { "cal_nivel", "comp_nivel", "cond_nivel", "fotos_nivel", "informes_nivel", "profesores_nivel", "comunicaciones_nivel", "obs_nivel", "agenda_nivel", "planes_nivel", "salud_nivel", "horario_nivel", "nivel", "md_nivel", "sdc_nivel" })
             o[k] = nivel;
         o["sdc_publicar"] = o["sesiones_publicar"]?.DeepClone();
+        foreach (var c in L("cursos").Where(x => I(x, "nivel") == nivel && x["config"] is JsonObject))
+            foreach (var kv in c["config"].AsObject()) o[kv.Key] = kv.Value?.DeepClone();
         return o;
     }
     /// <summary>The config[] of a section answer: only the keys with the given prefixes, one item per level.</summary>

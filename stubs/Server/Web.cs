@@ -42,7 +42,8 @@ public static class Web
         {
             var m = L("materialdocente").Select(x => (n: S(x, "nombre_archivo"), d: S(x, "descripcion"), u: S(x, "url")))
                 .Concat(L("planesadjuntos").Select(x => (n: S(x, "nombre"), d: S(x, "descripcion"), u: S(x, "url")))).FirstOrDefault(x => x.u == "recursos/" + R(c, "id"));
-            return m.u == null ? Results.NotFound() : Pagina(m.n, $"<p>{H(m.d)}</p>");
+            if (m.u == null) return Results.NotFound();
+            return m.n.EndsWith(".pdf") ? Results.File(Pdf.Crear(S(Colegio, "nombre"), m.n, m.d), "application/pdf", m.n) : Pagina(m.n, $"<p>{H(m.d)}</p>");
         }));
 
         // SN4 pages opened in WebViews with the cloud JWT in jwtSSOAccessSection.

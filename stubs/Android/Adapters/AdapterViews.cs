@@ -20,13 +20,16 @@ public abstract class AdapterView : ViewGroup
     /// <summary>The row views last built from the adapter (for a Spinner: the drop-down rows).</summary>
     internal IReadOnlyList<View> Rows => rows;
     public int Count => RawAdapter?.Count ?? 0;
+    /// <summary>Positions the adapter can give a view for: an ArrayAdapter whose Count hides its last item (a hint shown by SetSelection(Count)) still has it.</summary>
+    internal int Filas => RawAdapter is ArrayAdapter a ? a.items.Count : Count;
     public int LastVisiblePosition => Count - 1;
-    public View EmptyView { get; set; }
+    View emptyView;
+    public View EmptyView { get => emptyView; set { emptyView = value; ShowEmpty(); } }
     public IOnItemClickListener OnItemClickListener { get; set; }
     public IOnItemSelectedListener OnItemSelectedListener { get; set; }
     public virtual int SelectedItemPosition { get; protected set; } = -1;
-    public long SelectedItemId => SelectedItemPosition >= 0 && SelectedItemPosition < Count ? RawAdapter.GetItemId(SelectedItemPosition) : long.MinValue;
-    public Java.Lang.Object SelectedItem => SelectedItemPosition >= 0 && SelectedItemPosition < Count ? RawAdapter.GetItem(SelectedItemPosition) : null;
+    public long SelectedItemId => SelectedItemPosition >= 0 && SelectedItemPosition < Filas ? RawAdapter.GetItemId(SelectedItemPosition) : long.MinValue;
+    public Java.Lang.Object SelectedItem => SelectedItemPosition >= 0 && SelectedItemPosition < Filas ? RawAdapter.GetItem(SelectedItemPosition) : null;
 
     public event EventHandler<ItemClickEventArgs> ItemClick;
     public event EventHandler<ItemSelectedEventArgs> ItemSelected;
@@ -40,7 +43,7 @@ public abstract class AdapterView : ViewGroup
     }
     internal void FireSelected(int position)
     {
-        if (position < 0 || position >= Count) { OnItemSelectedListener?.OnNothingSelected(this); return; }
+        if (position < 0 || position >= Filas) { OnItemSelectedListener?.OnNothingSelected(this); return; }
         var v = position < rows.Count ? rows[position] : null;
         long id = RawAdapter.GetItemId(position);
         OnItemSelectedListener?.OnItemSelected(this, v, position, id);
@@ -49,9 +52,17 @@ public abstract class AdapterView : ViewGroup
 
     internal void Watch(object old, object now)
     {
-        if (old is BaseAdapter a) a.changed -= Refresh; else if (old is BaseExpandableListAdapter e) e.changed -= Refresh;
-        if (now is BaseAdapter b) b.changed += Refresh; else if (now is BaseExpandableListAdapter f) f.changed += Refresh;
-        Refresh();
+        if (old is BaseAdapter a) a.changed -= Redraw; else if (old is BaseExpandableListAdapter e) e.changed -= Redraw;
+        if (now is BaseAdapter b) b.changed += Redraw; else if (now is BaseExpandableListAdapter f) f.changed += Redraw;
+        Redraw();
+    }
+    void Redraw() { Refresh(); ShowEmpty(); }
+    /// <summary>As Android's updateEmptyStatus: with no rows the empty view shows and the list hides.</summary>
+    void ShowEmpty()
+    {
+        if (emptyView == null) return;
+        emptyView.Visibility = rows.Count == 0 ? ViewStates.Visible : ViewStates.Gone;
+        Visibility = rows.Count == 0 ? ViewStates.Gone : ViewStates.Visible;
     }
     internal virtual void Refresh()
     {
@@ -196,7 +207,7 @@ public class Spinner : AbsSpinner
     public void SetSelection(int position) => SetSelection(position, false);
     public void SetSelection(int position, bool animate)
     {
-        if (position == SelectedItemPosition || position < 0 || position >= Count) return;
+        if (position == SelectedItemPosition || position < 0 || position >= Filas) return;
         SelectedItemPosition = position;
         SelectedView = adapter.GetView(position, null, this);
         Platform.Post(() => { if (SelectedItemPosition == position) FireSelected(position); });
@@ -205,6 +216,6 @@ public class Spinner : AbsSpinner
     {
         rows.Clear();
         if (adapter != null) for (int i = 0; i < adapter.Count; i++) rows.Add(adapter.GetDropDownView(i, null, this));
-        SelectedView = SelectedItemPosition >= 0 && SelectedItemPosition < Count ? adapter.GetView(SelectedItemPosition, null, this) : null;
+        SelectedView = SelectedItemPosition >= 0 && SelectedItemPosition < Filas ? adapter.GetView(SelectedItemPosition, null, this) : null;
     }
 }

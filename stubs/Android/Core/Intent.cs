@@ -111,7 +111,7 @@ namespace Android.OS
         public bool GetBoolean(string key) => Get(key, false);
         public bool GetBoolean(string key, bool defaultValue) => Get(key, defaultValue);
         public string[] GetStringArray(string key) => Get<string[]>(key, null);
-        public override string ToString() => "Bundle[{" + string.Join(", ", map.Select(kv => kv.Key + "=" + kv.Value)) + "}]";
+        public override string ToString() => "Bundle[{" + string.Join(", ", map.Select(kv => kv.Key + "=" + (kv.Value is string[] a ? "[" + string.Join(", ", a) + "]" : kv.Value))) + "}]";
     }
 }
 

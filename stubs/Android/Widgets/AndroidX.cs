@@ -196,7 +196,7 @@ namespace AndroidX.ViewPager2.Widget
         {
             RemoveAllViews();
             if (adapter == null || current >= adapter.ItemCount) return;
-            var page = adapter is AndroidX.ViewPager2.Adapter.FragmentStateAdapter fsa ? fsa.Page(current) : adapter.Row(this, current).ItemView;
+            var page = adapter is AndroidX.ViewPager2.Adapter.FragmentStateAdapter fsa ? fsa.Page(current, Id) : adapter.Row(this, current).ItemView;
             if (page != null) { (page.parent as ViewGroup)?.RemoveView(page); AddView(page); }
         }
     }
@@ -215,10 +215,11 @@ namespace AndroidX.ViewPager2.Adapter
         public abstract Fragment CreateFragment(int position);
         public override AndroidX.RecyclerView.Widget.RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType) => new Holder(new FrameLayout(parent.Context));
         public override void OnBindViewHolder(AndroidX.RecyclerView.Widget.RecyclerView.ViewHolder holder, int position) { }
-        internal View Page(int position)
+        /// <summary>The page's fragment goes into the pager (by its id), so a view made later, once the host fragment has its view, lands there.</summary>
+        internal View Page(int position, int pager)
         {
             foreach (var kv in new List<KeyValuePair<int, Fragment>>(shown)) if (kv.Key != position) { manager.Remove(kv.Value, false); shown.Remove(kv.Key); }
-            if (!shown.TryGetValue(position, out var f)) { f = shown[position] = CreateFragment(position); manager.Add(f, 0, null); }
+            if (!shown.TryGetValue(position, out var f)) { f = shown[position] = CreateFragment(position); manager.Add(f, pager, null); }
             return f.View;
         }
         sealed class Holder : AndroidX.RecyclerView.Widget.RecyclerView.ViewHolder { public Holder(View v) : base(v) { } }

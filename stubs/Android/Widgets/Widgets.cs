@@ -66,6 +66,7 @@ public class RadioGroup : LinearLayout
     IOnCheckedChangeListener listener;
     public RadioGroup(Context context) : base(context) { }
     public RadioGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
+    public override void AddView(View child, int index) { child.LayoutParameters ??= new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent); base.AddView(child, index); }
     public int CheckedRadioButtonId { get; private set; } = -1;
     public void Check(int id) { if (FindViewById(id) is RadioButton rb) rb.Checked = true; }
     public void SetOnCheckedChangeListener(IOnCheckedChangeListener l) => listener = l;
