@@ -309,7 +309,7 @@ namespace ZalvoTra.AndroidPlatform
                     // two-digit day of the month.
                     _textView_diaTexto.Text = dateTime.ToString("ddd", _provider).ToUpper();
                     _textView_diaNumero.Text = dateTime.ToString("dd", _provider);
-                    _textview_hora.Text = "11";
+                    _textview_hora.Text = dateTime.ToString("HH:mm", _provider);
                 }
                 else
                 {

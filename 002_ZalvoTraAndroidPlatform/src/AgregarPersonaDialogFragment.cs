@@ -214,9 +214,9 @@ namespace ZalvoTra.AndroidPlatform
                         if (ValidarCampos())
                         {
                             System.Console.WriteLine("AgregarPersonaDialogFragment:OnClick: 3");
-                            // The dialog is closed before the request, so the later Dialog.Dismiss
-                            // only repeats it; errors are reported through the parent fragment's
-                            // context, which outlives this dialog.
+                            // The dialog is closed before the request, so by the later Dismiss the
+                            // fragment has no Dialog; errors are reported through the parent
+                            // fragment's context, which outlives this dialog.
                             Dialog.Dismiss();
                             var resultado = await _retiroController.IngresarNuevoAutorizadoAsync(uuid_estudiante, familiar, uuid_persona);
                             System.Console.WriteLine("AgregarPersonaDialogFragment:OnClick: 4");
@@ -230,7 +230,7 @@ namespace ZalvoTra.AndroidPlatform
                                 System.Console.WriteLine("AgregarPersonaDialogFragment:OnClick: 7");
                                 _progres.Dismiss();
                                 _progres.Cancel();
-                                Dialog.Dismiss();
+                                Dialog?.Dismiss();
                             }
                             else
                             {

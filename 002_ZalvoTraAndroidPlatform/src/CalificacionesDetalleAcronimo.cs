@@ -79,6 +79,7 @@ namespace ZalvoTra.AndroidPlatform
 			txtex = view.FindViewById<TextView>(Resource.Id.txtex);
 			txtexx = view.FindViewById<TextView>(Resource.Id.txtexx);
 			btnAcronimo= view.FindViewById<Android.Widget.Button>(Resource.Id.btn_Acronimo);
+			btnAcronimo.Click += (sender, e) => Dismiss();
 			cplbl = view.FindViewById<TextView>(Resource.Id.cplbl);
 			esflbl = view.FindViewById<TextView>(Resource.Id.esflbl);
 			palbl= view.FindViewById<TextView>(Resource.Id.palbl);

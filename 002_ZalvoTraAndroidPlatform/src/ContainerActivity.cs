@@ -638,7 +638,8 @@ namespace ZalvoTra.AndroidPlatform
 
         void OnChangeAccountSectionClick(object sender, EventArgs e)
         {
-            selectFragment(cambioCuentaId, false);
+            // Forced, so a second tap (after no connection or a cancelled list) shows the list again.
+            selectFragment(cambioCuentaId, false, true);
         }
 
         /// <summary>

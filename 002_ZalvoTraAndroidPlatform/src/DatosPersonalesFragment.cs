@@ -313,18 +313,23 @@ namespace ZalvoTra.AndroidPlatform
                                 fields.Add(item.Field);
                                 break;
                             case DatosPersonalesType.Treatment:
+                            case DatosPersonalesType.NewTreatmentForm:
                                 treatments.Add(item.Treatment);
                                 break;
                             case DatosPersonalesType.Contact:
+                            case DatosPersonalesType.NewContactForm:
                                 contactosEmergencia.Add(item.Contact);
                                 break;
                             case DatosPersonalesType.Allergy:
+                            case DatosPersonalesType.NewAllergyForm:
                                 alergias.Add(item.Allergy);
                                 break;
                             case DatosPersonalesType.Illness:
+                            case DatosPersonalesType.NewIllnessForm:
                                 enfermedades.Add(item.Illness);
                                 break;
                             case DatosPersonalesType.Vaccine:
+                            case DatosPersonalesType.NewVaccineForm:
                                 vacunas.Add(item.Vaccine);
                                 break;
                         }

@@ -24,6 +24,8 @@ namespace ZalvoTra.AndroidPlatform
     public class MyGcmListenerService : FirebaseMessagingService
     {
         public const string className = "MyFirebaseMsgService";
+        // Notification ids count up from the millisecond timestamp (truncated to int) at start.
+        private static int ultimoIdNotificacion = (int)JavaSystem.CurrentTimeMillis();
 
         public override void OnCreate()
         {
@@ -267,10 +269,9 @@ namespace ZalvoTra.AndroidPlatform
                                 .SetWhen(timestamp);
 
                 var notificationManager = NotificationManagerCompat.From(this);
-                // The id is the millisecond timestamp truncated to int, so each notification
-                // normally gets a new id and does not replace the previous one; two in the same
-                // millisecond would collide.
-                notificationManager.Notify((int)timestamp, notificationBuilder.Build());
+                // Each notification gets a new id and does not replace the previous one, even
+                // when several are sent in the same millisecond.
+                notificationManager.Notify(System.Threading.Interlocked.Increment(ref ultimoIdNotificacion), notificationBuilder.Build());
             } catch (System.Exception ex)
             {
                 System.Console.WriteLine("Error al lanzar la notificacion: " + ex);

@@ -265,8 +265,8 @@ namespace ZalvoTra.AndroidPlatform
             alert.SetTitle(Resources.GetString(Resource.String.miBoleta_filtrarPor));
             EstadoSolicitudesAdapter adapter = new EstadoSolicitudesAdapter(_thiscontext, _retiroController.ListaSelectorEstadosAndroid(
                 GetString(Resource.String.string_depEduacion_EstadoSolicitud_todos),
-                GetString(Resource.String.string_depEduacion_EstadoSolicitud_pendiente),
                 GetString(Resource.String.string_depEduacion_EstadoSolicitud_aprobado),
+                GetString(Resource.String.string_depEduacion_EstadoSolicitud_pendiente),
                 GetString(Resource.String.string_depEduacion_EstadoSolicitud_rechazado)
                 ));
 
@@ -276,8 +276,8 @@ namespace ZalvoTra.AndroidPlatform
                 // showed. Both lists must be built with the same four strings in the same order.
                 string uuid = _retiroController.ListaSelectorEstadosAndroid(
                     GetString(Resource.String.string_depEduacion_EstadoSolicitud_todos),
-                    GetString(Resource.String.string_depEduacion_EstadoSolicitud_pendiente),
                     GetString(Resource.String.string_depEduacion_EstadoSolicitud_aprobado),
+                    GetString(Resource.String.string_depEduacion_EstadoSolicitud_pendiente),
                     GetString(Resource.String.string_depEduacion_EstadoSolicitud_rechazado)
                 )[o.Which].Uuid;
 

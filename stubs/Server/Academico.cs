@@ -497,9 +497,10 @@ public static class Academico
         var datos = Arr(q.Alumnos.SelectMany(a => DelCurso("sesiones", a).Select(x =>
         {
             var s = Asignatura(I(x, "idasignatura"));
+            // "id" is the subject's: the app groups the sessions by it (SesionesDeClase.AsignaturaId).
             return Con(x, new()
             {
-                ["idalumno"] = I(a, "id"), ["nombre_asignatura"] = S(s, "nombreoficial"), ["fecha"] = F(S(x, "fecha")).ToString("d-M-yyyy", Inv), ["nombre_profesor"] = NombreProfesor(I(s, "idprofesor"))
+                ["id"] = I(s, "id"), ["idalumno"] = I(a, "id"), ["nombre_asignatura"] = S(s, "nombreoficial"), ["fecha"] = F(S(x, "fecha")).ToString("d-M-yyyy", Inv), ["nombre_profesor"] = NombreProfesor(I(s, "idprofesor"))
             });
         })));
         var config = Arr(Cuenta.Niveles(q).Select(n => new JsonObject { ["sdc_nivel"] = n, ["sdc_publicar"] = I(D["configmodulos"], "sesiones_publicar") }));

@@ -8,8 +8,8 @@ public static class Actividades
 {
     static readonly Dictionary<string, string> Estados = new()
     {
-        ["todos"] = "Todos", ["notificada"] = "Notificada", ["vista_por_alumno"] = "Vista por el alumno", ["no_revisada"] = "Enviada, sin revisar",
-        ["en_revision"] = "En revisión", ["aprobada"] = "Aprobada", ["rechazada"] = "Rechazada"
+        ["aceptada"] = "Aceptada", ["en_revision"] = "En revisión", ["no_revisada"] = "No revisada", ["rechazada"] = "Rechazada", ["todos"] = "Todos",
+        ["vista_por_alumno"] = "Vista por el alumno", ["notificada"] = "Notificada"
     };
 
     public static void Map(RouteGroupBuilder g)
@@ -19,8 +19,8 @@ public static class Actividades
             ["error"] = null,
             ["datos"] = new JsonObject
             {
-                ["anios"] = Arr(new[] { I(Colegio, "anio"), I(Colegio, "anio") - 1 }.Select(a => new JsonObject { ["anio"] = a, ["nombre"] = a.ToString(), ["vigente"] = a == I(Colegio, "anio") })),
-                ["opciones_filtro"] = Arr(Estados.Select(e => new JsonObject { ["id"] = e.Key, ["nombre"] = e.Value }))
+                ["anios"] = Arr(new[] { I(Colegio, "anio"), I(Colegio, "anio") - 1, I(Colegio, "anio") - 2 }.Select(a => new JsonObject { ["anio"] = a, ["nombre"] = a.ToString(), ["vigente"] = a == I(Colegio, "anio") })),
+                ["opciones_filtro"] = Arr(Estados.Where(e => e.Key != "notificada").Select(e => new JsonObject { ["id"] = e.Key, ["nombre"] = e.Value }))
             }
         }));
         g.Get("actividadesEscolares/profesorJefe/{uuid}", c =>
@@ -253,7 +253,7 @@ public static class Actividades
         var s = Asignatura(I(t, "idasignatura"));
         var e = L("entregas").FirstOrDefault(x => S(x, "uuid_entregable") == S(t, "uuid_entregable") && S(x, "uuid_alumno") == S(a, "uuid"));
         DateTime desde = F(S(t, "disponible_desde")), limite = F(S(t, "fecha_limite")), atrasos = F(S(t, "fecha_atrasos") ?? S(t, "fecha_limite"));
-        string status = S(e, "status") ?? "notificada";
+        string status = S(e, "status");
         var its = Objs(e?["iteraciones"]).ToList();
         var act = new JsonObject
         {
@@ -262,10 +262,10 @@ public static class Actividades
             ["descripcion"] = S(t, "descripcion"), ["links"] = Copy(t["links"]) ?? new JsonArray(), ["activo"] = true, ["disponible_desde"] = S(t, "disponible_desde"),
             ["disponible_desde_fecha"] = desde.ToString("dd/MM/yyyy", Inv), ["disponible_desde_hora"] = desde.ToString("HH:mm", Inv), ["limite"] = true,
             ["fecha_limite"] = S(t, "fecha_limite"), ["hora_cliente"] = DateTime.Now.ToString("HH:mm", Inv), ["fecha_limite_fecha"] = limite.ToString("dd/MM/yyyy", Inv),
-            ["fecha_limite_hora"] = limite.ToString("HH:mm", Inv), ["atrasos"] = t["fecha_atrasos"] != null, ["fecha_atrasos"] = atrasos.ToString("dd/MM/yyyy", Inv),
-            ["fecha_atrasos_hora"] = atrasos.ToString("HH:mm", Inv), ["revision"] = its.Count > 0, ["dentro_fecha_limite"] = DateTime.Now <= limite,
+            ["fecha_limite_hora"] = limite.ToString("HH:mm", Inv), ["atrasos"] = t["fecha_atrasos"] != null, ["fecha_atrasos"] = S(t, "fecha_atrasos"),
+            ["fecha_atrasos_hora"] = t["fecha_atrasos"] == null ? null : atrasos.ToString("HH:mm", Inv), ["revision"] = its.Count > 0, ["dentro_fecha_limite"] = DateTime.Now <= limite,
             ["tipo_tarea_nombre"] = S(t, "tipo_tarea"), ["tipo_tarea_uuid"] = S(t, "uuid_tipo_tarea"), ["lugar_entrega_nombre"] = S(t, "lugar_entrega"),
-            ["uuid_entrega"] = S(e, "uuid_entrega"), ["ena_status"] = status, ["ena_status_descripcion"] = Estados.GetValueOrDefault(status),
+            ["uuid_entrega"] = S(e, "uuid_entrega"), ["ena_status"] = status, ["ena_status_descripcion"] = status == null ? null : Estados.GetValueOrDefault(status),
             ["observaciones_profesor"] = its.Count > 0 ? S(its[^1], "observacion_profesor") : null, ["observaciones_alumno"] = S(e, "observaciones_alumno"),
             ["fecha_actual_servidor"] = Iso(DateTime.Now),
             ["adjuntos_propios"] = Arr(Objs(e?["adjuntos"]).Select(x => AdjuntoIteracion(x, a, false))),

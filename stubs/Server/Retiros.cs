@@ -27,6 +27,8 @@ public static class Retiros
     static JsonObject Mio(HttpContext c, string uuidAlumno) => Cloud.Yo(c).Alumnos.FirstOrDefault(a => S(a, "uuid") == uuidAlumno);
     static JsonObject Persona(string uuid) => L("personas").FirstOrDefault(p => S(p, "uuid") == uuid);
     static string NombreP(JsonObject p) => $"{S(p, "nombres")} {S(p, "apellido1")} {S(p, "apellido2")}".Trim();
+    /// <summary>The photo the app sent (base64), as the data URI it reads; otherwise the school's picture.</summary>
+    static string FotoP(HttpContext c, JsonObject p) => string.IsNullOrEmpty(S(p, "foto")) ? Foto(c, S(p, "uuid")) : "data:image/jpeg;base64," + S(p, "foto");
     static IResult Error(HttpContext c, string msj) => Cloud.Resp(c, new JsonObject { ["error"] = new JsonObject { ["message"] = msj } });
 
     static IResult Solicitudes(HttpContext c)
@@ -46,7 +48,7 @@ public static class Retiros
                 ["estado"] = NombreEstado(S(s, "estado")), ["comentario"] = S(s, "comentario") ?? "", ["retiro_masivo"] = false,
                 ["persona_autorizada"] = personas == null || personas.Count == 0 ? null : Arr(personas.Select(p => new JsonObject
                 {
-                    ["uuid"] = S(p, "uuid"), ["id"] = S(p, "id"), ["nombre"] = NombreP(p), ["relacion"] = S(p, "relacion"), ["foto"] = Foto(c, S(p, "uuid"))
+                    ["uuid"] = S(p, "uuid"), ["id"] = S(p, "id"), ["nombre"] = NombreP(p), ["relacion"] = S(p, "relacion"), ["foto"] = FotoP(c, p)
                 })),
                 ["adjuntos"] = Objs(s["adjuntos"]).Any() ? Arr(Objs(s["adjuntos"]).Select(Copy)) : null
             };
@@ -69,7 +71,7 @@ public static class Retiros
             };
             if (!todo) { o["nombre_autorizado"] = NombreP(p); return (JsonNode)o; }
             o["nombre_completo_autorizado"] = NombreP(p); o["nombres_autorizado"] = S(p, "nombres"); o["primer_apellido_autorizado"] = S(p, "apellido1");
-            o["segundo_apellido_autorizado"] = S(p, "apellido2"); o["foto"] = Foto(c, S(p, "uuid")); o["telefono_autorizado"] = S(p, "telefono");
+            o["segundo_apellido_autorizado"] = S(p, "apellido2"); o["foto"] = FotoP(c, p); o["telefono_autorizado"] = S(p, "telefono");
             o["correo_autorizado"] = S(p, "correo"); o["direccion_autorizado"] = S(p, "direccion"); o["nombre_apoderado_autoriza"] = Comunicaciones.NombrePersona(S(x, "autoriza"));
             o["uuid_autorizacion"] = S(x, "uuid"); o["estado"] = new JsonArray(new JsonObject { ["uuid"] = Aprobado, ["estado"] = "Aprobado" });
             return o;
@@ -111,7 +113,7 @@ public static class Retiros
                 {
                     ["uuid"] = Nuevo(), ["nombres"] = S(per, "nombres"), ["apellido1"] = S(per, "apellido1"), ["apellido2"] = S(per, "apellido2"), ["id"] = S(per, "id"),
                     ["telefono"] = S(per, "telefono"), ["correo"] = S(per, "correo"), ["direccion"] = S(per, "direccion"), ["fecha_nacimiento"] = S(per, "fecha_nacimiento"),
-                    ["relacion"] = S(per, "relacion"), ["genero"] = S(per["genero"], "genero"), ["familiar"] = false, ["alumnos"] = new JsonArray()
+                    ["relacion"] = S(per, "relacion"), ["genero"] = S(per["genero"], "genero"), ["foto"] = S(per, "foto"), ["familiar"] = false, ["alumnos"] = new JsonArray()
                 });
             if (!(p["alumnos"] as JsonArray).Any(x => x.ToString() == S(a, "uuid"))) p["alumnos"].AsArray().Add(S(a, "uuid"));
         }

@@ -81,6 +81,8 @@ public static class Web
             EstadoSiguiente[S(b, "login")] = I(b, "codigo");
             return Results.Ok();
         });
+        // TEST-ONLY: the usage statistics the app has sent so far, as stored.
+        app.Get("/test/estadisticas", c => Json(D["estadisticas"]?.DeepClone() ?? new JsonArray()));
     }
 
     static string H(string s) => WebUtility.HtmlEncode(s ?? "");

@@ -135,21 +135,24 @@ public class ExpandableListView : ListView
     readonly List<(int group, int child)> map = new();
     public ExpandableListView(Context context) : base(context) { }
     public ExpandableListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    public void SetAdapter(IExpandableListAdapter adapter) { var old = expandable; expandable = adapter; Watch(old, adapter); }
+    public void SetAdapter(IExpandableListAdapter adapter) { var old = expandable; expandable = adapter; rows.Clear(); map.Clear(); Watch(old, adapter); }
     public bool ExpandGroup(int groupPosition) => ExpandGroup(groupPosition, false);
     public bool ExpandGroup(int groupPosition, bool animate) { if (!expanded.Add(groupPosition)) return false; expandable?.OnGroupExpanded(groupPosition); Refresh(); return true; }
     bool CollapseGroup(int groupPosition) { if (!expanded.Remove(groupPosition)) return false; expandable?.OnGroupCollapsed(groupPosition); Refresh(); return true; }
+    /// <summary>As Android's recycler: a row built before for the same place is handed back as convertView.</summary>
     internal override void Refresh()
     {
+        var old = new Dictionary<(int, int), View>();
+        for (int i = 0; i < map.Count; i++) old[map[i]] = rows[i];
         rows.Clear(); map.Clear();
         if (expandable == null) return;
         for (int g = 0; g < expandable.GroupCount; g++)
         {
             bool open = expanded.Contains(g);
-            rows.Add(expandable.GetGroupView(g, open, null, this)); map.Add((g, -1));
+            rows.Add(expandable.GetGroupView(g, open, old.GetValueOrDefault((g, -1)), this)); map.Add((g, -1));
             if (!open) continue;
             int n = expandable.GetChildrenCount(g);
-            for (int c = 0; c < n; c++) { rows.Add(expandable.GetChildView(g, c, c == n - 1, null, this)); map.Add((g, c)); }
+            for (int c = 0; c < n; c++) { rows.Add(expandable.GetChildView(g, c, c == n - 1, old.GetValueOrDefault((g, c)), this)); map.Add((g, c)); }
         }
     }
     public override bool PerformItemClick(View view, int position, long id)

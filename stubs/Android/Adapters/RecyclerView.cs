@@ -27,10 +27,18 @@ public class RecyclerView : ViewGroup
     public void AddItemDecoration(ItemDecoration decor) { }
     /// <summary>The bound holders, one per position.</summary>
     internal IReadOnlyList<ViewHolder> Holders => holders;
+    bool pending;
+    /// <summary>As Android's layout pass: rows are built after the UI work that asked for them, so what is set right after SetAdapter reaches them.</summary>
     internal void Refresh()
     {
-        holders.Clear();
-        if (adapter != null) for (int i = 0; i < adapter.ItemCount; i++) holders.Add(adapter.Row(this, i));
+        if (pending) return;
+        pending = true;
+        StandIn.Platform.Post(() =>
+        {
+            pending = false;
+            holders.Clear();
+            if (adapter != null) for (int i = 0; i < adapter.ItemCount; i++) holders.Add(adapter.Row(this, i));
+        });
     }
 
     public abstract class Adapter : Java.Lang.Object

@@ -70,6 +70,13 @@ namespace Android.App
         {
             if (p.checkedItems != null)
             {
+                // An app that set the list's own click listener replaced the dialog's: the tap toggles the row and goes to it.
+                if (List.OnItemClickListener != null)
+                {
+                    List.PerformItemClick(null, i, i);
+                    for (int k = 0; k < p.checkedItems.Length; k++) p.checkedItems[k] = List.IsItemChecked(k);
+                    return;
+                }
                 bool now = !List.IsItemChecked(i);
                 List.SetItemChecked(i, now); p.checkedItems[i] = now;
                 p.multiHandler?.Invoke(this, new DialogMultiChoiceClickEventArgs(i, now));

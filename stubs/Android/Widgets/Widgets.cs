@@ -121,9 +121,12 @@ public class DatePicker : FrameLayout
     public int Year => date.Year;
     public int Month => date.Month - 1;
     public int DayOfMonth => date.Day;
-    public long MaxDate { get; set; }
-    public long MinDate { get; set; }
-    public void UpdateDate(int year, int month, int dayOfMonth) => date = new DateTime(year, month + 1, dayOfMonth);
+    long max, min;
+    /// <summary>As Android's: setting a bound moves a date beyond it onto it.</summary>
+    public long MaxDate { get => max; set { max = value; var m = DateTime.UnixEpoch.AddMilliseconds(value).Date; if (date > m) date = m; } }
+    public long MinDate { get => min; set { min = value; var m = DateTime.UnixEpoch.AddMilliseconds(value).Date; if (date < m) date = m; } }
+    /// <summary>Lenient as Android's Calendar: month 12 is January of the next year.</summary>
+    public void UpdateDate(int year, int month, int dayOfMonth) => date = new DateTime(year, 1, 1).AddMonths(month).AddDays(dayOfMonth - 1);
 }
 
 public class TimePicker : FrameLayout
