@@ -194,7 +194,7 @@ public static class Cuenta
             ["celular"] = "", ["fechanacimiento"] = S(a, "fechanacimiento"), ["direccion"] = S(a, "direccion"), ["email"] = S(a, "email"), ["curso"] = S(a, "curso"),
             ["curso_real"] = S(a, "curso"), ["nivelnumero"] = I(a, "nivelnumero"), ["idapocuentas"] = I(apoderado, "id"), ["idapoacademico"] = I(apoderado, "id"),
             ["nacidoen"] = "Santiago", ["nacionalidad"] = "Chilena", ["sectordomicilio"] = S(a, "comuna"), ["codpostal"] = "", ["religion"] = "", ["dts"] = "20260301000000",
-            ["foto"] = Foto(c, S(a, "uuid")), ["ciudad"] = S(Colegio, "ciudad"), ["numeromatricula"] = S(a, "numeromatricula"), ["sexo"] = S(a, "sexo"), ["grupo"] = "",
+            ["foto"] = Convert.ToBase64String(Pdf.Png), ["ciudad"] = S(Colegio, "ciudad"), ["numeromatricula"] = S(a, "numeromatricula"), ["sexo"] = S(a, "sexo"), ["grupo"] = "",
             ["vivecon"] = "Padres", ["cursonombrelargo"] = S(a, "curso"), ["idcalendario"] = "",
             ["datos_cloud"] = new JsonObject { ["idcloud"] = S(a, "uuid"), ["uuid_curso"] = S(Curso(a), "uuid") }
         };
@@ -258,7 +258,7 @@ public static class Cuenta
             {
                 ["idrelacionfamiliar"] = I(rf, "id"), ["idfamilia"] = I(a, "idfamilia"), ["tipoapoderado"] = I(rf, "apocuenta") == 1 ? 1 : 2, ["tiporelacion"] = I(rf, "tiporelacion")
             })),
-            ["profjefe"] = Arr(q.Alumnos.Select(a => { var p = Profesor(I(Curso(a), "jefe")); return new JsonObject { ["curso"] = S(a, "curso"), ["foto"] = Foto(c, S(p, "uuid")), ["mail"] = S(p, "email"), ["nombrecompleto"] = Nombre(p) }; })),
+            ["profjefe"] = Arr(q.Alumnos.Select(a => { var p = Profesor(I(Curso(a), "jefe")); return new JsonObject { ["curso"] = S(a, "curso"), ["foto"] = Convert.ToBase64String(Pdf.Png), ["mail"] = S(p, "email"), ["nombrecompleto"] = Nombre(p) }; })),
             ["periodos"] = Periodos(Niveles(q)),
             ["configmodulos"] = Arr(Niveles(q).Select(n => Config(n))),
             ["secciones"] = Secciones(q)

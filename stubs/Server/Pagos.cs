@@ -195,7 +195,7 @@ public static class Pagos
             return new JsonObject
             {
                 ["uuid_activity"] = S(e, "uuid"), ["activity_name"] = S(e, "nombre"), ["uuid_parent"] = parent, ["uuid_child"] = S(a, "uuid"), ["child_name"] = a == null ? "" : Nombre(a),
-                ["child_picture"] = Foto(c, S(a, "uuid")), ["iso"] = "CLP", ["teacher_name"] = NombreProfesor(I(e, "idprofesor")), ["teacher_name_label"] = "Profesor",
+                ["child_picture"] = Convert.ToBase64String(Pdf.Png), ["iso"] = "CLP", ["teacher_name"] = NombreProfesor(I(e, "idprofesor")), ["teacher_name_label"] = "Profesor",
                 ["teacher_alias"] = S(Profesor(I(e, "idprofesor")), "nombres"), ["cost"] = Dbl(e, "monto").ToString(Inv), ["formated_cost"] = Pesos(Dbl(e, "monto")),
                 ["totalToPay"] = total.ToString(Inv), ["FormatedTotalToPay"] = Pesos(total)
             };

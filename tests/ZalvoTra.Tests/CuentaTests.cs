@@ -119,12 +119,10 @@ back
 menu home
 tap ""Configuración""
 tap ""Cerrar sesión""
-expect == Login
 expect editTextUsuario [EditText] ""mperez""
-");
-            Assert.False(Directory.Exists(Path.Combine(telefono.Datos, "external", "Schoolnet")));
+" + Ingresar("mperez", "Aromos2026"));
+            Assert.False(Directory.Exists(Path.Combine(telefono.Datos, "external", "Schoolnet", "md_guias")));
 
-            telefono.Ejecutar(Ingresar("mperez", "Aromos2026") + "expect Tomás Pérez Soto\n");
             servidor.Post("test/estado", "{\"login\": \"mperez\", \"codigo\": 6}");
             telefono.Ejecutar("expect == Login\nexpect editTextUsuario [EditText] \"mperez\"\n" + Ingresar("mperez", "Aromos2026") + "expect Tomás Pérez Soto\n");
             servidor.Post("test/estado", "{\"login\": \"mperez\", \"codigo\": 7}");

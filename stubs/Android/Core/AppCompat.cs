@@ -20,7 +20,18 @@ public class AppCompatDialogFragment : AndroidX.Fragment.App.DialogFragment
 public static class AppCompatDelegate
 {
     public const int ModeNightFollowSystem = -1, ModeNightAuto = 0, ModeNightNo = 1, ModeNightYes = 2;
-    public static int DefaultNightMode { get; set; } = ModeNightFollowSystem;
+    static int nightMode = ModeNightFollowSystem;
+    /// <summary>As AppCompat's: a change that turns night on or off recreates the AppCompat activities already started.</summary>
+    public static int DefaultNightMode
+    {
+        get => nightMode;
+        set
+        {
+            bool antes = Night; nightMode = value;
+            if (Night != antes) foreach (var a in Platform.Activities.OfType<AppCompatActivity>().Where(a => a.state is Android.App.Activity.State.Started or Android.App.Activity.State.Resumed or Android.App.Activity.State.Paused or Android.App.Activity.State.Stopped)) a.Recreate();
+        }
+    }
+    static bool Night => nightMode == ModeNightYes || (nightMode != ModeNightNo && Platform.Night);
     public static bool CompatVectorFromResourcesEnabled { get; set; }
 }
 

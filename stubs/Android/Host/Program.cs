@@ -87,7 +87,8 @@ static class Program
                     if (Platform.StringResource(name) is string value && Uri.TryCreate(value, UriKind.Absolute, out var old))
                         Platform.OverrideString(name, serverUri.GetLeftPart(UriPartial.Authority) + old.PathAndQuery);
             if (offline) SetOffline(true);
-            Platform.Launch(app, url);
+            try { Platform.Launch(app, url); }
+            catch (Android.Content.ActivityNotFoundException e) { output.WriteLine("!! " + e.Message); return 1; }
             Idle.Settle();
             Show();
 

@@ -115,7 +115,7 @@ public static class Platform
     // ---- starting the app and moving between screens
 
     /// <summary>Creates the app's [Application] class (if any) and calls OnCreate, then queues the start of its
-    /// [Activity(MainLauncher = true)]; with a url ("schoolnet://…") the start carries it as a VIEW intent's data.</summary>
+    /// [Activity(MainLauncher = true)]; a url ("schoolnet://…") starts the activity whose intent filter takes it, as a VIEW intent's data.</summary>
     public static void Launch(Assembly app = null, string url = null)
     {
         uiThread = Thread.CurrentThread;
@@ -123,18 +123,23 @@ public static class Platform
         if (app != null) ResTable.App = app;
         var asm = ResTable.App ?? throw new InvalidOperationException("No loaded assembly carries [ResourceDesigner(IsApplication = true)]");
         var types = asm.GetTypes();
+        var main = url == null ? types.FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true) ?? throw new InvalidOperationException("No [Activity(MainLauncher = true)] in " + asm.GetName().Name)
+            : types.FirstOrDefault(t => t.GetCustomAttributes<IntentFilterAttribute>().Any(f => Handles(f, url))) ?? throw new ActivityNotFoundException("No activity of " + asm.GetName().Name + " handles " + url);
         var appType = types.FirstOrDefault(t => typeof(Application).IsAssignableFrom(t) && t.GetCustomAttribute<ApplicationAttribute>() != null);
         var application = appType == null ? new Application()
             : (Application)(appType.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, new[] { typeof(IntPtr), typeof(Android.Runtime.JniHandleOwnership) }) is ConstructorInfo c
                 ? c.Invoke(new object[] { IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer }) : Activator.CreateInstance(appType));
         Application.Context = application;
         application.OnCreate();
-        var main = types.FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true) ?? throw new InvalidOperationException("No [Activity(MainLauncher = true)] in " + asm.GetName().Name);
         var intent = new Intent(application, main);
         if (url == null) intent.SetAction(Intent.ActionMain).AddCategory(Intent.CategoryLauncher);
         else intent.SetAction(Intent.ActionView).AddCategory(Intent.CategoryBrowsable).SetData(Android.Net.Uri.Parse(url));
         Post(() => Start(main, intent, null, -1));
     }
+
+    /// <summary>As Android resolves a link: a VIEW filter with the link's scheme and its host (or any host).</summary>
+    static bool Handles(IntentFilterAttribute f, string url) => Uri.TryCreate(url, UriKind.Absolute, out var u) && f.Actions?.Contains(Intent.ActionView) == true
+        && string.Equals(f.DataScheme, u.Scheme, StringComparison.OrdinalIgnoreCase) && (f.DataHost is null or "*" || string.Equals(f.DataHost, u.Host, StringComparison.OrdinalIgnoreCase));
 
     internal static void StartActivity(Context from, Intent intent, int requestCode, object requester)
     {
