@@ -82,10 +82,11 @@ namespace ZalvoTra.AndroidPlatform
 
         /// <summary>
         /// Builds the pupils' cards from the local data; ContainerActivity calls it again once the
-        /// menu sync has rewritten the pupils.
+        /// menu sync has rewritten the pupils, and the recent activities name them again.
         /// </summary>
         public void CargarAlumnos()
         {
+            actividadesAdapter?.NotifyDataSetChanged();
             var borde = LookAndFeelController.showCustoColors()
                 ? Android.Graphics.Color.ParseColor(LookAndFeelUtils.GenerateLookAndFeel(_thiscontext).PrincipalHexColor)
                 : Resources.GetColor(Resource.Color.callout_secondary);

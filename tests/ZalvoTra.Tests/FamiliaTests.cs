@@ -28,6 +28,11 @@ tap ""Retiro de alumnos""
 expect Aprobado | 2026-12-03 | 11:00 | 13:00 | Hora médica | María Soto Lagos | Madre | Control dental | Documento adjunto | certificado_dental.pdf
 expect Rechazado | 2026-11-20 | 15:00 | Sin regreso | Actividad deportiva | Rosa Lagos Mena | Abuela | Campeonato de fútbol
 tap imageView_estado
+expect #1 Aprobadas
+dialog item 1
+expect recyclerViewRetiro [RecyclerView] 1 row
+expect Aprobado | 2026-12-03
+tap imageView_estado
 dialog item 3
 expect recyclerViewRetiro [RecyclerView] 1 row
 expect Rechazado | 2026-11-20
