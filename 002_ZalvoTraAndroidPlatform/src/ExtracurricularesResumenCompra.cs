@@ -40,6 +40,9 @@ namespace ZalvoTra.AndroidPlatform
         private LinearLayout ll_resumen_contenido;
         private Toolbar mToolbar;
         private bool mustReload;
+        /// <summary>What the list shows: copied from the controller's list on the UI thread, so a reload running
+        /// on a worker never changes the rows while they are drawn.</summary>
+        private readonly List<ExtracurricularCartActivity> carro = new List<ExtracurricularCartActivity>();
 
         protected override void OnCreate(Bundle savedInstanceState)
         {
@@ -63,8 +66,7 @@ namespace ZalvoTra.AndroidPlatform
             new EstadisticasController().registrarEstadistica(ExtracurricularesController.CODIGO, "resumen_compra");
 
             rv_resumen_compra.SetLayoutManager(new LinearLayoutManager(this));
-            // El adaptador guarda la misma lista del controlador, que se rellena en su lugar.
-            mAdapter = new ExtracurricularesResumenCompraAdapter(dataLayer.CartActivitiesList);
+            mAdapter = new ExtracurricularesResumenCompraAdapter(carro);
             mAdapter.ItemClick += OnDeleteClick;
             rv_resumen_compra.SetAdapter(mAdapter);
             botonPagar.Click += (sender, e) => Pagar();
@@ -142,17 +144,19 @@ namespace ZalvoTra.AndroidPlatform
 
         private void ActualizarVista()
         {
+            carro.Clear();
+            carro.AddRange(dataLayer.CartActivitiesList);
             mAdapter.NotifyDataSetChanged();
-            bool vacio = dataLayer.CartActivitiesList.Count == 0;
+            bool vacio = carro.Count == 0;
             ll_resumen_emptystate.Visibility = vacio ? ViewStates.Visible : ViewStates.Gone;
             rv_resumen_compra.Visibility = vacio ? ViewStates.Gone : ViewStates.Visible;
             botonPagar.Enabled = !vacio;
-            totalText.Text = vacio ? "" : string.Format(Resources.GetString(Resource.String.extracurriculares_total_pagar), dataLayer.CartActivitiesList[0].FormatedTotalToPay);
+            totalText.Text = vacio ? "" : string.Format(Resources.GetString(Resource.String.extracurriculares_total_pagar), carro[0].FormatedTotalToPay);
         }
 
         private void OnDeleteClick(object sender, int position)
         {
-            ExtracurricularCartActivity actividad = dataLayer.CartActivitiesList[position];
+            ExtracurricularCartActivity actividad = carro[position];
             var alert = new AlertDialog.Builder(this);
             alert.SetTitle(Resources.GetString(Resource.String.extracurriculares_cta_quitarcarro));
             alert.SetMessage("\"" + actividad.ActivityName + "\"");
@@ -182,9 +186,9 @@ namespace ZalvoTra.AndroidPlatform
         /// </summary>
         private void Pagar()
         {
-            if (dataLayer.CartActivitiesList.Count == 0)
+            if (carro.Count == 0)
                 return;
-            ExtracurricularCartActivity primera = dataLayer.CartActivitiesList[0];
+            ExtracurricularCartActivity primera = carro[0];
             Intent intent = new Intent(this, typeof(ECPaymentWebViewActivity));
             intent.PutExtra("UrlInvocacion", dataLayer.GetECPayUrl(primera.UUID_parent, primera.UUID_child, primera.TotalToPay, primera.ISO));
             mustReload = true;

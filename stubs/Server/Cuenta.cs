@@ -25,8 +25,8 @@ public static class Cuenta
         app.Post("/api/snt/menu", Menu3);
         app.Post(P + "secciones/marcaIngresoNovedad", MarcaNovedad);
         app.Post(P + "comun/buscarValoraciones", Valoraciones);
-        app.Get(P + "novedades", Novedades);
-        app.Get(P + "novedades-para-notificacion-push", Novedades);
+        app.Get(P + "novedades", c => Novedades(c, false));
+        app.Get(P + "novedades-para-notificacion-push", c => Novedades(c, true));
         app.Get(P + "PermisoNovedadesPorColegio", PermisoNovedades);
     }
 
@@ -66,6 +66,7 @@ public static class Cuenta
         if (u == null || S(u, "password") != S(b, "pass")) return Estado(9);
         if (I(u, "inactivo") == 1) return Estado(6);
         Dispositivo(S(u, "login"), S(b, "device_token"), S(b, "os"), null);
+        EstadoSiguiente.Remove(S(u, "login"));
         return Env(QuienDe(u), new JsonObject { ["usuario"] = UsuarioJson(c, u), ["otras_cuentas"] = Vinculadas(c, u) });
     }
 
@@ -290,7 +291,8 @@ public static class Cuenta
     }
 
     /// <summary>News of the pupils (or family) the person sees.</summary>
-    static IResult Novedades(HttpContext c)
+    /// <summary>The person's news; for a push, only those this device (deviceid) was not sent before.</summary>
+    static IResult Novedades(HttpContext c, bool porPush)
     {
         var q = Quien(null, c);
         if (q == null) return Estado(1);
@@ -304,7 +306,14 @@ public static class Cuenta
                 ["id"] = S(n, "id"), ["created_at"] = S(n, "fecha"), ["dts"] = S(n, "fecha"), ["updated_at"] = S(n, "fecha"), ["leido"] = false,
                 ["categoria"] = S(n, "categoria"), ["accion"] = "ver", ["publica"] = true, ["datos"] = datos
             };
-        });
+        }).ToList();
+        if (porPush)
+        {
+            var enviadas = (D["enviadas_push"] ??= new JsonObject()).AsObject();
+            var yaEnviadas = (enviadas[Q(c, "deviceid") ?? ""] ??= new JsonArray()).AsArray();
+            lista = lista.Where(n => !yaEnviadas.Any(e => e.ToString() == S(n, "id"))).ToList();
+            lista.ForEach(n => yaEnviadas.Add(S(n, "id")));
+        }
         return Env(q, new JsonObject { ["novedades"] = Arr(lista) });
     }
 
