@@ -66,7 +66,6 @@ public static class Cuenta
         if (u == null || S(u, "password") != S(b, "pass")) return Estado(9);
         if (I(u, "inactivo") == 1) return Estado(6);
         Dispositivo(S(u, "login"), S(b, "device_token"), S(b, "os"), null);
-        EstadoSiguiente.Remove(S(u, "login"));
         return Env(QuienDe(u), new JsonObject { ["usuario"] = UsuarioJson(c, u), ["otras_cuentas"] = Vinculadas(c, u) });
     }
 
@@ -314,7 +313,8 @@ public static class Cuenta
             lista = lista.Where(n => !yaEnviadas.Any(e => e.ToString() == S(n, "id"))).ToList();
             lista.ForEach(n => yaEnviadas.Add(S(n, "id")));
         }
-        return Env(q, new JsonObject { ["novedades"] = Arr(lista) });
+        // The app reads no estado in news answers, so a code forced through /test/estado waits for the next answer it reads.
+        return Json(new JsonObject { ["estado"] = new JsonObject { ["codigo"] = 0 }, ["contenido"] = new JsonObject { ["novedades"] = Arr(lista) } });
     }
 
     static IResult PermisoNovedades(HttpContext c)

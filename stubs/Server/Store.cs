@@ -20,7 +20,7 @@ public static class Store
     public static JsonObject D;
     static string statePath;
     public static readonly SemaphoreSlim Gate = new(1, 1);
-    /// <summary>Test-only: estado.codigo to put in the v2 answers of a login until it logs in again (see /test/estado).</summary>
+    /// <summary>Test-only: estado.codigo to put in the next v2 answer of a login (see /test/estado).</summary>
     public static readonly Dictionary<string, int> EstadoSiguiente = new(StringComparer.OrdinalIgnoreCase);
     static readonly JsonSerializerOptions Opts = new() { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
     public static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
@@ -94,10 +94,10 @@ public static class Store
     // ---- answers ----
     public static IResult Json(JsonNode n, int status = 200) => Results.Text(n?.ToJsonString(Opts) ?? "null", "application/json; charset=utf-8", Encoding.UTF8, status);
 
-    /// <summary>The v2 envelope. A code set through /test/estado for this login replaces codigo until its next login.</summary>
+    /// <summary>The v2 envelope. A code set through /test/estado for this login replaces codigo once.</summary>
     public static IResult Env(Quien q, JsonNode contenido, int codigo = 0, JsonObject extra = null)
     {
-        if (q?.Usuario != null && EstadoSiguiente.TryGetValue(q.Login, out int forzado)) codigo = forzado;
+        if (q?.Usuario != null && EstadoSiguiente.Remove(q.Login, out int forzado)) codigo = forzado;
         var r = new JsonObject { ["estado"] = new JsonObject { ["codigo"] = codigo }, ["contenido"] = contenido };
         return Json(extra == null ? r : r.Merge(extra));
     }

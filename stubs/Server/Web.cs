@@ -73,7 +73,7 @@ public static class Web
         });
         Actividades.MapSn4(Cloud.Grupo(app, "/sn4api"));
 
-        // TEST-ONLY: {"login": "...", "codigo": N} makes the v2 answers for that login carry estado.codigo N until it logs in again (forced logout, obsolete version...).
+        // TEST-ONLY: {"login": "...", "codigo": N} makes the next v2 answer for that login carry estado.codigo N (forced logout, obsolete version...).
         app.Post("/test/estado", async c =>
         {
             var b = await Body(c);
