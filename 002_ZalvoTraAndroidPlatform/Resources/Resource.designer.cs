@@ -2636,21 +2636,22 @@ namespace ZalvoTra.AndroidPlatform
 			public const int txtParcial = 0x7f10032c;
 			public const int url_base_api = 0x7f10032d;
 			public const int url_fenbetor_cloud = 0x7f10032e;
-			public const int url_sn4 = 0x7f10032f;
-			public const int url_sn4_actividades_escolares = 0x7f100330;
-			public const int userDefault_nombre = 0x7f100331;
-			public const int validacionCampoRequerido = 0x7f100332;
-			public const int valoracionDialogContent = 0x7f100333;
-			public const int valoracionDialogTitle = 0x7f100334;
-			public const int viernes = 0x7f100335;
-			public const int wait = 0x7f100336;
-			public const int wizard_1_info = 0x7f100337;
-			public const int wizard_2_info = 0x7f100338;
-			public const int wizard_3_info = 0x7f100339;
-			public const int wizard_4_info = 0x7f10033a;
-			public const int word_whole = 0x7f10033b;
-			public const int word_year = 0x7f10033c;
-			public const int yasehizolaaccionparaactividad = 0x7f10033d;
+			public const int url_google_places = 0x7f10032f;
+			public const int url_sn4 = 0x7f100330;
+			public const int url_sn4_actividades_escolares = 0x7f100331;
+			public const int userDefault_nombre = 0x7f100332;
+			public const int validacionCampoRequerido = 0x7f100333;
+			public const int valoracionDialogContent = 0x7f100334;
+			public const int valoracionDialogTitle = 0x7f100335;
+			public const int viernes = 0x7f100336;
+			public const int wait = 0x7f100337;
+			public const int wizard_1_info = 0x7f100338;
+			public const int wizard_2_info = 0x7f100339;
+			public const int wizard_3_info = 0x7f10033a;
+			public const int wizard_4_info = 0x7f10033b;
+			public const int word_whole = 0x7f10033c;
+			public const int word_year = 0x7f10033d;
+			public const int yasehizolaaccionparaactividad = 0x7f10033e;
 		}
 		public partial class Style
 		{

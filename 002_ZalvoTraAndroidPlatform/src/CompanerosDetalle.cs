@@ -188,7 +188,7 @@ namespace ZalvoTra.AndroidPlatform
                                    // fits in the query string.
                                    string DESTINO = direccion.Text;
                                    DESTINO = DESTINO.Replace(" ", "%20");
-                                   string urlApi = "https://maps.googleapis.com/maps/api/place/textsearch/json?query=" + DESTINO + "&key=" + "YOUR_GOOGLE_API_KEY";
+                                   string urlApi = GetString(Resource.String.url_google_places) + "?query=" + DESTINO + "&key=" + "YOUR_GOOGLE_API_KEY";
                                    // This network call runs inside the click handler, on the UI
                                    // thread.
                                    Coordenadas coordenadasD = conn.ObtencionCoordenada2(urlApi);

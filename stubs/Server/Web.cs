@@ -73,6 +73,18 @@ public static class Web
         });
         Actividades.MapSn4(Cloud.Grupo(app, "/sn4api"));
 
+        // Stands in for the maps place search the classmate's detail asks (results[].geometry.location), over data.json's "lugares".
+        app.Get("/maps/api/place/textsearch/json", c =>
+        {
+            string Normal(string s) => string.Join(" ", (s ?? "").ToLowerInvariant().Replace(",", " ").Split(' ', StringSplitOptions.RemoveEmptyEntries));
+            var lugares = L("lugares").Where(l => Normal(Q(c, "query")).Contains(Normal(S(l, "direccion")))).Select(l => new JsonObject
+            {
+                ["formatted_address"] = S(l, "direccion"), ["geometry"] = new JsonObject { ["location"] = new JsonObject { ["lat"] = l["lat"]?.DeepClone(), ["lng"] = l["lng"]?.DeepClone() } }
+            });
+            var results = Arr(lugares);
+            return Json(new JsonObject { ["results"] = results, ["status"] = results.Count > 0 ? "OK" : "ZERO_RESULTS" });
+        });
+
         // TEST-ONLY: {"login": "...", "codigo": N} makes the next v2 answer for that login carry estado.codigo N (forced logout, obsolete version...).
         app.Post("/test/estado", async c =>
         {

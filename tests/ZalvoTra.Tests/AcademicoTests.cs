@@ -124,6 +124,9 @@ expect cumpleanos [TextView] ""19 de julio""
 tap direccion
 dialog item 0
 expect dat=geo:0,0?q=Irarrázaval 2150 Ñuñoa
+tap direccion
+dialog item 1
+expect dat=uber://?action=setPickup&pickup=my_location&dropoff[latitude]=-33.4543&dropoff[longitude]=-70.5972
 tap telefonoLayout
 expect dat=tel:+56225556677
 tap madreLayout

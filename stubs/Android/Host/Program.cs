@@ -13,7 +13,7 @@ namespace ZalvoTra.Host;
 static class Program
 {
     const string Usage = "usage: ZalvoTra.Host [--data DIR] [--package NAME] [--server URL] [--url APPLINK] [--offline] [SCRIPT]";
-    static readonly string[] ServerSettings = { "url_base_api", "url_fenbetor_cloud", "url_sn4", "url_sn4_actividades_escolares" };
+    static readonly string[] ServerSettings = { "url_base_api", "url_fenbetor_cloud", "url_sn4", "url_sn4_actividades_escolares", "url_google_places" };
     static TextWriter output;
     static string lastScreen = "";
     static bool interactive;
