@@ -861,15 +861,15 @@ namespace ZalvoTra.AndroidPlatform
                         temporalComunicaciones = comunicacionesDataLayer.getComunicacionesUsuarioBD(personaSeleccionada.Id, personaSeleccionada.Tipo);
                         this.seleccionadoEntrada = entradas[args.Which];
                         entradaBtn.Text = seleccionadoEntrada;
-                        // SALIDA passes true and ENTRADA passes false. filtrarComunicaciones keeps
+                        // SALIDA passes false and ENTRADA passes true. filtrarComunicaciones keeps
                         // messages whose entrante equals this value.
                         if (entradas[args.Which].Equals(Resources.GetString(Resource.String.SALIDA)))
                         {
-                            this.filtrarComunicacionesEntrada(true);
+                            this.filtrarComunicacionesEntrada(false);
                         }
                         else if (entradas[args.Which].Equals(Resources.GetString(Resource.String.ENTRADA)))
                         {
-                            this.filtrarComunicacionesEntrada(false);
+                            this.filtrarComunicacionesEntrada(true);
                         }
                     }
                 }

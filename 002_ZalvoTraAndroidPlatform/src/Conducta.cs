@@ -562,7 +562,7 @@ namespace ZalvoTra.AndroidPlatform
 
 				if (listaPublicacionesTiposConducta[i])
 				{
-					_tabLayoutConductas.AddTab(_tabLayoutConductas.NewTab().SetCustomView(view));
+					_tabLayoutConductas.AddTab(_tabLayoutConductas.NewTab().SetCustomView(view).SetTag(i));
 				}
 			}
 
@@ -578,9 +578,9 @@ namespace ZalvoTra.AndroidPlatform
 		public void OnTabSelected(TabLayout.Tab tab)
 		{
 			Console.WriteLine("OnTabUnselected");
-			// tab.Position is stored as the selected kind, and setMenuBtnSelected then reloads the
-			// list for that kind.
-			menuSelected = tab.Position;
+			// The tab carries its kind (only published kinds get a tab), and setMenuBtnSelected then
+			// reloads the list for that kind.
+			menuSelected = (int)tab.Tag;
 
 			View view = tab.CustomView;
 			TextView textView = (TextView)view.FindViewById(Resource.Id.textViewPeriodo);

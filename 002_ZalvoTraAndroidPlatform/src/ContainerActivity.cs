@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -1363,7 +1363,13 @@ namespace ZalvoTra.AndroidPlatform
 
                     setDefaultSection();
 
-
+                    // The prompt to confirm e-mail and mobile; the time it was asked keeps it away
+                    // for the interval mustShow reads, whether the user sends or cancels.
+                    if (datosPersonalesLayer.mustShow())
+                    {
+                        vs.PutString(vs.ULTIMO_DATO_ACTUALIZADO_USUARIO, DateTime.Now.ToString());
+                        StartActivity(typeof(ActualizarDatosPersonales));
+                    }
 
                     ShowLoading(false);
                     loading = false;

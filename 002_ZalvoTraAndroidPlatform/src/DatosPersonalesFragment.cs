@@ -396,6 +396,13 @@ namespace ZalvoTra.AndroidPlatform
                 return;
             }
 
+            // After a successful send the section is read again, so it shows what was stored and
+            // keeps no edit mark to send twice.
+            if (success)
+            {
+                cargaDatos(true);
+            }
+
             try
             {
                 Activity.RunOnUiThread(() =>

@@ -328,10 +328,10 @@ namespace ZalvoTra.AndroidPlatform
             }
             else
             {
-                // Both branches show the remark, so the goal does not change what appears here.
+                // With a goal for the subject and period, the goal is shown.
                 if (meta != null)
                 {
-                    _mostrarObservacion();
+                    _mostrarMeta();
                 }
                 else
                 {

@@ -26,6 +26,17 @@ namespace ZalvoTra.AndroidPlatform
             this.alumno = alumno;
         }
 
+        /// <summary>
+        /// Profesores only notifies after a pupil switch: the rows then read the pupil selected now
+        /// and its level's photo setting.
+        /// </summary>
+        public override void NotifyDataSetChanged()
+        {
+            alumno = profesoresDataLayer.getAlumnoSeleccionado();
+            configFotos = alumno == null ? null : new ZalvoTra.AL.MenuController().getConfigFotos(alumno.NivelNumero);
+            base.NotifyDataSetChanged();
+        }
+
         public override long GetItemId(int position)
         {
             return profesoresList[position].Id;

@@ -11,7 +11,7 @@ namespace ZalvoTra.Tests
     /// </summary>
     public class AcademicoTests : IClassFixture<ServidorEscuela>
     {
-        private const string Ingreso = "type editTextUsuario mperez\ntype editTextContrasena Aromos2026\ntap buttonIngresar\nexpect Tomás Pérez Soto\n";
+        private const string Ingreso = "type editTextUsuario mperez\ntype editTextContrasena Aromos2026\ntap buttonIngresar\ntap perdatbtncancelar\nexpect Tomás Pérez Soto\n";
 
         private readonly ServidorEscuela servidor;
 
@@ -39,13 +39,14 @@ expect conductaDetalleOp2 [TextView] ""2""
 expect Trabajo formativo en biblioteca
 back
 item carouselRecyclerView 1
+expect #0* ""Positivas"", #1 ""Negativas"", #2 ""Suspensiones"", #3 ""Castigos | 1""
 expect No hay anotaciones para mostrar.
-item tabLayoutConductas 2
-expect #0 Olvida materiales | 18 de agosto, 2026
+item tabLayoutConductas 3
+expect #0 Atrasos reiterados
 offline on
 refresh ref_conducta
 expect Sin conexión a internet.
-expect #2 ""Neutras | 1""
+expect #2 ""Suspensiones"", #3 ""Castigos | 1""
 ");
         }
 
@@ -89,6 +90,7 @@ expect Caída en recreo
 type editTextUsuario csilva
 type editTextContrasena Silva2026
 tap buttonIngresar
+tap perdatbtncancelar
 tap ""Asistencia""
 expect itemDesplegarLabel [TextView] ""Horas de inasistencia""
 expect nitemsDesplegarLabel [TextView] ""3""
@@ -148,7 +150,7 @@ expect #0 Benjamín Torres Mora | 3° Básico B
         public void Calificaciones_PromediosParcialesSubasignaturasSiglasYModos()
         {
             using var telefono = new Telefono(servidor);
-            telefono.Ejecutar(Ingreso + @"
+            string salida = telefono.Ejecutar(Ingreso + @"
 tap ""Calificaciones""
 expect textPromedio [TextView] ""Promedio del Segundo Semestre""
 expect textPromedioValor [TextView] ""5.9""
@@ -175,6 +177,7 @@ item tab_layout_periodos 1
 expect textPromedio [TextView] ""Promedio del Primer Semestre""
 expect textPromedioValor [TextView] ""80%""
 ");
+            Assert.DoesNotContain("\"Alumno\"", salida);
         }
 
         [Fact]
@@ -214,6 +217,9 @@ expect informes/1001.151/Informe%20de%20notas%20Primer%20Semestre.pdf typ=applic
             telefono.Ejecutar(Ingreso + @"
 tap ""Profesores""
 expect #0 Jorge Castro Vera | Historia, geografía y ciencias sociales
+item geeksTopicList 1
+expect #1 Paula Herrera Silva | Lenguaje y comunicación
+item geeksTopicList 0
 offline on
 refresh refresher
 expect Sin conexión a internet.

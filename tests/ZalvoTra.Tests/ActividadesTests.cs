@@ -13,7 +13,7 @@ namespace ZalvoTra.Tests
     /// </summary>
     public class ActividadesTests : IClassFixture<ServidorEscuela>
     {
-        private const string Ingreso = "type editTextUsuario mperez\ntype editTextContrasena Aromos2026\ntap buttonIngresar\n";
+        private const string Ingreso = "type editTextUsuario mperez\ntype editTextContrasena Aromos2026\ntap buttonIngresar\ntap perdatbtncancelar\n";
         private const string SinAsistente = "tap \"Actividades escolares\"\ntap btnWizard\n";
 
         private readonly ServidorEscuela servidor;
@@ -100,6 +100,7 @@ expect expandableListView [ExpandableListView] 0 rows
 item expandableListView 3
 expect #0 pauta_informe.pdf
 tap cardve_fragment_actividades_escolares_adjunto
+expect Schoolnet/pauta_informe.pdf typ=application/pdf
 tap button_prepararEnvioRevision
 expect button_enviar [Button] ""Enviar"" (disabled)
 tap linearLayout_adjuntarArchivo

@@ -10,7 +10,7 @@ namespace ZalvoTra.Tests
     /// </summary>
     public class AulaTests : IClassFixture<ServidorEscuela>
     {
-        private const string Ingreso = "type editTextUsuario mperez\ntype editTextContrasena Aromos2026\ntap buttonIngresar\n";
+        private const string Ingreso = "type editTextUsuario mperez\ntype editTextContrasena Aromos2026\ntap buttonIngresar\ntap perdatbtncancelar\n";
 
         private readonly ServidorEscuela servidor;
 
@@ -40,6 +40,10 @@ expect Tomás es un alumno respetuoso y participativo.
 back
 item carousel_recycler_view 1
 expect #0 Lenguaje (Promedio 6.9) | Profesor: Paula Herrera Silva
+item carousel_recycler_view 0
+item observacion_tabLayout_periodos 2
+item observacion_list 1
+expect texto_observacion [TextView] ""Subir su promedio de Matemática sobre 5,5.""
 ");
         }
 
@@ -141,7 +145,7 @@ expect No fue posible descargar la guía.
         public void VerPlanesDeClase_PlanesConAdjuntos_SiElColegioSoloPublicaAdjuntosSeVenConReferencias()
         {
             using var apoderado = new Telefono(servidor);
-            apoderado.Ejecutar(Ingreso + @"
+            string salida = apoderado.Ejecutar(Ingreso + @"
 tap ""Planes de clase""
 item listview_asignaturas 1
 expect #0 Unidad 3: Álgebra
@@ -155,6 +159,7 @@ offline on
 refresh swipeRefreshMainClassPlains
 expect Sin conexión a internet.
 ");
+            Assert.DoesNotContain("\"Alumno\"", salida);
 
             // 8° Básico publica solo adjuntos y referencias; Tomás, alumno, solo tiene ese nivel.
             using var alumno = new Telefono(servidor);

@@ -9,7 +9,7 @@ namespace ZalvoTra.Tests
     /// </summary>
     public class ComunicacionesTests : IClassFixture<ServidorEscuela>
     {
-        private const string Ingreso = "type editTextUsuario mperez\ntype editTextContrasena Aromos2026\ntap buttonIngresar\ntap \"Comunicaciones\"\n";
+        private const string Ingreso = "type editTextUsuario mperez\ntype editTextContrasena Aromos2026\ntap buttonIngresar\ntap perdatbtncancelar\ntap \"Comunicaciones\"\n";
 
         private readonly ServidorEscuela servidor;
 
@@ -86,7 +86,7 @@ menu item_enviar
 type asuntoInput Certificado médico
 type cuerpoComunicacion Envío el certificado de Tomás.
 menu menuItemSend
-expect Debes elegir al menos un destinatario.
+expect Escribe el asunto y el mensaje, y elige al menos un destinatario.
 dialog neutral
 tap addPara
 expect [ ] #1 Carlos Fuentes Lara
@@ -104,6 +104,13 @@ menu menuItemSend
 expect Tu mensaje fue enviado.
 tap footer
 expect María Soto Lagos | Certificado médico
+tap entradaBtn
+dialog item 2
+expect anualList [ListView] 1 row
+expect María Soto Lagos | Certificado médico
+tap entradaBtn
+dialog item 1
+expect Jorge Castro Vera | No leída | Premiación fin de año
 ");
             Assert.Matches(@"#0 María Soto Lagos \| Certificado médico \| .+ \| Adjuntos: 1", pantalla);
         }

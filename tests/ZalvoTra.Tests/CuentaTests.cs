@@ -18,8 +18,9 @@ namespace ZalvoTra.Tests
             this.servidor = servidor;
         }
 
+        /// <summary>Logs in; a guardian's start then asks to confirm e-mail and mobile (A36), which these tests dismiss.</summary>
         private static string Ingresar(string usuario, string contrasena) =>
-            $"type editTextUsuario {usuario}\ntype editTextContrasena {contrasena}\ntap buttonIngresar\n";
+            $"type editTextUsuario {usuario}\ntype editTextContrasena {contrasena}\ntap buttonIngresar\n" + (usuario == "tperez" ? "" : "tap perdatbtncancelar\n");
 
         [Fact]
         public void MiCuenta_VinculaOtraCuentaMuestraDispositivosYCambiaDeCuenta()

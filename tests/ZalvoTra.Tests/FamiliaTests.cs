@@ -5,7 +5,7 @@ using Xunit;
 namespace ZalvoTra.Tests
 {
     /// <summary>
-    /// Early pick-up, personal data and school benefits (A32–A35, A38), run on the host against the server replacement.
+    /// Early pick-up, personal data, contact data and school benefits (A32–A36, A38), run on the host against the server replacement.
     /// </summary>
     public class FamiliaTests : IClassFixture<ServidorEscuela>
     {
@@ -17,7 +17,7 @@ namespace ZalvoTra.Tests
             this.servidor = servidor;
         }
 
-        private const string Ingresar = "type editTextUsuario mperez\ntype editTextContrasena Aromos2026\ntap buttonIngresar\n";
+        private const string Ingresar = "type editTextUsuario mperez\ntype editTextContrasena Aromos2026\ntap buttonIngresar\ntap perdatbtncancelar\n";
 
         [Fact]
         public void RetiroDeAlumnos_MuestraSolicitudesYAutorizadosYFiltraPorEstado()
@@ -27,6 +27,8 @@ namespace ZalvoTra.Tests
 tap ""Retiro de alumnos""
 expect Aprobado | 2026-12-03 | 11:00 | 13:00 | Hora médica | María Soto Lagos | Madre | Control dental | Documento adjunto | certificado_dental.pdf
 expect Rechazado | 2026-11-20 | 15:00 | Sin regreso | Actividad deportiva | Rosa Lagos Mena | Abuela | Campeonato de fútbol
+tap ""certificado_dental.pdf""
+expect Schoolnet/certificado_dental.pdf typ=application/pdf
 tap imageView_estado
 expect #1 Aprobadas
 dialog item 1
@@ -145,6 +147,7 @@ expect Pedro Pérez Vidal | Padre | Familiar | Aprobado
 tap ""Datos personales""
 expect Dirección | Los Aromos 123
 expect Rosa Lagos | Abuelo(a) | +56977778888
+expect ¿Apto para deporte? | No apto para deporte
 tap fab1
 tap fab2
 expect No hay cambios que enviar.
@@ -167,6 +170,11 @@ type et_dp_new_treatment Antihistamínico diario
 tap fab2
 dialog positive
 expect Tus datos personales están completos.
+dialog positive
+expect Dirección | Los Aromos 456 | Editar | Los Aromos 456
+tap fab1
+tap fab2
+expect No hay cambios que enviar.
 ");
 
             // Lo enviado vuelve del servidor al abrir la sección otra vez; sin conexión el cambio queda pendiente.
@@ -201,6 +209,29 @@ expect Tus datos personales están completos.
 ");
 
             telefono.Ejecutar("tap \"Datos personales\"\nexpect Ana Pérez | Tía | +56944445555\n");
+        }
+
+        [Fact]
+        public void DatosDeContacto_SePidenAlIniciar_ElCorreoEsObligatorioYElCelularQuedaEnElServidor()
+        {
+            const string ingreso = "type editTextUsuario csilva\ntype editTextContrasena Silva2026\ntap buttonIngresar\n";
+            using var telefono = new Telefono(servidor);
+            telefono.Ejecutar(ingreso + @"
+expect persdatempemail [EditText] ""carolina.vega@correo.example""
+expect TextCodPaisselector [TextView] "" +56""
+expect persdattellab [EditText] ""977778888""
+type persdatempemail
+tap perdatbtnenviar
+expect persdatempemail [EditText] """" error=""Campo obligatorio""
+type persdatempemail carolina.vega@correo.example
+type persdattellab 944443333
+tap perdatbtnenviar
+expect == ContainerActivity [Home
+");
+            // The next start does not ask again; another phone gets the mobile the server kept.
+            Assert.DoesNotContain("ActualizarDatosPersonales", telefono.Ejecutar("expect == ContainerActivity [Home\n"));
+            using var otro = new Telefono(servidor);
+            otro.Ejecutar(ingreso + "expect persdattellab [EditText] \"944443333\"\n");
         }
 
         [Fact]

@@ -20,8 +20,8 @@ namespace ZalvoTra.Tests
             this.servidor = servidor;
         }
 
-        private const string LoginMperez = "type editTextUsuario mperez\ntype editTextContrasena Aromos2026\ntap buttonIngresar\nexpect Tomás Pérez Soto\n";
-        private const string LoginLrojas = "type editTextUsuario lrojas\ntype editTextContrasena Rojas2026\ntap buttonIngresar\nexpect Diego Rojas\n";
+        private const string LoginMperez = "type editTextUsuario mperez\ntype editTextContrasena Aromos2026\ntap buttonIngresar\ntap perdatbtncancelar\nexpect Tomás Pérez Soto\n";
+        private const string LoginLrojas = "type editTextUsuario lrojas\ntype editTextContrasena Rojas2026\ntap buttonIngresar\ntap perdatbtncancelar\nexpect Diego Rojas\n";
 
         [Fact]
         public void Cobranza_IntroduccionResumenAvisosPagosYDocumentos_ElAvisoSeDescargaEnPdf()

@@ -16,8 +16,9 @@ namespace ZalvoTra.Tests
             this.servidor = servidor;
         }
 
+        /// <summary>Logs in; a guardian's start then asks to confirm e-mail and mobile (A36), which these tests dismiss.</summary>
         private static string Ingresar(string usuario, string contrasena) =>
-            $"type editTextUsuario {usuario}\ntype editTextContrasena {contrasena}\ntap buttonIngresar\n";
+            $"type editTextUsuario {usuario}\ntype editTextContrasena {contrasena}\ntap buttonIngresar\n" + (usuario == "tperez" ? "" : "tap perdatbtncancelar\n");
 
         /// <summary>The last screen the host printed.</summary>
         private static string Ultima(string salida) => salida.Substring(salida.LastIndexOf("\n== "));
@@ -29,7 +30,7 @@ namespace ZalvoTra.Tests
         {
             using var telefono = new Telefono(servidor);
             string pantalla = telefono.Ejecutar(@"
-expect buttonIngresar
+expect editTextUsuario [EditText] """" hint=""Usuario""
 type editTextUsuario mperez
 tap buttonIngresar
 expect Campo obligatorio
@@ -38,6 +39,7 @@ tap buttonIngresar
 expect Usuario o contraseña incorrectos.
 type editTextContrasena Aromos2026
 tap buttonIngresar
+tap perdatbtncancelar
 expect == ContainerActivity [Home
 expect Tomás Pérez Soto | 8° Básico A
 expect Sofía Pérez Soto | 3° Básico B
@@ -70,13 +72,17 @@ expect ""Calificaciones""
         {
             servidor.Post("test/estado", "{\"login\": \"mperez\", \"codigo\": 6}");
             using var telefono = new Telefono(servidor);
-            telefono.Ejecutar("offline on\n" + Ingresar("mperez", "Aromos2026") + @"
+            telefono.Ejecutar(@"offline on
+type editTextUsuario mperez
+type editTextContrasena Aromos2026
+tap buttonIngresar
 expect Sin conexión a internet.
 offline off
 tap buttonIngresar
 expect Tu usuario está inactivo. Contacta al colegio.
 expect == Login
 tap buttonIngresar
+tap perdatbtncancelar
 expect Tomás Pérez Soto
 ");
         }
@@ -94,6 +100,7 @@ tap buttonGoogle
 expect No fue posible iniciar sesión con Google.
 google luis.rojas@gmail.com
 tap buttonGoogle
+tap perdatbtncancelar
 expect Diego Rojas Muñoz | 8° Básico A
 expect No hay actividades recientes.
 ");

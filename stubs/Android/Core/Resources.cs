@@ -103,7 +103,8 @@ namespace Android.Content.PM
 
     public class ResolveInfo : Java.Lang.Object { }
 
-    /// <summary>Package info comes from Properties/AndroidManifest.xml; no other app is installed, so intent queries find nothing.</summary>
+    /// <summary>Package info comes from Properties/AndroidManifest.xml; an intent for another app (which the host records) finds one
+    /// activity, as on a phone with a viewer, and no link resolves to another app.</summary>
     public class PackageManager : Java.Lang.Object
     {
         internal static readonly PackageManager Instance = new();
@@ -115,8 +116,8 @@ namespace Android.Content.PM
             return new PackageInfo { VersionName = (string)m?.Attribute(ResTable.A + "versionName") ?? "1.0" };
         }
         public PackageInfo GetPackageInfo(string packageName, int flags) => GetPackageInfo(packageName, (PackageInfoFlags)flags);
-        public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) => new List<ResolveInfo>();
-        public IList<ResolveInfo> QueryIntentActivities(Intent intent, int flags) => new List<ResolveInfo>();
+        public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) => intent.target == null && intent.Action != null ? new List<ResolveInfo> { new ResolveInfo() } : new List<ResolveInfo>();
+        public IList<ResolveInfo> QueryIntentActivities(Intent intent, int flags) => QueryIntentActivities(intent, (PackageInfoFlags)flags);
         public ResolveInfo ResolveActivity(Intent intent, PackageInfoFlags flags) => null;
         public ResolveInfo ResolveActivity(Intent intent, int flags) => null;
     }

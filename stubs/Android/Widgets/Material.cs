@@ -145,6 +145,8 @@ namespace Google.Android.Material.Tabs
             public void Select() => parent.Select(this);
             public Tab SetText(string text) { Text = text; return this; }
             public Tab SetCustomView(View view) { CustomView = view; return this; }
+            public Java.Lang.Object Tag { get; private set; }
+            public Tab SetTag(Java.Lang.Object tag) { Tag = tag; return this; }
         }
         public interface IOnTabSelectedListener : IJavaObject
         {
