@@ -8,7 +8,7 @@ namespace ZalvoTra.Tests
     /// </summary>
     public class ConfiguracionTests : IClassFixture<ServidorEscuela>
     {
-        private const string Ingreso = "type editTextUsuario mperez\ntype editTextContrasena Aromos2026\ntap buttonIngresar\nexpect Tomás Pérez Soto\n";
+        private const string Ingreso = "type editTextUsuario mperez\ntype editTextContrasena Aromos2026\ntap buttonIngresar\ntap perdatbtncancelar\nexpect Tomás Pérez Soto\n";
 
         private readonly ServidorEscuela servidor;
 
@@ -50,10 +50,12 @@ tap idiomasLabel
 dialog item 6
 expect idiomasLabel [TextView] ""English (UK)""
 expect editTextUsuario [EditText] ""mperez""
+expect buttonIngresar [Button] ""Sign in""
 type editTextContrasena Aromos2026
 tap buttonIngresar
-expect #0 Nuevo evento en la agenda de Tomás | Prueba de Matemática
-tap ""Configuración""
+tap perdatbtncancelar
+expect #0 New agenda event for Tomás | Prueba de Matemática
+tap ""Settings""
 expect idiomasLabel [TextView] ""English (UK)""
 tap idiomasLabel
 dialog item 0

@@ -45,7 +45,7 @@ namespace Java.Util
         public Locale(string language) : this(language, "") { }
         public Locale(string language, string country) { Language = language ?? ""; Country = country ?? ""; }
         public string Language { get; }
-        string Country { get; }
+        internal string Country { get; }
         internal CultureInfo Culture { get { try { return new CultureInfo(Country == "" ? Language : Language + "-" + Country); } catch (CultureNotFoundException) { return CultureInfo.InvariantCulture; } } }
         public string DisplayName => Culture.DisplayName;
         public static Locale Default

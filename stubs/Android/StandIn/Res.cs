@@ -10,7 +10,8 @@ using System.Xml.Linq;
 
 namespace StandIn;
 
-/// <summary>Id tables from the assembly marked [ResourceDesigner(IsApplication=true)]; values/ XML; layout, menu, drawable files.</summary>
+/// <summary>Id tables from the assembly marked [ResourceDesigner(IsApplication=true)]; values/ XML (values-LANG[-rREGION]/ for the
+/// configuration's locale first, as Android resolves them); layout, menu, drawable files.</summary>
 internal static class ResTable
 {
     internal static readonly XNamespace A = "http://schemas.android.com/apk/res/android";
@@ -19,6 +20,8 @@ internal static class ResTable
     static readonly Dictionary<string, int> byName = new();
     static readonly Dictionary<string, string> values = new();
     static readonly Dictionary<string, string[]> arrays = new();
+    /// <summary>Strings and arrays of the locale folders, by folder ("values-en") and then "kind/name".</summary>
+    static readonly Dictionary<string, Dictionary<string, object>> localized = new();
     /// <summary>Values the host puts over the app's own (a run-time resource overlay), by "kind/name".</summary>
     internal static readonly Dictionary<string, string> overlay = new();
     static Assembly app;
@@ -40,18 +43,24 @@ internal static class ResTable
 
     static void Load(Assembly asm)
     {
-        app = asm; byId.Clear(); byName.Clear(); values.Clear(); arrays.Clear();
+        app = asm; byId.Clear(); byName.Clear(); values.Clear(); arrays.Clear(); localized.Clear();
         Reflect(typeof(Android.Resource), "android:");
         var attr = asm.GetCustomAttribute<Android.Runtime.ResourceDesignerAttribute>();
         var root = attr == null ? null : asm.GetType(attr.FullName);
         if (root != null) Reflect(root, "");
-        foreach (var file in asm.GetManifestResourceNames().Where(f => f.StartsWith("Resources/values/") && f.EndsWith(".xml")).OrderBy(f => f, StringComparer.Ordinal))
+        foreach (var file in asm.GetManifestResourceNames().Where(f => f.StartsWith("Resources/values") && f.EndsWith(".xml")).OrderBy(f => f, StringComparer.Ordinal))
                 foreach (var e in XDocument.Load(asm.GetManifestResourceStream(file)).Root.Elements())
                 {
-                    string name = (string)e.Attribute("name"), kind = e.Name.LocalName;
+                    string name = (string)e.Attribute("name"), kind = e.Name.LocalName, folder = file.Split('/')[1];
                     if (name == null) continue;
                     if (kind == "item") kind = (string)e.Attribute("type") ?? "";
-                    if (kind.EndsWith("array")) arrays[name] = e.Elements("item").Select(i => Unescape(Inner(i))).ToArray();
+                    if (folder != "values")
+                    {
+                        if (!localized.TryGetValue(folder, out var l)) localized[folder] = l = new();
+                        if (kind == "string") l["string/" + name] = Unescape(Inner(e));
+                        else if (kind.EndsWith("array")) l["array/" + name] = e.Elements("item").Select(i => Unescape(Inner(i))).ToArray();
+                    }
+                    else if (kind.EndsWith("array")) arrays[name] = e.Elements("item").Select(i => Unescape(Inner(i))).ToArray();
                     else if (kind != "style" && kind != "declare-styleable" && kind != "public") values[(kind == "string" ? "string" : kind) + "/" + name] = kind == "string" ? Unescape(Inner(e)) : e.Value.Trim();
                 }
     }
@@ -109,11 +118,22 @@ internal static class ResTable
     {
         var (k, n) = Entry(id);
         if (n == null || k != kind) throw new Android.Content.Res.Resources.NotFoundException($"Resource ID #0x{id:x}");
-        return overlay.TryGetValue(kind + "/" + n, out var v) || values.TryGetValue(kind + "/" + n, out v) ? v : null;
+        if (overlay.TryGetValue(kind + "/" + n, out var v)) return v;
+        return Localized(kind + "/" + n) as string ?? (values.TryGetValue(kind + "/" + n, out v) ? v : null);
+    }
+
+    /// <summary>The entry in the first locale folder that has it: values-LANG-rREGION, then values-LANG (Hebrew is "iw" there).</summary>
+    static object Localized(string key)
+    {
+        var locale = Android.Content.Res.Resources.App.Configuration.Locale;
+        string lang = locale.Language == "he" ? "iw" : locale.Language;
+        foreach (var folder in new[] { $"values-{lang}-r{locale.Country}", "values-" + lang })
+            if (localized.TryGetValue(folder, out var l) && l.TryGetValue(key, out var v)) return v;
+        return null;
     }
 
     internal static string String(int id) => Value("string", id) ?? throw new Android.Content.Res.Resources.NotFoundException($"String resource ID #0x{id:x}");
-    internal static string[] StringArray(int id) { var (k, n) = Entry(id); return n != null && arrays.TryGetValue(n, out var a) ? a.Select(Text).ToArray() : throw new Android.Content.Res.Resources.NotFoundException($"Array resource ID #0x{id:x}"); }
+    internal static string[] StringArray(int id) { var (k, n) = Entry(id); return n != null && (Localized("array/" + n) as string[] ?? (arrays.TryGetValue(n, out var a) ? a : null)) is string[] items ? items.Select(Text).ToArray() : throw new Android.Content.Res.Resources.NotFoundException($"Array resource ID #0x{id:x}"); }
 
     /// <summary>Literal text, or a "@string/x" reference resolved.</summary>
     internal static string Text(string s) => s != null && s.StartsWith("@string/") ? String(Ref(s)) : s != null && s.StartsWith("@") ? s : s == null ? null : Unescape(s);
