@@ -66,10 +66,16 @@ namespace ZalvoTra.Tests
             return Path.Combine(raiz + "/" + proyecto + bin, dll);
         }
 
+        /// <summary>The day of data.json: the server and the host run on a clock that starts there when the tests start.</summary>
+        internal static readonly DateTime Dia = new DateTime(2026, 12, 14, 12, 0, 0);
+        static readonly Stopwatch reloj = Stopwatch.StartNew();
+
+        /// <summary>Runs a built program under faketime on the data's day (real monotonic time); the test runner keeps the real clock.</summary>
         internal static ProcessStartInfo Dotnet(string dll, params string[] argumentos)
         {
-            var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
-            info.ArgumentList.Add(dll);
+            var info = new ProcessStartInfo("faketime") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+            foreach (var a in new[] { "-m", "--exclude-monotonic", "-f", "@" + (Dia + reloj.Elapsed).ToString("yyyy-MM-dd HH:mm:ss"), "dotnet", dll })
+                info.ArgumentList.Add(a);
             foreach (var a in argumentos)
                 info.ArgumentList.Add(a);
             return info;

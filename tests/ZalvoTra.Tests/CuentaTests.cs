@@ -173,7 +173,7 @@ expect mensajeNotificacion [TextView] ""Reunión el jueves""
 
             // Three weeks go by: the first use the app recorded moves back.
             string realm = Path.Combine(telefono.Datos, "default.realm");
-            string hace3Semanas = DateTime.Now.AddDays(-21).ToString("yyyyMMddHHmmss");
+            string hace3Semanas = ServidorEscuela.Dia.AddDays(-21).ToString("yyyyMMddHHmmss");
             File.WriteAllText(realm, Regex.Replace(File.ReadAllText(realm), "(\"DTS_INIT_VALORACION\",\"Valor_Variable\":\")\\d+", "${1}" + hace3Semanas));
 
             telefono.Ejecutar(@"

@@ -10,7 +10,7 @@ namespace ZalvoTra.Tests
     public class FamiliaTests : IClassFixture<ServidorEscuela>
     {
         private readonly ServidorEscuela servidor;
-        private static readonly string Hoy = DateTime.Today.ToString("yyyy-MM-dd");
+        private static readonly string Hoy = ServidorEscuela.Dia.ToString("yyyy-MM-dd");
 
         public FamiliaTests(ServidorEscuela servidor)
         {
