@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -70,12 +71,18 @@ namespace ZalvoTra.Tests
         internal static readonly DateTime Dia = new DateTime(2026, 12, 14, 12, 0, 0);
         static readonly Stopwatch reloj = Stopwatch.StartNew();
 
-        /// <summary>Runs a built program under faketime on the data's day (real monotonic time); the test runner keeps the real clock.</summary>
+        /// <summary>Debian's libfaketime (package faketime), preloaded without its wrapper, whose semaphores outlive a killed process.</summary>
+        static readonly string libfaketime = Directory.GetDirectories("/usr/lib").Select(d => Path.Combine(d, "faketime", "libfaketimeMT.so.1")).FirstOrDefault(File.Exists)
+            ?? throw new InvalidOperationException("libfaketimeMT.so.1 no está instalada (paquete faketime)");
+
+        /// <summary>Runs a built program under libfaketime on the data's day (real monotonic time); the test runner keeps the real clock.</summary>
         internal static ProcessStartInfo Dotnet(string dll, params string[] argumentos)
         {
-            var info = new ProcessStartInfo("faketime") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
-            foreach (var a in new[] { "-m", "--exclude-monotonic", "-f", "@" + (Dia + reloj.Elapsed).ToString("yyyy-MM-dd HH:mm:ss"), "dotnet", dll })
-                info.ArgumentList.Add(a);
+            var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+            info.Environment["LD_PRELOAD"] = libfaketime;
+            info.Environment["FAKETIME"] = "@" + (Dia + reloj.Elapsed).ToString("yyyy-MM-dd HH:mm:ss");
+            info.Environment["FAKETIME_DONT_FAKE_MONOTONIC"] = "1";
+            info.ArgumentList.Add(dll);
             foreach (var a in argumentos)
                 info.ArgumentList.Add(a);
             return info;

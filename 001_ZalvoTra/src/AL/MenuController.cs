@@ -152,6 +152,8 @@ namespace ZalvoTra.AL
                 //Modulos que cambian de visibilidad
                 bool visibilitychange = false;
                 Accion menuAction = ManejadorDeErrores.Instance.ProcesarEstado(estado);
+                // The tables are emptied and filled again under the database's lock, so a screen reading them on another thread never finds them empty.
+                lock (SNMobileDatabase.getInstance().getLocker())
                 if (menuAction.Procesar)
                 {
                     JObject contenido = (JObject)response.GetValue("contenido");
