@@ -158,11 +158,11 @@ namespace ZalvoTra.AL
                             if (response.ContainsKey("contenido"))
                             {
 
-                                var contentObj = (JObject)response.GetValue("contenido");
+                                var contentObj = response.GetValue("contenido") as JObject;
 
-                                // A JSON null under "contenido" would not cast to JObject, so this
-                                // is reached only for an object.
-                                if (contentObj.Type != JTokenType.Null)
+                                // A JSON null under "contenido" is not a JObject and gives null, so
+                                // this is reached only for an object.
+                                if (contentObj != null)
                                 {
 
                                     var secCtrl = new SeccionesController();
