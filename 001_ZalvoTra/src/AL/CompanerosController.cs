@@ -104,6 +104,7 @@ namespace ZalvoTra.AL
                         // All stored classmates are cleared before inserting, so the table holds
                         // only the latest download for every pupil. A failure partway leaves it
                         // partly filled.
+                        companerosDao = new CompanerosDAO();
                         companerosDao.deleteAll();
 
                         // Each entry of "datos" is one pupil with its own classmates and config. A
@@ -203,6 +204,7 @@ namespace ZalvoTra.AL
                     defaultReturn = new Companeros(jodatos);
                     // The fetched classmate is stored as well as returned, so a later
                     // getCompaneroById can find it offline.
+                    companerosDao = new CompanerosDAO();
                     companerosDao.insert(defaultReturn);
                 }
             }
