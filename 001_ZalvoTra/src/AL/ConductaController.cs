@@ -95,8 +95,8 @@ namespace ZalvoTra.AL
                             // content leaves the previous local data in place.
                             if (!joResponse.ContainsKey("contenido")) return accion;
 
+                            if (joResponse.GetValue("contenido").Type == JTokenType.Null) return accion;
                             JObject contenido = (JObject)joResponse.GetValue("contenido");
-                            if (contenido.Type == JTokenType.Null) return accion;
 
                             SeccionesController seccionesController = new SeccionesController();
                             // The section's last-update time is written before the tables are
