@@ -275,11 +275,13 @@ namespace ZalvoTra.AL
 					int idPersona = actual.GetIdPersona ();
 					string codigoPais = actual.CodigoPais;
 					JArray generic = utils.getGenericToken (rol, codigoPais, idPersona.ToString ());
-					// Returns the server's estado.codigo. The initial value 2 is returned only if
-					// this assignment is never reached without an exception.
-					estado = (int)(await conn.PostToAPIAsync (contenido, Connection2.cambiocontrasena_url, false, generic))
-						.Value<JObject> ("estado")
-						.GetValue ("codigo");
+					// Returns the server's estado.codigo. The initial value 2 is returned when the
+					// response or its estado object is missing.
+					JObject respuestaCambio = await conn.PostToAPIAsync (contenido, Connection2.cambiocontrasena_url, false, generic);
+					JObject estadoJson = respuestaCambio != null ? respuestaCambio.Value<JObject> ("estado") : null;
+					if (estadoJson != null) {
+						estado = (int)estadoJson.GetValue ("codigo");
+					}
 				} catch (DataLayerException dle) {
 					throw;
 				}
@@ -310,6 +312,9 @@ namespace ZalvoTra.AL
 					body.Add ("clavenueva1", new_password);
 					body.Add ("clavenueva2", new_password);
 					JObject jsonresponse = await conn.PostToAPIAsync (body, Connection2.login_cambiar_contrasena_EF, false, generic);
+					if (jsonresponse == null) {
+						throw new DataLayerException ("", 4);
+					}
 					// This endpoint's code is read from the top level of the response, not from an
 					// estado object.
 					int codigo_int = (int)jsonresponse ["codigo"];
@@ -426,8 +431,8 @@ namespace ZalvoTra.AL
 
 		public void newDatabase ()
 		{
-			// Everything shares one try block, so if token removal throws, the database is not
-			// recreated and the controllers are not reset. Errors are swallowed silently.
+			// Token removal has its own try block, so if it throws, the database is still
+			// recreated and the controllers are reset. Errors are swallowed silently.
 			try {
 				var token = utils.GetDeviceToken ();
 				var actual = getSession ();
@@ -444,6 +449,9 @@ namespace ZalvoTra.AL
 				JArray generic = utils.getGenericToken (rol, codigoPais, idPersona.ToString ());
 
 				conn.PostToAPI (body, Connection2.borrarToken_url, false,generic);
+			} catch (Exception e) {
+			}
+			try {
 				using (var scope = AppContainer.Container.BeginLifetimeScope ()) {
 					ISQLite sqlite = AppContainer.Container.Resolve<ISQLite> ();
 					sqlite.ClearUserDocuments ();
