@@ -73,10 +73,7 @@ namespace ZalvoTra.AL
 
         public List<ConfigVisualizacionNoticias> getConfigs()
         {
-            noticiasDao = new NoticiasDao();
-            var lista = noticiasDao.GetConfigs();
-            noticiasDao = null;
-            return lista;
+            return new NoticiasDao().GetConfigs();
         }
     }
 }
