@@ -48,7 +48,7 @@ namespace ZalvoTra
 
         /// <summary>
         /// UuidActividadEscolar is not set here; the caller must assign it before storing.
-        /// FechaAtrasosFecha is not read either and stays null. Every bool cast throws if its key
+        /// Every bool cast throws if its key
         /// is missing or null. "nombre_alumnos" and "links" are kept as raw JSON text via ToString,
         /// and calling ToString on a missing key throws NullReferenceException.
         /// </summary>
@@ -78,6 +78,7 @@ namespace ZalvoTra
             FechaLimiteHora = (string)json["fecha_limite_hora"];
             Atrasos = (bool)json["atrasos"];
             FechaAtrasos = (string)json["fecha_atrasos"];
+            FechaAtrasosFecha = (string)json["fecha_atrasos_fecha"];
             FechaAtrasosHora = (string)json["fecha_atrasos_hora"];
             Revision = (bool)json["revision"];
             DentroFechaLimite = (bool)json["dentro_fecha_limite"];
