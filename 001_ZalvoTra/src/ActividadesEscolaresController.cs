@@ -625,7 +625,7 @@ namespace ZalvoTra
 
             if (alumnos != null && alumnos.Count > 0)
             {
-                if (idAlumnoSeleccionado != -1 && idAlumnoSeleccionado != -2)
+                if (idAlumnoSeleccionado != -1 && idAlumnoSeleccionado != -2 && alumno != null)
                 {
                     alumno = alumnos.Find(x => x.Id == idAlumnoSeleccionado);
                     alumno = alumnos.Find(x => x.Id == idAlumnoSeleccionado);
@@ -992,7 +992,7 @@ namespace ZalvoTra
             string functionName = "eliminarArchivoAdjuntoRevision";
             try
             {
-                await Task.Run<bool>(() =>
+                bool eliminado = await Task.Run<bool>(() =>
                 {
                     if (!tokenValid(functionName))
                         return false;
@@ -1032,9 +1032,9 @@ namespace ZalvoTra
                         return false;
                     }
                 });
-                // The inner result is ignored, so true is returned even when the deletion failed
-                // or the device was offline.
-                return true;
+                // The inner result is returned, so false means the deletion failed or the device
+                // was offline.
+                return eliminado;
             }
             catch (Exception ex)
             {
@@ -1085,7 +1085,7 @@ namespace ZalvoTra
             string functionName = "SubirActividad::";
             try
             {
-                await Task.Run<bool>(() =>
+                bool enviado = await Task.Run<bool>(() =>
                 {
                     if (!tokenValid(functionName))
                         return false;
@@ -1126,8 +1126,8 @@ namespace ZalvoTra
                         return false;
                     }
                 });
-                // The inner result is ignored here too; true means only that no exception got out.
-                return true;
+                // The inner result is returned here too; true means the server accepted it.
+                return enviado;
             }
             catch(Exception ex)
             {

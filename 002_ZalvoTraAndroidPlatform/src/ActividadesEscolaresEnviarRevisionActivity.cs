@@ -184,7 +184,7 @@ namespace ZalvoTra.AndroidPlatform
                             // Removal goes in this order: the attachment itself, then the
                             // student's entry, then a reload of the detail, so the list reads
                             // fresh data.
-                            await _actividadesEscolaresController.eliminarArchivoAdjuntoRevision(adjunto.UuidAdjuntosPropios, _uuidAlumno);
+                            bool eliminado = await _actividadesEscolaresController.eliminarArchivoAdjuntoRevision(adjunto.UuidAdjuntosPropios, _uuidAlumno);
 
                             await _actividadesEscolaresController.deleteAdjEntregaSN4Revision(_uuidAlumno);
 
@@ -197,7 +197,8 @@ namespace ZalvoTra.AndroidPlatform
                             _adapter.SetAdjuntos(_actividadesEscolaresController.ObtenerAdjuntosPropiosActividadesEscolaresDetalle(_uuidEntregable));
                             _adapter.NotifyDataSetChanged();
 
-                            Toast.MakeText(this, GetString(Resource.String.ajuntorEliminado), ToastLength.Short).Show();
+                            if (eliminado)
+                                Toast.MakeText(this, GetString(Resource.String.ajuntorEliminado), ToastLength.Short).Show();
 
                         });
                     });
