@@ -97,10 +97,10 @@ namespace ZalvoTra
             // otherwise the status is returned with nothing touched.
             if (estado.Procesar)
             {
-                JObject result = (JObject)contenido.GetValue("contenido");
+                JObject result = contenido.GetValue("contenido") as JObject;
                 // A null "contenido" is checked here, before the last-update stamp is written and
                 // the events are deleted, so the stored agenda survives an empty reply.
-                if (result.Type == JTokenType.Null)
+                if (result == null)
                 {
                     return error;
                 }
@@ -448,20 +448,21 @@ namespace ZalvoTra
         {
             int idAlumnoSeleccionado = vs.GetInt(vs.AGENDA_ID_ALUMNO, -1);
             // The id -1 is the default when nothing is stored. If no student matches, Find returns
-            // null and the next line throws.
+            // null and the first published student is picked below.
             var alumno = alumnos.Find(x => x.Id == idAlumnoSeleccionado);
             // A student with Id -2 is returned without checking the grade config.
-            if (alumno.Id == -2)
+            if (alumno != null && alumno.Id == -2)
             {
                 return alumno;
             }
-            // getConfig returns null for a grade with no stored config, which throws here.
-            if (getConfig(alumno.NivelNumero).Publicar == 0)
+            // getConfig returns null for a grade with no stored config, which counts as published,
+            // as on the agenda screen.
+            if (alumno == null || getConfig(alumno.NivelNumero)?.Publicar == 0)
             {
                 for (int i = 0; i < alumnos.Count; i++)
                 {
                     alumno = alumnos[i];
-                    if (getConfig(alumno.NivelNumero).Publicar == 1)
+                    if (getConfig(alumno.NivelNumero)?.Publicar == 1)
                     {
                         vs.PutInt(vs.AGENDA_ID_ALUMNO, alumno.Id);
                         return alumno;
