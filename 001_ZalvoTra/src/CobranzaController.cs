@@ -439,10 +439,9 @@ namespace ZalvoTra
 			{
                 if (ConfigVisualizacionCobranza.Publicar == 1 || ConfigVisualizacionPagos.Publicar == 1)
 				{
-					// Only the advice visibility setting is checked here. If only payments are
-					// published, access still depends on Tipo 1 with ApoCuenta 1, or on the advice
-					// config's academic flag.
-					if (user.Tipo == 1 && relFam.ApoCuenta == 1 || relFam.ApoAcademico == 1 && ConfigVisualizacionCobranza.VisibleApoAcademico == 1 && relFam.CantFam >= 1) 
+					// The section is shown when the advices or the payments tab is visible, each
+					// judged by its own config's publish and academic-guardian settings.
+					if (ShowAdvices || ShowPaid) 
 					{
 						return true;
 					}
