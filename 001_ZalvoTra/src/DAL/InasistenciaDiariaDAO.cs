@@ -21,8 +21,7 @@ namespace ZalvoTra.DAL
 
 		//INSERT
 		public int insert(InasistenciaDiaria inasistencia){
-			// Insert, delete and deleteAll hold the shared locker; the reads below run on the
-			// connection without taking it.
+			// Insert, delete, deleteAll and the reads below all hold the shared locker.
 			lock (locker) { 
 				return conn.InsertOrReplace(inasistencia);
 			}
@@ -51,17 +50,23 @@ namespace ZalvoTra.DAL
 		//SELECT BY ALUMNO ID
 		public List<InasistenciaDiaria> getXIdalumno(int idalumno){
 			// Newest Fecha first; an unknown pupil gives an empty list.
-			return conn.Table<InasistenciaDiaria>().Where(i => i.IdAlumno == idalumno).OrderByDescending (i => i.Fecha).ToList();
+			lock (locker) {
+				return conn.Table<InasistenciaDiaria>().Where(i => i.IdAlumno == idalumno).OrderByDescending (i => i.Fecha).ToList();
+			}
 		}
 
 		//SELECT ALL
 		public List<InasistenciaDiaria> getAll(){
-			return conn.Table<InasistenciaDiaria> ().ToList();
+			lock (locker) {
+				return conn.Table<InasistenciaDiaria> ().ToList();
+			}
 		}
 
 		public InasistenciaDiaria getInasistenciaDiariaXid(int id){
 			// Throws when no row has this id, rather than returning null.
-			return  conn.Get<InasistenciaDiaria> (id);
+			lock (locker) {
+				return  conn.Get<InasistenciaDiaria> (id);
+			}
 		}
 	}
 }
