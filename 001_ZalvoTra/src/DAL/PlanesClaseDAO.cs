@@ -266,8 +266,8 @@ namespace ZalvoTra.DAL
             lock (locker)
             {
                 // Reads the first config row only. FirstOrDefault gives null on an empty table, so
-                // this throws NullReferenceException there.
-                return (this.conn.Table<ConfigPlanes>().FirstOrDefault().solo_adjuntos_y_referencias);
+                // this returns 0 there.
+                return (this.conn.Table<ConfigPlanes>().FirstOrDefault()?.solo_adjuntos_y_referencias ?? 0);
             }
 
         }
