@@ -295,8 +295,8 @@ namespace ZalvoTra.DAL
         /// Rebuilds the schema on the account-switch connection. It closes the current connection,
         /// waits, reopens through GetConnectionCambioCuenta, and creates every table inside one
         /// transaction. The singleton instance is left as it was, and it shares the new connection
-        /// through the static field. Any exception is caught below and the method returns without
-        /// reporting it, so callers cannot tell whether the tables exist.
+        /// through the static field. Any exception is passed on to the caller, so callers can tell
+        /// whether the tables exist.
         /// </summary>
         public static void createDatabase()
         {
@@ -305,7 +305,7 @@ namespace ZalvoTra.DAL
                 var _database = scope.Resolve<ISQLite>();
                 // If no ISQLite resolves, _connection keeps its previous value, and that older
                 // connection is the one closed below. _database stays null, so the later
-                // GetConnectionCambioCuenta call throws and the catch absorbs it.
+                // GetConnectionCambioCuenta call throws and the exception reaches the caller.
                 if (_database != null)
                 {
                     // Opens a regular connection only to close it straight away, so the reopen
@@ -476,7 +476,7 @@ namespace ZalvoTra.DAL
                 }
                 catch (Exception ex)
                 {
-
+                    throw;
                 }
 
             }
@@ -485,8 +485,8 @@ namespace ZalvoTra.DAL
         /// <summary>
         /// Drops EventoAgenda, then runs the full CreateTable list on a fresh regular connection.
         /// CreateTable adds new columns to the other tables and keeps their rows. EventoAgenda
-        /// loses all its rows and is rebuilt from the current model. Errors are caught and not
-        /// reported.
+        /// loses all its rows and is rebuilt from the current model. Errors are passed on to the
+        /// caller.
         /// </summary>
         public static void updateDatabase()
         {
@@ -670,6 +670,7 @@ namespace ZalvoTra.DAL
                 }
                 catch (Exception ex)
                 {
+                    throw;
                 }
 
             }
@@ -677,8 +678,8 @@ namespace ZalvoTra.DAL
 
         /// <summary>
         /// Clears all sync state by dropping and recreating SeccionSync, which leaves the table
-        /// empty with the current columns. No other table is touched. Errors are caught and not
-        /// reported.
+        /// empty with the current columns. No other table is touched. Errors are passed on to the
+        /// caller.
         /// </summary>
         public static void resetSeccionesSync()
         {
@@ -713,6 +714,7 @@ namespace ZalvoTra.DAL
                 }
                 catch (Exception ex)
                 {
+                    throw;
                 }
             }
         }
@@ -722,7 +724,7 @@ namespace ZalvoTra.DAL
         /// Drops every table in one transaction. It does not recreate them and does not clear the
         /// singleton. A cached instance stays set, so getInstance will not recreate the tables.
         /// createDatabase or updateDatabase must run before the tables are used again, or
-        /// deleteInstance followed by getInstance. Errors are caught and not reported.
+        /// deleteInstance followed by getInstance. Errors are passed on to the caller.
         /// </summary>
         public static void deleteTables()
         {
@@ -887,13 +889,14 @@ namespace ZalvoTra.DAL
                 }
                 catch (Exception ex)
                 {
+                    throw;
                 }
             }
         }
         /// <summary>
         /// An instance method, but it acts on the static shared connection and replaces it, just
         /// like the static methods. It empties ExtracurricularesActividad by dropping and
-        /// recreating it with the current columns. Errors are caught and not reported.
+        /// recreating it with the current columns. Errors are passed on to the caller.
         /// </summary>
         public void recreateExtActivitiesTable()
         {
@@ -927,6 +930,7 @@ namespace ZalvoTra.DAL
                 }
                 catch (Exception ex)
                 {
+                    throw;
                 }
             }
         }
