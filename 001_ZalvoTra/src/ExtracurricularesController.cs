@@ -257,7 +257,7 @@ namespace ZalvoTra
             }
             for (var i = 0; i < alumnos.Count; i++)
             {
-                alumnoSeleccionado = alumnos[i];
+                alumnoSeleccionado = alumnoSeleccionado ?? alumnos[i];
                 vs.PutInt(vs.ID_ALUMNO, alumnoSeleccionado.Id);
                 return alumnoSeleccionado;
             }
