@@ -208,8 +208,8 @@ namespace ZalvoTra
 				alumnoSeleccionado = alumnos.Find (x => x.Id == idAlumnoSeleccionado);
 			}
 
-			// Throws if the selected student is not in the list or has no config for its level.
-			if (getConfig (alumnoSeleccionado.NivelNumero).Publicar == 0)
+			// Throws if the selected student has no config for its level.
+			if (alumnoSeleccionado == null || getConfig (alumnoSeleccionado.NivelNumero).Publicar == 0)
 			{
 				// Picks the first student whose level publishes and saves it as the new selection;
 				// returns null if none do.
