@@ -83,7 +83,9 @@ namespace ZalvoTra
                     return a;
                 if (!result.ContainsKey("estado"))
                     return a;
-                JObject estado = (JObject)result.GetValue("estado");
+                JObject estado = result.GetValue("estado") as JObject;
+                if (estado == null)
+                    return a;
                 // When estado says not to process, that result is returned before any local data
                 // is touched.
                 Accion res = ManejadorDeErrores.Instance.ProcesarEstado(estado);
@@ -95,8 +97,8 @@ namespace ZalvoTra
                 {
                     return a;
                 }
-                JObject content = (JObject)result.GetValue("contenido");
-                if (content.Type == JTokenType.Null)
+                JObject content = result.GetValue("contenido") as JObject;
+                if (content == null)
                     return a;
                 SeccionesController c = new SeccionesController();
                 // The update time is stamped before the lists are read, so it is set even when the
@@ -257,7 +259,7 @@ namespace ZalvoTra
         public override bool mostrarSeccion(bool isEFFM)
         {
             List<ConfigVisualizacionInformes> configs = GetConfigs();
-            int idIntranet = user.IdIntranetColegio;
+            int idIntranet = this.user?.IdIntranetColegio ?? 0;
             // Publicar acts as a 0/1 flag per level. For example, levels with 0, 1 and 0 sum to 1,
             // so the section shows.
             if (configs.Sum(it => it.Publicar) > 0)
@@ -294,7 +296,8 @@ namespace ZalvoTra
         /// Picks the student to show: the stored selection, or the first student when the stored id
         /// is -1 or -2. If that student's level does not publish, the first student whose level
         /// publishes is saved as the new selection and returned. The result is null when none
-        /// qualifies. The selected student must be in the list, and every level needs a config row.
+        /// qualifies. A stored id missing from the list falls back to the first student, and every
+        /// level needs a config row.
         /// </summary>
         public Alumno getAlumnoSeleccionado()
         {
@@ -308,7 +311,12 @@ namespace ZalvoTra
             }
             else
             {
-                alumno = alumnos.Find(x => x.Id == idAlumnoSeleccionado);
+                alumno = alumnos.Find(x => x.Id == idAlumnoSeleccionado) ?? alumnos.FirstOrDefault();
+            }
+
+            if (alumno == null)
+            {
+                return null;
             }
 
             //Verifica que el alumno está publicado para ser visible, sino obtiene al primer alumno publicado
