@@ -347,9 +347,10 @@ namespace ZalvoTra
 
                     for (int j = 0; j < alumnos.Count; j++)
                     {
-                        // If the stored id matches no student, alumnoSeleccionado is null and this
-                        // line throws.
-                        vs.PutInt(vs.ID_ALUMNO, alumnoSeleccionado.Id);
+                        // If the stored id matches no student, alumnoSeleccionado is null and the
+                        // stored id is left as it is.
+                        if (alumnoSeleccionado != null)
+                            vs.PutInt(vs.ID_ALUMNO, alumnoSeleccionado.Id);
                     }
                 }
                 return true;
