@@ -91,7 +91,7 @@ namespace ZalvoTra
 			}
 			else
 			{
-				alumnoSeleccionado = alumnos.Find(x => x.Id == idAlumnoSeleccionado);
+				alumnoSeleccionado = alumnos.Find(x => x.Id == idAlumnoSeleccionado) ?? alumnos.FirstOrDefault();
 			}
 
 			if (GetConfig(alumnoSeleccionado.NivelNumero).Publicar == 0)
