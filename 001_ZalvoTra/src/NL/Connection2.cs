@@ -193,12 +193,12 @@ namespace ZalvoTra.NL{
 				pars.Add ("tk2", tkDataArray.ToString ());
 			}
 
-			// Values are concatenated without URL escaping and a trailing '&' is left. For
-			// example, {id:5} gives "?id=5&appversion=...&os=...&".
+			// Keys and values are URL-escaped and a trailing '&' is left. For example, {id:5}
+			// gives "?id=5&appversion=...&os=...&".
 			string url_full = "?";
 
 			foreach (KeyValuePair<string, string> keyValuePair in pars) {
-				url_full+= keyValuePair.Key + "=" + keyValuePair.Value + "&";
+				url_full+= Uri.EscapeDataString(keyValuePair.Key) + "=" + Uri.EscapeDataString(keyValuePair.Value ?? "") + "&";
 			}
 
 			// The full URL is used because urlBase is also the client BaseAddress. Service paths
@@ -310,7 +310,7 @@ namespace ZalvoTra.NL{
 									// it has, which gives the same values repeatedly.
 									foreach (var c in g)
 									{
-										if (g["location"]["lat"] != null)
+										if (g is JObject && g["location"] is JObject && g["location"]["lat"] != null)
 										{
 											cod.Latitud = (g["location"]["lat"]).ToString();
 											// Commas are replaced with dots so a culture that
