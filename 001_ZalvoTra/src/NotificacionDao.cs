@@ -71,7 +71,9 @@ namespace ZalvoTra
 			{
 				lock (locker)
 				{
-					// Plain Insert, so a duplicate key fails and yields -1.
+					// The table has no key, so a stored row with the same Id is deleted before the
+					// insert; the notification is then updated instead of duplicated.
+					conn.Execute("DELETE FROM Notificacion WHERE Id = ?", notificacion.Id);
 					return conn.Insert(notificacion);
 				}
 			}
@@ -84,8 +86,12 @@ namespace ZalvoTra
 		public List<Novedad> Get(){
 			//Obeteniendo fecha de filtro
 			string queryString = "select * from novedad n";
-			// Runs without taking the shared lock, unlike the other queries.
-			List<Novedad> ListNovedadHistorical = conn.Query<Novedad>(queryString);
+			// Runs under the shared lock, like the other queries.
+			List<Novedad> ListNovedadHistorical;
+			lock (locker)
+			{
+				ListNovedadHistorical = conn.Query<Novedad>(queryString);
+			}
 			VariablesSesionDAO v = new VariablesSesionDAO();
 			// Reference date comes from a server value in Unix seconds, converted to local time;
 			// news whose dts is older than one month before it is hidden.
@@ -118,8 +124,8 @@ namespace ZalvoTra
 				}
 				catch (Exception)
 				{
-					// A single unparseable dts empties the whole result, not just that entry.
-					return new List<Novedad>();
+					// An unparseable dts skips only that entry.
+					continue;
 				}
 			}
 

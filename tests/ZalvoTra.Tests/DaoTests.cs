@@ -7,8 +7,8 @@ using ZalvoTra.DAL;
 namespace ZalvoTra.Tests
 {
     /// <summary>
-    /// The DAOs written for the grades and cloud communications, on a temporary SQLite file opened through the
-    /// app's own container and ISQLite implementation.
+    /// The DAOs written for the grades and cloud communications, and the notifications' one, on a temporary
+    /// SQLite file opened through the app's own container and ISQLite implementation.
     /// </summary>
     public class DaoTests
     {
@@ -52,6 +52,19 @@ namespace ZalvoTra.Tests
             Assert.Equal(new[] { "u2", "u1" }, lista.ConvertAll(c => c.uuid_comunicacion));
             Assert.True(lista[1].leido);
             Assert.False(lista[0].leido);
+        }
+
+        [Fact]
+        public void Notificaciones_LaMismaDosVecesQuedaUnaVezConLoUltimo()
+        {
+            var dao = new NotificacionDao();
+            dao.deleteAllNotificaciones();
+            dao.InsertOrUpdateNotificacion(new Notificacion { Id = "n1", Mensaje = "Nueva nota" });
+            dao.InsertOrUpdateNotificacion(new Notificacion { Id = "n1", Mensaje = "Nota corregida" });
+
+            var lista = dao.getNotificaciones();
+            Assert.Single(lista);
+            Assert.Equal("Nota corregida", lista[0].Mensaje);
         }
     }
 }
