@@ -175,7 +175,7 @@ namespace ZalvoTra
                         }
 
                         // Config de observaciones
-                        var jsonConfigVisualizacionObservaciones = (JObject)contenido.SelectToken("config");
+                        var jsonConfigVisualizacionObservaciones = (JObject)objectItem.SelectToken("config");
                         if (jsonConfigVisualizacionObservaciones != null)
                         {
                             var cdao2 = new ConfigObservacionesDAO();
@@ -272,10 +272,14 @@ namespace ZalvoTra
             if (idAlumnoSeleccionado == -1 || idAlumnoSeleccionado == -2) {
                 alumno = alumnos.FirstOrDefault();
             } else {
-                alumno = alumnos.Find(x => x.Id == idAlumnoSeleccionado);
+                alumno = alumnos.Find(x => x.Id == idAlumnoSeleccionado) ?? alumnos.FirstOrDefault();
             }
 
-            // Fails if no child matches or the list is empty, or if the level has no config row.
+            if (alumno == null) {
+                return null;
+            }
+
+            // Fails if the level has no config row.
             var config = this.GetConfig(alumno.NivelNumero);
 
             if (config.Publicar == 0) {
