@@ -92,8 +92,8 @@ namespace ZalvoTra
             if (!json.ContainsKey("estado"))
                 return accion;
             //estado!
-            JObject estado = (JObject)json.GetValue("estado");
-            if (estado.Type == JTokenType.Null)
+            JObject estado = json.GetValue("estado") as JObject;
+            if (estado == null)
                 return accion;
             Accion resultado = ManejadorDeErrores.Instance.ProcesarEstado(estado);
             // Local data is replaced only when the estado is marked for processing; otherwise the
@@ -217,8 +217,8 @@ namespace ZalvoTra
                                     {
                                         if (asg.ContainsKey(CODIGO))
                                         {
-                                            JArray plnArr = (JArray)asg.GetValue(CODIGO);
-                                            if (asg.Type != JTokenType.Null)
+                                            JArray plnArr = asg.GetValue(CODIGO) as JArray;
+                                            if (plnArr != null)
                                             {
                                                 foreach (JObject pln in plnArr)
                                                 {
@@ -369,10 +369,10 @@ namespace ZalvoTra
                 seleccionado = alumnos.Find(x => x.Id == idAlumnoSeleccionado);
             }
 
-            // If the chosen student's level is not published, the first student whose level has
+            // If the chosen student is missing or its level is not published, the first student whose level has
             // Publicar exactly 1 is taken and saved back to the session. Null is returned if none
             // qualifies.
-            if (getConfig(seleccionado.NivelNumero).Publicar == 0)
+            if (seleccionado == null || getConfig(seleccionado.NivelNumero).Publicar == 0)
             {
                 for (int i = 0; i < alumnos.Count; i++)
                 {
@@ -411,7 +411,7 @@ namespace ZalvoTra
 
             // A Publicar value other than 0 keeps the current student, while the fallback accepts
             // only 1.
-            if (getConfig(seleccionado.NivelNumero).Publicar == 0) //si no tiene permiso en el colegio, muestro el primero que traiga datos
+            if (seleccionado == null || getConfig(seleccionado.NivelNumero).Publicar == 0) //si no tiene permiso en el colegio, muestro el primero que traiga datos
             {
                 for (int i = 0; i < alumnos.Count; i++)
                 {
