@@ -280,7 +280,12 @@ namespace ZalvoTra
             }
             else
             {
-                alumno = alumnos.Find(x => x.Id == idAlumnoSeleccionado);
+                alumno = alumnos.Find(x => x.Id == idAlumnoSeleccionado) ?? alumnos.FirstOrDefault();
+            }
+
+            if (alumno == null)
+            {
+                return null;
             }
 
             //Verifica que el alumno está publicado para ser visible, sino obtiene al primer alumno publicado
