@@ -73,7 +73,7 @@ namespace ZalvoTra
             // update can be traced back to this call.
             var functionName = "GetCargaInicialConfig::";
             tokenHeader = tokenFenbetorAPIController.getStringTokenJWT();
-            await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 conn = new Connection3(tokenHeader, "31");
                 if (CrossConnectivity.Current.IsConnected)
@@ -120,7 +120,6 @@ namespace ZalvoTra
                 }
                 return false;
             });
-            return false;
         }
 
         /// <summary>
@@ -134,7 +133,7 @@ namespace ZalvoTra
             try
             {
                 tokenHeader = tokenFenbetorAPIController.getStringTokenJWT();
-                await Task.Run(() =>
+                return await Task.Run(() =>
                 {
                     conn = new Connection3(tokenHeader, "26");
                     if (CrossConnectivity.Current.IsConnected)
@@ -226,7 +225,6 @@ namespace ZalvoTra
             {
                 return false;
             }
-            return false;
         }
 
         /// <summary>
@@ -238,7 +236,7 @@ namespace ZalvoTra
         {
             var functionName = "GetAutorizadosAlumno::";
             tokenHeader = tokenFenbetorAPIController.getStringTokenJWT();
-            await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 conn = new Connection3(tokenHeader, "26");
                 if (CrossConnectivity.Current.IsConnected)
@@ -348,7 +346,6 @@ namespace ZalvoTra
                 }
                 return false;
             });
-            return false;
         }
         #endregion
 
@@ -655,7 +652,7 @@ namespace ZalvoTra
         {
             var functionName = "GetMotivos::";
             tokenHeader = tokenFenbetorAPIController.getStringTokenJWT();
-            await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 conn = new Connection3(tokenHeader, "26");
                 if (CrossConnectivity.Current.IsConnected)
@@ -703,7 +700,6 @@ namespace ZalvoTra
                 }
                 return false;
             });
-            return false;
         }
 
         #region Ingresar|Modificar|Eliminar
@@ -1260,7 +1256,8 @@ namespace ZalvoTra
                     alumnoSeleccionado = alumnos.Find(x => x.Id == idAlumnoSeleccionado);
                     for (int i = 0; i < alumnos.Count; i++)
                     {
-                        vs.PutInt(vs.ID_ALUMNO, alumnoSeleccionado.Id);
+                        if (alumnoSeleccionado != null)
+                            vs.PutInt(vs.ID_ALUMNO, alumnoSeleccionado.Id);
                     }
                 }
                 return true;
