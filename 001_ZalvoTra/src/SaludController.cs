@@ -103,11 +103,12 @@ namespace ZalvoTra
 						return ret;
 					}
 
-                    JObject contenido = (JObject)res.GetValue("contenido");
-                    if (contenido.Type == JTokenType.Null)
+                    JToken contenidoToken = res.GetValue("contenido");
+                    if (contenidoToken == null || contenidoToken.Type == JTokenType.Null)
 					{
                         return ret;
 					}
+                    JObject contenido = (JObject)contenidoToken;
 
                     // The update time is saved before parsing, so it changes even if the content
                     // that follows fails to parse.
@@ -234,17 +235,22 @@ namespace ZalvoTra
             Alumno alumnoSeleccionado;
 
             // The stored id -1 or -2 means there is no specific student, so the first one is used.
-            // An empty list gives null, and reading NivelNumero on it throws.
+            // An empty list gives null, and null is returned.
             if (idAlumnoSeleccionado == -1 || idAlumnoSeleccionado == -2)
             {
                 alumnoSeleccionado = alumnos.FirstOrDefault();
             }
             else
             {
-                alumnoSeleccionado = alumnos.Find(x => x.Id == idAlumnoSeleccionado);
+                alumnoSeleccionado = alumnos.Find(x => x.Id == idAlumnoSeleccionado) ?? alumnos.FirstOrDefault();
             }
 
-            // Throws if the selected id is not found or its grade has no stored config.
+            if (alumnoSeleccionado == null)
+            {
+                return null;
+            }
+
+            // Throws if the selected student's grade has no stored config.
             ConfigVisualizacionSalud configuracionSaludAlSeleccionado = GetConfig(alumnoSeleccionado.NivelNumero);
 
             // When the current student's grade does not publish, the first student whose grade
