@@ -141,22 +141,22 @@ namespace ZalvoTra
             // Each list excludes this section and the ones added after it, so its Count - 1
             // indexes the last section that comes before it. This assumes GetAll keeps position
             // order.
-            return seccionDao.GetAll().Where((s) => s.Nombre != "mapas" && s.Nombre != "actividad_escolar" && s.Nombre!= "encuesta_covid" && s.Nombre != "salida_alumnos").ToList();
+            return seccionDao.GetAll().Where((s) => s.Nombre != "mapas" && s.Nombre != "actividad_escolar" && s.Nombre!= "encuesta_covid" && s.Nombre != "retiros").ToList();
         }
 
         public List<Seccion> GetSeccionesParaPosicionMapas()
         {
-            return seccionDao.GetAll().Where((s) => s.Nombre != "mapas" && s.Nombre != "encuesta_covid" && s.Nombre != "salida_alumnos").ToList();
+            return seccionDao.GetAll().Where((s) => s.Nombre != "mapas" && s.Nombre != "encuesta_covid" && s.Nombre != "retiros").ToList();
         }
 
         public List<Seccion> GetSeccionesParaPosicionEncuestaCovid()
         {
-            return seccionDao.GetAll().Where((s) => s.Nombre != "encuesta_covid" && s.Nombre != "salida_alumnos").ToList();
+            return seccionDao.GetAll().Where((s) => s.Nombre != "encuesta_covid" && s.Nombre != "retiros").ToList();
         }
 
         public List<Seccion> GetSeccionesParaPosicionSalidaAlumnos()
         {
-            return seccionDao.GetAll().Where((s) => s.Nombre != "salida_alumnos").ToList();
+            return seccionDao.GetAll().Where((s) => s.Nombre != "retiros").ToList();
         }
 
         public List<Seccion> GetAllSecciones()
@@ -271,8 +271,7 @@ namespace ZalvoTra
             posicion = GetSecciones()[GetSeccionesParaPosicionSalidaAlumnos().Count - 1].Posicion + 1;
             Seccion newSeccion = new Seccion();
             newSeccion.Id = 20;
-            // The name is "retiros", while the filter helpers exclude "salida_alumnos", so this
-            // section is not excluded from those counts.
+            // The name is "retiros", which the filter helpers exclude from their counts.
             newSeccion.Nombre = "retiros";
             newSeccion.Orden = 20;
             newSeccion.Posicion = posicion;
