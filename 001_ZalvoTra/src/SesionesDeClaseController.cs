@@ -97,7 +97,7 @@ namespace ZalvoTra
 
             for (int i = 0; i < alumnos.Count; i++)
             {
-                alumnoSeleccionado = (Alumno)alumnos[i];
+                alumnoSeleccionado = alumnoSeleccionado ?? (Alumno)alumnos[i];
                 vs.PutInt(vs.ID_ALUMNO, alumnoSeleccionado.Id);
                 return alumnoSeleccionado;
 

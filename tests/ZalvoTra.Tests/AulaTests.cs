@@ -196,6 +196,11 @@ offline on
 item recyclerview 1
 refresh fssclistViewSwipeRefresher
 expect #0 1.- Matemática
+menu home
+tap ""Inicio""
+menu home
+tap ""Sesiones de clase""
+expect nombreHijo [TextView] ""Sofía - 3° Básico B""
 ");
         }
 
