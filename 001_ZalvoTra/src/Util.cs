@@ -45,6 +45,7 @@ namespace ZalvoTra
         static public JObject GetDataToken(string tk) {
             string data = "";
             string[] toks = tk.Split('.');
+            toks[1] = toks[1].Replace('-', '+').Replace('_', '/');
             // Padding is tried as none, "=" and "==" in turn, because FromBase64String rejects
             // input whose length is not a multiple of 4.
             if (Util.Base64Decode(toks[1], "") != "")
