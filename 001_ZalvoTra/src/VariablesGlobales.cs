@@ -129,17 +129,17 @@ namespace ZalvoTra
                     vg.PutInt(vg.USR_INACTIVO, usr.Inactivo, "iOS");
                 }
                 catch (Exception e) { }
-                vg.PutString(vg.USR_MOTIVOINACTIVACION, usr.MotivoInactivacion.ToString(), "iOS");
-                vg.PutString(vg.USR_IDIOMAPREFERIDO, usr.IdiomaPreferido.ToString(), "iOS");
-                vg.PutString(vg.USR_EMAIL, usr.Email.ToString(), "iOS");
-                vg.PutString(vg.USR_IDENTIFICADOR, usr.Identificador.ToString(), "iOS");
-                vg.PutString(vg.USR_IDNACIONAL, usr.IdNacional.ToString(), "iOS");
+                vg.PutString(vg.USR_MOTIVOINACTIVACION, usr.MotivoInactivacion?.ToString(), "iOS");
+                vg.PutString(vg.USR_IDIOMAPREFERIDO, usr.IdiomaPreferido?.ToString(), "iOS");
+                vg.PutString(vg.USR_EMAIL, usr.Email?.ToString(), "iOS");
+                vg.PutString(vg.USR_IDENTIFICADOR, usr.Identificador?.ToString(), "iOS");
+                vg.PutString(vg.USR_IDNACIONAL, usr.IdNacional?.ToString(), "iOS");
                 try
                 {
                     vg.PutInt(vg.USR_IDINTRANETCOLEGIO, usr.IdIntranetColegio, "iOS");
                 }
                 catch (Exception e) { }
-                vg.PutString(vg.USR_NOMBRECOLEGIO, usr.NombreColegio.ToString(), "iOS");
+                vg.PutString(vg.USR_NOMBRECOLEGIO, usr.NombreColegio?.ToString(), "iOS");
 
                 try
                 {
