@@ -17,10 +17,9 @@ namespace ZalvoTra.AndroidPlatform
         Context _context;
         List<AdjuntosActividadEscolarDetalle> _adjuntosActividadEscolarDetalles;
         /// <summary>
-        /// Static, so the listener is shared by all instances of this adapter; setting it on one
-        /// replaces it for the others.
+        /// Held per instance, so each adapter keeps its own listener.
         /// </summary>
-        private static AdapterClickListener ClickListener;
+        private AdapterClickListener ClickListener;
         // Event handler.
         public event EventHandler<int> ArchivoItemClick;
         public ActividadesEscolaresAdjuntoAdapter(Context context, List<AdjuntosActividadEscolarDetalle> adjuntosActividadEscolarDetalles)
