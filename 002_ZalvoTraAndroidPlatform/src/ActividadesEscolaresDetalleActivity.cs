@@ -456,8 +456,9 @@ namespace ZalvoTra.AndroidPlatform
                     // processed and the merged file is still opened.
                     try
                     {
-                        iText.Layout.Canvas _canvas = new iText.Layout.Canvas(canvas, document.GetPageEffectiveArea(pdfDoc.GetDefaultPageSize()));
-                        document.Add(newImg);
+                        iText.Layout.Canvas _canvas = new iText.Layout.Canvas(canvas, document.GetPageEffectiveArea(pageSize));
+                        _canvas.Add(newImg);
+                        _canvas.Close();
                     }
                     catch (Exception ex)
                     {

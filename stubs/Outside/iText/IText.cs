@@ -66,9 +66,6 @@ namespace iText.Kernel.Pdf
         internal readonly PdfSharp.Pdf.PdfDocument Document;
         private readonly string destino;
 
-        /// <summary>The page the last PdfCanvas was opened on: layout elements are drawn there.</summary>
-        internal PdfPage PaginaActual;
-
         public PdfDocument(PdfReader reader, PdfWriter writer)
         {
             Document = PdfSharp.Pdf.IO.PdfReader.Open(reader.Path, PdfDocumentOpenMode.Modify);
@@ -125,7 +122,7 @@ namespace iText.Layout
 
     public class Document
     {
-        private const float Margen = 36;
+        internal const float Margen = 36;
         private readonly PdfDocument pdf;
 
         public Document(PdfDocument pdf) => this.pdf = pdf;
@@ -140,19 +137,6 @@ namespace iText.Layout
 
         public Rectangle GetPageEffectiveArea(PageSize pageSize) => new Rectangle(pageSize.GetWidth() - 2 * Margen, pageSize.GetHeight() - 2 * Margen);
 
-        /// <summary>Draws the image inside the margins of the current page, shifted by its own margins.</summary>
-        public Document Add(Element.Image image)
-        {
-            var page = pdf.PaginaActual ?? pdf.GetPage(1);
-            using (var gfx = XGraphics.FromPdfPage(page.Page, XGraphicsPdfPageOptions.Append))
-            using (var img = XImage.FromFile(image.Data.Path))
-            {
-                double w = image.Width ?? img.PointWidth, h = image.Height ?? img.PointHeight;
-                gfx.DrawImage(img, Margen + image.MarginLeft, Margen + image.MarginTop, w, h);
-            }
-            return this;
-        }
-
         public void Close()
         {
         }
@@ -160,9 +144,24 @@ namespace iText.Layout
 
     public class Canvas
     {
-        public Canvas(PdfCanvas pdfCanvas, Rectangle rootArea)
+        private readonly PdfPage page;
+
+        public Canvas(PdfCanvas pdfCanvas, Rectangle rootArea) => page = pdfCanvas.Page;
+
+        /// <summary>Draws the image inside the document margins of the canvas's page, shifted by its own margins.</summary>
+        public Canvas Add(Element.Image image)
         {
-            pdfCanvas.Page.Document.PaginaActual = pdfCanvas.Page;
+            using (var gfx = XGraphics.FromPdfPage(page.Page, XGraphicsPdfPageOptions.Append))
+            using (var img = XImage.FromFile(image.Data.Path))
+            {
+                double w = image.Width ?? img.PointWidth, h = image.Height ?? img.PointHeight;
+                gfx.DrawImage(img, Document.Margen + image.MarginLeft, Document.Margen + image.MarginTop, w, h);
+            }
+            return this;
+        }
+
+        public void Close()
+        {
         }
     }
 }
