@@ -459,9 +459,14 @@ namespace ZalvoTra.AndroidPlatform
                         byte[] byteArray = new byte[0];
                         if (data.Data.Scheme.Equals("file"))
                         {
-                            // For file URIs only the size is read; byteArray stays empty and
-                            // _nombreArchivo keeps its earlier value.
-                            fileSize = (int)new Java.IO.File(selectedImage.ToString()).Length();
+                            // For file URIs the bytes, size and name are read from the file's path.
+                            Java.IO.File archivo = new Java.IO.File(selectedImage.Path);
+                            System.IO.Stream fStream = ContentResolver.OpenInputStream(selectedImage);
+                            MemoryStream fms = new MemoryStream();
+                            fStream.CopyTo(fms);
+                            byteArray = fms.ToArray();
+                            fileSize = (int)archivo.Length();
+                            _nombreArchivo = archivo.Name;
                             System.Console.WriteLine("OnActivityResult:file:fileSize " + fileSize);
                         }
                         else if (data.Data.Scheme.Equals("content"))

@@ -135,7 +135,7 @@ namespace Android.Net
         internal static Uri ForFile(string authority, string path) => new("content://" + authority + "/_file" + string.Join("/", path.Split('/').Select(System.Uri.EscapeDataString)));
         public string Scheme { get; }
         public string EncodedAuthority { get; }
-        internal string Path { get; }
+        public string Path { get; }
         public string Host { get { var a = EncodedAuthority; if (a == null) return null; a = a.Substring(a.IndexOf('@') + 1); int c = a.LastIndexOf(':'); return c >= 0 ? a.Substring(0, c) : a; } }
         public int Port { get { var a = EncodedAuthority; int c = a?.LastIndexOf(':') ?? -1; return c >= 0 && int.TryParse(a.Substring(c + 1), out var p) ? p : -1; } }
         /// <summary>The local file a file:// or stand-in content:// Uri names (null otherwise).</summary>
