@@ -253,9 +253,12 @@ namespace ZalvoTra.AndroidPlatform
             // resolve a tapped row without asking the adapter.
             _actividadesEscolaresChild = _actividadesEscolaresController.obtenerActividadesTuple().Item2;
 
-            _adapter = new ActividadesEscolaresAdapter(_actividadesEscolaresController.obtenerActividadesTuple(), this.Activity);
+            if (_adapter == null || _expandableListView.ExpandableListAdapter == null)
+            {
+                _adapter = new ActividadesEscolaresAdapter(_actividadesEscolaresController.obtenerActividadesTuple(), this.Activity);
 
-            _expandableListView.SetAdapter(_adapter);
+                _expandableListView.SetAdapter(_adapter);
+            }
             _expandableListView.SetOnScrollListener(this);
             // The handler is removed before it is added. This method runs on every load, so adding
             // alone would open the detail screen once per earlier load.

@@ -136,6 +136,7 @@ public class ExpandableListView : ListView
     public ExpandableListView(Context context) : base(context) { }
     public ExpandableListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
     public void SetAdapter(IExpandableListAdapter adapter) { var old = expandable; expandable = adapter; rows.Clear(); map.Clear(); Watch(old, adapter); }
+    public IExpandableListAdapter ExpandableListAdapter => expandable;
     public bool ExpandGroup(int groupPosition) => ExpandGroup(groupPosition, false);
     public bool ExpandGroup(int groupPosition, bool animate) { if (!expanded.Add(groupPosition)) return false; expandable?.OnGroupExpanded(groupPosition); Refresh(); return true; }
     bool CollapseGroup(int groupPosition) { if (!expanded.Remove(groupPosition)) return false; expandable?.OnGroupCollapsed(groupPosition); Refresh(); return true; }
