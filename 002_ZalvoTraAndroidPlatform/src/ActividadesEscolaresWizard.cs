@@ -86,7 +86,7 @@ namespace ZalvoTra.AndroidPlatform
         ImageView _imageView_img;
         TextView _textView_texto;
         Button _button_btn;
-        static int _position;
+        int _position;
 
         public static Fragment NewInstance(Context context, int pos)
         {
@@ -104,9 +104,12 @@ namespace ZalvoTra.AndroidPlatform
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
+            if (_thiscontext == null)
+            {
+                _thiscontext = Activity;
+            }
             // The page index is read back from the bundle on every creation, including recreation
-            // after process death, but it lands in a static field shared by all pages, so the last
-            // page created decides what OnCreateView shows.
+            // after process death, and is kept per page, so each page shows its own content.
             _position = Arguments.GetInt("pos", -1);
         }
 
@@ -232,9 +235,9 @@ namespace ZalvoTra.AndroidPlatform
         private void SetUpView() {
             _viewPager = _rootView.FindViewById<ViewPager>(Resource.Id.vpWizard);
 
-            // The adapter is given the activity's fragment manager rather than
-            // ChildFragmentManager, so the pages are attached at activity level.
-            _adapter = new ViewPagerAdapter(_thiscontext, ((FragmentActivity)(AppCompatActivity)_thiscontext).SupportFragmentManager);
+            // The adapter is given this fragment's ChildFragmentManager, so the pages are
+            // attached to this fragment.
+            _adapter = new ViewPagerAdapter(_thiscontext, ChildFragmentManager);
             _viewPager.Adapter = _adapter;
 
             _viewPager.Visibility = ViewStates.Visible;

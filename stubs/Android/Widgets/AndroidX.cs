@@ -171,7 +171,7 @@ namespace AndroidX.Fragment.App
         internal override View Page(AndroidX.ViewPager.Widget.ViewPager pager, int position)
         {
             foreach (var kv in new List<KeyValuePair<int, Fragment>>(shown)) if (kv.Key != position) { manager.Remove(kv.Value, false); shown.Remove(kv.Key); }
-            if (!shown.TryGetValue(position, out var f)) { f = shown[position] = GetItem(position); manager.Add(f, 0, null); }
+            if (!shown.TryGetValue(position, out var f)) { f = shown[position] = GetItem(position); manager.Add(f, pager.Id, null); }
             return f.View;
         }
     }
