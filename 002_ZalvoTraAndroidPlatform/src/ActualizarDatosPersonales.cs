@@ -134,7 +134,7 @@ namespace ZalvoTra.AndroidPlatform
             }
             // The flag drawable is built here, before the switch to the UI thread, so that thread
             // only assigns finished values.
-            Drawable flake = Utils.base64ToDrawable(prefijoSelected.BanderaBase64);
+            Drawable flake = prefijoSelected != null ? Utils.base64ToDrawable(prefijoSelected.BanderaBase64) : null;
 
             paisesAdapter = new SpinnerCustomAdapter(this, listaDePrefijos);
             RunOnUiThread(() =>
@@ -147,7 +147,8 @@ namespace ZalvoTra.AndroidPlatform
                 }
 
                 fotoBandera.SetImageDrawable(flake);
-                codigpaistexto.Text = " +" + prefijoSelected.Codigo;
+                if (prefijoSelected != null)
+                    codigpaistexto.Text = " +" + prefijoSelected.Codigo;
 
                 // Only the national part is shown; the country code is displayed next to the flag
                 // instead.
