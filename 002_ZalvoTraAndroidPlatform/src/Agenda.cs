@@ -126,7 +126,7 @@ namespace ZalvoTra.AndroidPlatform
 						{
 							mNames.Add(alumnos[i].Nombres);
 							mCourses.Add(alumnos[i].Curso);
-							mImageUrls.Add(menuDataLayer.getConfigFotos(alumnos[i].NivelNumero).Publicar == 1 ? alumnos[i].Foto : null);
+							mImageUrls.Add(menuDataLayer.getConfigFotos(alumnos[i].NivelNumero)?.Publicar == 1 ? alumnos[i].Foto : null);
 
 							if (alumnoSeleccionado.Id == alumnos[i].Id)
 							{
@@ -134,7 +134,7 @@ namespace ZalvoTra.AndroidPlatform
 							}
 
 							ConfigVisualizacionAgenda configAgenda = (new AgendaController()).getConfig(alumnos[i].NivelNumero);
-							mPublic.Add(configAgenda.Publicar);
+							mPublic.Add(configAgenda != null ? configAgenda.Publicar : 1);
 						}
 					}
 					else
@@ -260,7 +260,17 @@ namespace ZalvoTra.AndroidPlatform
 
 				//WORKAROUND FOR SWIPE REFRESH BUG
 				if(this.haveToCancelTasks)
+				{
+					this._activity.RunOnUiThread(() =>
+					{
+						contenedor.Visibility = ViewStates.Visible;
+						loadingIndicator.Visibility = ViewStates.Gone;
+						linearLayoutLoadingIndicator.Visibility = ViewStates.Gone;
+						carouselRecyclerView.Alpha = 1;
+						refresher.Refreshing = false;
+					});
 					return;
+				}
 
 				// The list is filled on the worker thread and the adapter is attached afterwards
 				// on the UI thread. The adapter reads eventosList directly, so it must only be
@@ -321,7 +331,7 @@ namespace ZalvoTra.AndroidPlatform
 			item.Id = -2;
 			item.Nombres = _thiscontext.Resources.GetString(Resource.String.todos);
 			// A synthetic "all children" entry with Id -2 is always placed at index 0. The
-			// carousel position maps straight to this list in OnCarouselItemClick, so the two
+			// carousel position maps to this list in OnCarouselItemClick, so the two
 			// lists must keep the same order.
 			alumnos.Insert(0, item);
 		}
@@ -369,9 +379,10 @@ namespace ZalvoTra.AndroidPlatform
 					if (!String.IsNullOrEmpty(accion.Mensaje))
 					{
 						// Mensaje is looked up as the name of a field on Resource.String through
-						// reflection. A name with no matching field makes GetField return null,
-						// and the cast then throws on the UI thread.
-						Toast.MakeText(_activity, (int)typeof(Resource.String).GetField(accion.Mensaje).GetValue(null), Android.Widget.ToastLength.Long).Show();
+						// reflection. A name with no matching field shows no message.
+						var campo = typeof(Resource.String).GetField(accion.Mensaje);
+						if (campo != null)
+							Toast.MakeText(_activity, (int)campo.GetValue(null), Android.Widget.ToastLength.Long).Show();
 					}
 					((ContainerActivity)_activity).closeSession();
 				});
@@ -396,7 +407,9 @@ namespace ZalvoTra.AndroidPlatform
 			{
 					_activity.RunOnUiThread(() =>
 					{
-						Toast.MakeText(_activity, (int)typeof(Resource.String).GetField(accion.Mensaje).GetValue(null), Android.Widget.ToastLength.Long).Show();
+						var campo = typeof(Resource.String).GetField(accion.Mensaje);
+						if (campo != null)
+							Toast.MakeText(_activity, (int)campo.GetValue(null), Android.Widget.ToastLength.Long).Show();
 					});
 			}
 			return true;
@@ -404,21 +417,22 @@ namespace ZalvoTra.AndroidPlatform
 
 		void reloadList()
 		{
-			eventosList.Clear();
+			var nuevaLista = new List<EventoAgenda>();
 			if(alumnoSeleccionado.Id == -2)
 			{
-				eventosList.AddRange(agendaDataLayer.getEventos());
+				nuevaLista.AddRange(agendaDataLayer.getEventos());
 			}
 			else
 			{
 				configAgenda = agendaDataLayer.getConfig(alumnoSeleccionado.NivelNumero);
 				// A child whose level does not publish the agenda gets an empty list, which shows
 				// the empty state.
-				if(configAgenda.Publicar == 1)
+				if(configAgenda == null || configAgenda.Publicar == 1)
 				{
-					eventosList.AddRange(agendaDataLayer.getEventos(alumnoSeleccionado.Id));
+					nuevaLista.AddRange(agendaDataLayer.getEventos(alumnoSeleccionado.Id));
 				}
 			}
+			_activity.RunOnUiThread(() => eventosList = nuevaLista);
 		}
 
 		public void OnItemClick(AdapterView parent, View v, int position, long id)
@@ -458,9 +472,9 @@ namespace ZalvoTra.AndroidPlatform
 
 		void OnCarouselItemClick(object sender, int position)
 		{
-			// This assumes carousel positions equal alumnos indices. See the two-entry case in
-			// OnCreateView.
-			var item = alumnos[position];
+			// Carousel positions equal alumnos indices, except in the two-entry case in
+			// OnCreateView, where the carousel omits index 0.
+			var item = alumnos.Count == 2 ? alumnos[position + 1] : alumnos[position];
 
 			// Tapping the item that is already selected does nothing. -1 is used as the default,
 			// so a missing key never matches the -2 entry.
@@ -490,7 +504,7 @@ namespace ZalvoTra.AndroidPlatform
 				{
 					AgendaController agendaData = new AgendaController();
 					var config = agendaData.getConfig(item.NivelNumero);
-					if(config.Publicar == 1)
+					if(config == null || config.Publicar == 1)
 					{
 						vs.PutInt(vs.AGENDA_ID_ALUMNO, item.Id);
 						vs.PutInt(vs.ID_ALUMNO, item.Id);
