@@ -90,11 +90,11 @@ namespace ZalvoTra.AndroidPlatform
             MenuController mc = new MenuController();
             System.Console.WriteLine("----- AgendaDetalle:: 8 -----");
             System.Console.WriteLine(JsonConvert.SerializeObject(eventoAgenda));
-            // eventoAgenda is used here without a null check, so a missing event throws before the
-            // null guard in setUIElements is reached.
-            alumno = mc.getAlumno(eventoAgenda.IdAlumno);
+            // A missing event leaves alumno and configAgenda null, and setUIElements then returns
+            // early through its null guard.
+            alumno = eventoAgenda != null ? mc.getAlumno(eventoAgenda.IdAlumno) : null;
             System.Console.WriteLine("----- AgendaDetalle:: 9 -----");
-            configAgenda = ac.getConfig(eventoAgenda.IdAlumno);
+            configAgenda = eventoAgenda != null ? ac.getConfig(eventoAgenda.IdAlumno) : null;
             System.Console.WriteLine("----- AgendaDetalle:: 10 -----");
             // The click handler is attached before setUIElements decides whether the button is
             // visible.
@@ -227,15 +227,15 @@ namespace ZalvoTra.AndroidPlatform
         }
         public void saveContact()
         {
-            // The button is shown when either time is present, but both times are parsed below. A
-            // missing or malformed one makes ParseExact throw before the try block, which catches
-            // only StartActivity.
+            // The button is shown when either time is present. A missing time takes the value of
+            // the other one. A malformed one makes ParseExact throw before the try block, which
+            // catches only StartActivity.
             if (eventoAgenda.HoraInicio != null || eventoAgenda.HoraTermino != null)
             {
                 // Only the hour and minute of these parsed values are used. The date comes from
                 // Fecha, so the current date that ParseExact fills in has no effect.
-                DateTime horaInicio = DateTime.ParseExact(eventoAgenda.HoraInicio, "HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                DateTime horaTermino = DateTime.ParseExact(eventoAgenda.HoraTermino, "HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                DateTime horaInicio = DateTime.ParseExact(eventoAgenda.HoraInicio ?? eventoAgenda.HoraTermino, "HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                DateTime horaTermino = DateTime.ParseExact(eventoAgenda.HoraTermino ?? eventoAgenda.HoraInicio, "HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
 
                 Intent calIntent = new Intent(Intent.ActionEdit);
                 calIntent.SetType("vnd.android.cursor.item/event");
@@ -247,9 +247,8 @@ namespace ZalvoTra.AndroidPlatform
                 calIntent.PutExtra("beginTime", GetDateTimeMS(eventoAgenda.Fecha.Year, eventoAgenda.Fecha.Month - 1, eventoAgenda.Fecha.Day, horaInicio.Hour, horaInicio.Minute));
                 calIntent.PutExtra("endTime", GetDateTimeMS(eventoAgenda.Fecha.Year, eventoAgenda.Fecha.Month - 1, eventoAgenda.Fecha.Day, horaTermino.Hour, horaTermino.Minute));
                 calIntent.PutExtra("allDay", false);
-                // If alumno is null, reading Nombres throws here, even though setUIElements copes
-                // with a null alumno by hiding its row.
-                calIntent.PutExtra("description", alumno.Nombres +" - "+ eventoAgenda.Descripcion);
+                // If alumno is null, the name part is left empty, as setUIElements hides its row.
+                calIntent.PutExtra("description", alumno?.Nombres +" - "+ eventoAgenda.Descripcion);
                 try
                 {
                     // The ActionEdit intent with the event MIME type opens the calendar app's
