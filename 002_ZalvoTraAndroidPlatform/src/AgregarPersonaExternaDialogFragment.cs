@@ -51,7 +51,6 @@ namespace ZalvoTra.AndroidPlatform
      
 
         private static Activity			_activity;
-        private static Context			_thisContext;
 
         private View					_view;
 		private TextView				textView_agregarPersonaTitulo;
@@ -307,7 +306,7 @@ namespace ZalvoTra.AndroidPlatform
 		/// </summary>
 		void SetCustomColors()
 		{
-			LookAndFeelUtils.LookAndFeelColors laFColors = LookAndFeelUtils.GenerateLookAndFeel(_thisContext);
+			LookAndFeelUtils.LookAndFeelColors laFColors = LookAndFeelUtils.GenerateLookAndFeel(this.Context);
 
 			Android.Graphics.Color PHC = Android.Graphics.Color.ParseColor(laFColors.PrincipalHexColor);
 			Android.Graphics.Color SHC = Android.Graphics.Color.ParseColor(laFColors.SelectedHexColor);
@@ -416,34 +415,40 @@ namespace ZalvoTra.AndroidPlatform
 						jobject["telefono"]         = editText_agregarTelefono.Text;
 
 						Console.WriteLine("IngresarNuevoAutorizado::respuesta: 0");
-                        var respuesta = await this._retiroController.IngresarNuevoAutorizadoAsync(uuid_estudiante, familiar, string.Empty, jobject, true);
-						Console.WriteLine("IngresarNuevoAutorizado::respuesta: 1");
-
-						// Expects a boolean success key. A missing key throws, and the surrounding
-						// catch cannot see that because the exception happens inside the posted
-						// lambda.
-						if ((bool)respuesta["success"])
+						try
 						{
-							// Refreshes the owner's list before closing, so the new person shows
-							// up as soon as the dialog disappears.
-							_saf.ActualizarListaAutorizados();
-							progressDialog.Dismiss();
-							progressDialog.Cancel();
-							this.Dialog.Dismiss();
-						}
-						else
-						{
-							progressDialog.Dismiss();
-							progressDialog.Cancel();
+							var respuesta = await this._retiroController.IngresarNuevoAutorizadoAsync(uuid_estudiante, familiar, string.Empty, jobject, true);
+							Console.WriteLine("IngresarNuevoAutorizado::respuesta: 1");
 
-							if (respuesta["msg"] != null)
+							// Expects a boolean success key. A missing key throws into the catch below,
+							// which closes the progress dialog.
+							if ((bool)respuesta["success"])
 							{
-								Android.Widget.Toast.MakeText(this.Context, (string)respuesta["msg"], ToastLength.Long).Show();
+								// Refreshes the owner's list before closing, so the new person shows
+								// up as soon as the dialog disappears.
+								_saf.ActualizarListaAutorizados();
+								progressDialog.Dismiss();
+								progressDialog.Cancel();
+								this.Dialog.Dismiss();
 							}
 							else
 							{
-								Android.Widget.Toast.MakeText(this.Context, Resource.String.registrar_datos_incorrectos, ToastLength.Long).Show();
+								progressDialog.Dismiss();
+								progressDialog.Cancel();
+
+								if (respuesta["msg"] != null)
+								{
+									Android.Widget.Toast.MakeText(this.Context, (string)respuesta["msg"], ToastLength.Long).Show();
+								}
+								else
+								{
+									Android.Widget.Toast.MakeText(this.Context, Resource.String.registrar_datos_incorrectos, ToastLength.Long).Show();
+								}
 							}
+						}
+						catch (System.Exception)
+						{
+							progressDialog.Dismiss();
 						}
 					}));
 				}
