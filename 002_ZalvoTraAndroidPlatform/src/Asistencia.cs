@@ -120,6 +120,7 @@ namespace ZalvoTra.AndroidPlatform
 
         //Primer carrusel NPIC
         private bool haveToCancelTasks = false;
+        private bool cargaPendiente = false;
         public override void OnCreate(Bundle savedState)
         {
             base.OnCreate(savedState);
@@ -132,6 +133,11 @@ namespace ZalvoTra.AndroidPlatform
             new UtilesFirebase().trackFirebaseAnalytics(_thiscontext, this.Activity, screenName);
 
             haveToCancelTasks = false;
+            if (cargaPendiente)
+            {
+                cargaPendiente = false;
+                ThreadPool.QueueUserWorkItem(o => CargaDatos(false));
+            }
         }
 
         public override void OnPause()
@@ -255,9 +261,9 @@ namespace ZalvoTra.AndroidPlatform
                     // A photo URL is passed only when the child's level publishes photos. A null
                     // entry tells the carousel to show no photo.
                     mImageUrls.Add(menuDataLayer.getConfigFotos(alumnos[i].NivelNumero).Publicar == 1 ? alumnos[i].Foto : null);
-                    // This assumes getAlumnoSeleccionado returns a child whenever the list is
-                    // non-null. CargaDatos checks for null, but this loop does not.
-                    if(alumnoSeleccionado.Id == alumnos[i].Id)
+                    // getAlumnoSeleccionado may return null even when the list is non-null, so
+                    // the selection is checked before comparing ids.
+                    if(alumnoSeleccionado != null && alumnoSeleccionado.Id == alumnos[i].Id)
                     {
                         positionSelectAlumno = i;
                     }
@@ -321,6 +327,10 @@ namespace ZalvoTra.AndroidPlatform
             {
                 if (!this.updateData())
                 {
+                    if (haveToCancelTasks)
+                    {
+                        cargaPendiente = true;
+                    }
                     return;
                 }
             }
@@ -328,6 +338,7 @@ namespace ZalvoTra.AndroidPlatform
             // being visible.
             if (haveToCancelTasks)
             {
+                cargaPendiente = true;
                 return;
             }
             alumnos = menuDataLayer.getAlumnos();
@@ -513,9 +524,9 @@ namespace ZalvoTra.AndroidPlatform
             if (this.periodoSeleccionado == null)
             {
                 this.periodoSeleccionado = periodoslist.Find(x => x.Numero == CalificacionesRow.PERIODO_RESUMEN);
-                // This fallback writes CALIFICACIONES_PERIODO, not INASISTENCIA_PERIODO, so the
-                // stored attendance term keeps its unmatched value.
-                vs.PutInt(vs.CALIFICACIONES_PERIODO, this.periodoSeleccionado.Numero);
+                // This fallback stores the summary as the attendance term, replacing the
+                // unmatched value.
+                vs.PutInt(vs.INASISTENCIA_PERIODO, this.periodoSeleccionado.Numero);
             }
 
             //if de periodos
