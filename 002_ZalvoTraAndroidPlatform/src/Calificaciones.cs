@@ -93,6 +93,10 @@ namespace ZalvoTra.AndroidPlatform
         /// early so they don't touch views once the fragment is no longer in the foreground.
         /// </summary>
         private bool haveToCancelTasks;
+        /// <summary>
+        /// Set when a load stops early because of OnPause, so OnResume starts it again.
+        /// </summary>
+        private bool pendingReload;
         private Color _colorFondoItemCalificacion;
         private String screenName = "Modulo_Calificaciones";
 
@@ -195,9 +199,10 @@ namespace ZalvoTra.AndroidPlatform
                 }
                 initCarousel(selectedIndex);
             }
-            // This runs even when alumnos is null, and in that case carouselRecyclerView has never
-            // been assigned. The carousel stays invisible until a load finishes and sets the alpha
+            // The carousel view is looked up here as well, because initCarousel does not run when
+            // alumnos is null. The carousel stays invisible until a load finishes and sets the alpha
             // back to 1.
+            carouselRecyclerView = _rootView.FindViewById<AndroidX.RecyclerView.Widget.RecyclerView>(Resource.Id.recycler_view_carousel);
             carouselRecyclerView.Alpha = 0;
             // setPeriodosData reads alumnoSeleccionado and menuDataLayer, so it has to come after
             // both are set above.
@@ -322,6 +327,11 @@ namespace ZalvoTra.AndroidPlatform
                 fromDetail = false;
             }
             haveToCancelTasks = false;
+            if (pendingReload)
+            {
+                pendingReload = false;
+                ThreadPool.QueueUserWorkItem(o => updateData(true, "OnResume"));
+            }
         }
 
         public override void OnPause()
@@ -391,6 +401,7 @@ namespace ZalvoTra.AndroidPlatform
                     isLoading = false;
                     if (haveToCancelTasks)
                     {
+                        pendingReload = true;
                         return;
                     }
                     Console.WriteLine("hizo el updateData");
@@ -398,6 +409,7 @@ namespace ZalvoTra.AndroidPlatform
                 }
                 if (haveToCancelTasks)
                 {
+                    pendingReload = true;
                     isLoading = false;
                     return;
                 }
@@ -695,8 +707,7 @@ namespace ZalvoTra.AndroidPlatform
 
         /// <summary>
         /// Fills both the period RecyclerView and the TabLayout from periodoslist, so tab position
-        /// i matches periodoslist[i]. Tabs are added without clearing the old ones, so this is only
-        /// correct when it is called once per view.
+        /// i matches periodoslist[i]. The old tabs are cleared before the new ones are added.
         /// </summary>
         void MostrarPeriodos(int selectedIndex)
         {
@@ -709,6 +720,8 @@ namespace ZalvoTra.AndroidPlatform
             _recyclerViewPeriodos.SetAdapter(periodosAdapter);
 
             int position = 0;
+            _tabLayoutPeriodos.TabSelected -= _tabLayoutPeriodo_TabSelected;
+            _tabLayoutPeriodos.RemoveAllTabs();
             foreach (var periodo in periodoslist)
             {
                 Google.Android.Material.Tabs.TabLayout.Tab t = _tabLayoutPeriodos.NewTab().SetText(periodo.Nombre);
@@ -973,6 +986,8 @@ namespace ZalvoTra.AndroidPlatform
                 tipoCalificacion = "nota"; //por defecto nota oficial
                 Activity.RunOnUiThread(() =>
                 {
+                    alumnoSeleccionado = calificacionesDataLayer.getAlumnoSeleccionado();
+                    setPeriodosData();
                     ThreadPool.QueueUserWorkItem(o =>
                     {
                         mostrarCalificaciones();
