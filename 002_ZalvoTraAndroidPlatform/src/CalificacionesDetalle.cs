@@ -87,7 +87,7 @@ namespace ZalvoTra.AndroidPlatform
             calificacionRow = calificacionesDataLayer.getCalificacion(vs.GetInt(vs.ID_ALUMNO, -1), periodoSel, tipoCalificacion, idAsignaturaCalificacionesSel);
 
             System.Console.WriteLine("CalificacionesDetalle::OnCreate 11");
-            // The views are looked up only on this path, and SetColores runs before setUIElements
+            // The views other than the legend button are looked up only on this path, and SetColores runs before setUIElements
             // so that _colorFondoItemCalificacion is set before the adapters receive it.
             if (RecondicionCalificaciones() != null)
             {
@@ -121,6 +121,10 @@ namespace ZalvoTra.AndroidPlatform
                 SetColores();
 
                 setUIElements();
+            }
+            else
+            {
+                acronimoButtton = FindViewById<Button>(Resource.Id.acronimoButtton);
             }
 
             // These two package names never show the legend button, whatever the data. The checks
@@ -260,6 +264,10 @@ namespace ZalvoTra.AndroidPlatform
             calificacionRow = calificacionesDataLayer.getCalificacion(vs.GetInt(vs.ID_ALUMNO, -1), periodoSel, tipoCalificacion, idAsignaturaCalificacionesSel);
 
             var c = calificacionRow;
+            if (c == null)
+            {
+                return null;
+            }
             // An origin of 0 on a partial that has a grade is rewritten to 1, so every filled
             // partial counts as having an origin and later lookups never see 0 for a filled slot.
             // Example: Parcial3 = "5.5" with OrigenParcial3 = 0 becomes origin 1; Parcial3 = null
@@ -442,7 +450,7 @@ namespace ZalvoTra.AndroidPlatform
             }
 
             // This shows the name of the term whose number matches the session value.
-            periodoButton.Text = ((PeriodoBase)periodoSeleccionado).Nombre;
+            periodoButton.Text = ((PeriodoBase)periodoSeleccionado)?.Nombre;
 
             asignaturaText.Text = calificacionRow.NombreInterno;
 
