@@ -96,6 +96,8 @@ namespace ZalvoTra.AndroidPlatform
 			vs = new ZalvoTra.AL.VariablesSesionController();
 			profesoresDataLayer = new ProfesoresController();
 			aliasCalificacionesController = new AliasCalificacionesController();
+			if (calificacionRow == null && Arguments != null)
+				calificacionRow = JsonConvert.DeserializeObject<CalificacionesRow>(Arguments.GetString("calificacionRow"));
 			// Must run after the controllers above exist and after OnCreateView has found the
 			// views, since setUIElements reads both.
 			setUIElements();
@@ -113,6 +115,13 @@ namespace ZalvoTra.AndroidPlatform
 		{
 			calificacionRow = _calificacionesRow;
 			configCalificacion = _configuracioncalificaciones;
+			Bundle args = new Bundle();
+			args.PutString("calificacionRow", JsonConvert.SerializeObject(_calificacionesRow));
+			Arguments = args;
+		}
+
+		public CalificacionesDetalleAcronimo()
+		{
 		}
 
 		private void setUIElements()
