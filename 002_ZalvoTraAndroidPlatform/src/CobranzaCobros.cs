@@ -214,10 +214,11 @@ namespace ZalvoTra.AndroidPlatform
                     ServiceError getSummarySuccess = cobranzaController.getSummary(forceSync);
                     Console.WriteLine(TAG + "success on getting summary: " + getSummarySuccess);
                     // When the fragment has paused mid-load this returns before the UI-thread
-                    // block that clears cargandoDatos, so the flag stays true and blocks later
-                    // loads until something else resets it.
+                    // block that clears cargandoDatos, so the flag is cleared here before
+                    // returning.
                     if (haveToCancelTasks == true)
                     {
+                        cargandoDatos = false;
                         return;
                     }
                 } else if(cobranzaController.SelectedTab == PaymentsTabType.TaxDoc) {
@@ -225,6 +226,7 @@ namespace ZalvoTra.AndroidPlatform
                     Console.WriteLine(TAG + "getting tax documents, serviceError: " + serviceError);
                     if (haveToCancelTasks == true)
                     {
+                        cargandoDatos = false;
                         return;
                     }
                 } else {
@@ -232,6 +234,7 @@ namespace ZalvoTra.AndroidPlatform
                     ManejadorDeErrores.Accion accion = cobranzaController.updateData(forceSync);
                     if (haveToCancelTasks == true)
                     {
+                        cargandoDatos = false;
                         return;
                     }
                     // IdAccion 1 ends the session: the optional message names a string resource
@@ -589,6 +592,13 @@ namespace ZalvoTra.AndroidPlatform
                 }
                 catch (Exception e) {
                     Console.WriteLine("Error al leer el archivo:" + e);
+                    Activity?.RunOnUiThread( ()=>{
+                        try {
+                            ShowLoading(false);
+                        }catch(Exception ex){
+                            Console.WriteLine("Error al mostrarAvisoAdjunto, ShowLoading:" + ex);
+                        }
+                    });
                 }
             }
         }
