@@ -79,6 +79,12 @@ namespace ZalvoTra.AndroidPlatform
         /// </summary>
         private bool haveToCancelTasks;
 
+        /// <summary>
+        /// Set when a load was dropped while paused; holds whether it must sync. OnResume runs it
+        /// again.
+        /// </summary>
+        private bool? cargaPendiente;
+
         public override void OnCreate(Bundle savedState)
         {
             base.OnCreate(savedState);
@@ -90,6 +96,12 @@ namespace ZalvoTra.AndroidPlatform
             base.OnResume();
             new UtilesFirebase().trackFirebaseAnalytics(_thiscontext, Activity, screenName);
             haveToCancelTasks = false;
+            if (cargaPendiente.HasValue)
+            {
+                bool actualizaPendiente = cargaPendiente.Value;
+                cargaPendiente = null;
+                ThreadPool.QueueUserWorkItem(o => cargaDatos(actualizaPendiente));
+            }
         }
 
         public override void OnPause()
@@ -151,8 +163,11 @@ namespace ZalvoTra.AndroidPlatform
 
             // cargando fotos a carousel
             int initialSelect = 0;
-            // With no children, initCarousel is never called and carouselRecyclerView stays null,
-            // so the Alpha assignment below throws.
+            // With no children the carousel is still created, empty.
+            mNames.Clear();
+            mCourses.Clear();
+            mImageUrls.Clear();
+            mPublic.Clear();
             if (alumnos != null)
             {
                 for (int i = 0; i < alumnos.Count; i++)
@@ -175,8 +190,9 @@ namespace ZalvoTra.AndroidPlatform
                     mPublic.Add(configCompaneros.Publicar);
                 }
 
-                initCarousel(initialSelect);
             }
+
+            initCarousel(initialSelect);
 
             // The carousel stays invisible until the first load finishes and sets Alpha back to 1.
             carouselRecyclerView.Alpha = 0;
@@ -222,11 +238,13 @@ namespace ZalvoTra.AndroidPlatform
 
                 if (!updateData())
                 {
+                    if (haveToCancelTasks) { cargaPendiente = true; }
                     try
                     {
                         Activity.RunOnUiThread(() =>
                         {
                             ShowLoading(false);
+                            refresher.Refreshing = false;
                         });
                     }
                     catch (Exception) { }
@@ -236,7 +254,7 @@ namespace ZalvoTra.AndroidPlatform
             }
 
             // Checked after the slow sync so a paused fragment never updates its views.
-            if (haveToCancelTasks) { return; }
+            if (haveToCancelTasks) { cargaPendiente = cargaPendiente ?? false; return; }
 
             alumnos = menuDataLayer.getAlumnos();
             alumnoSeleccionado = companerosDataLayer.getAlumnoSeleccionado();
@@ -339,9 +357,10 @@ namespace ZalvoTra.AndroidPlatform
                     Activity.RunOnUiThread(() =>
                     {
                         // Mensaje holds a string resource name, resolved by reflection; an unknown
-                        // name throws inside the UI callback, outside this try.
-                        if (!string.IsNullOrEmpty(accion.Mensaje))
-                            Toast.MakeText(Activity, (int)typeof(Resource.String).GetField(accion.Mensaje).GetValue(null), ToastLength.Long).Show();
+                        // name shows no message.
+                        var campoMensaje = string.IsNullOrEmpty(accion.Mensaje) ? null : typeof(Resource.String).GetField(accion.Mensaje);
+                        if (campoMensaje != null)
+                            Toast.MakeText(Activity, (int)campoMensaje.GetValue(null), ToastLength.Long).Show();
                         ((ContainerActivity)Activity).closeSession();
                     });
                     return false;
@@ -350,7 +369,9 @@ namespace ZalvoTra.AndroidPlatform
                 {
                     Activity.RunOnUiThread(() =>
                     {
-                        Toast.MakeText(Activity, (int)typeof(Resource.String).GetField(accion.Mensaje).GetValue(null), ToastLength.Long).Show();
+                        var campoMensaje = typeof(Resource.String).GetField(accion.Mensaje);
+                        if (campoMensaje != null)
+                            Toast.MakeText(Activity, (int)campoMensaje.GetValue(null), ToastLength.Long).Show();
                     });
                 }
                 return true;
