@@ -35,6 +35,8 @@ namespace ZalvoTra.AndroidPlatform
         private ComunicacionesController comunicacionesDataLayer;
         private Usuario session;
         private System.Collections.Generic.List<Comunicacion> comunicacionesList;
+        private System.Collections.Generic.List<Comunicacion> comunicacionesCargadas;
+        private readonly object cargaLock = new object();
         private ListView listView;
         private ComunicacionesEFListAdapter listAdapter;
         private LinearLayout contenedor;
@@ -170,10 +172,16 @@ namespace ZalvoTra.AndroidPlatform
 
             if (personaSeleccionada != null)
             {
-                reloadList();
+                System.Collections.Generic.List<Comunicacion> lista;
+                lock (cargaLock)
+                {
+                    reloadList();
+                    lista = comunicacionesCargadas;
+                }
                 _activity.RunOnUiThread(() =>
                 {
                     setUIElement();
+                    comunicacionesList = lista;
                     listAdapter = new ComunicacionesEFListAdapter(_activity, comunicacionesList);
                     listView.Adapter = listAdapter;
                     listView.OnItemClickListener = this;
@@ -249,7 +257,8 @@ namespace ZalvoTra.AndroidPlatform
 
         private void reloadList()
         {
-            comunicacionesList = new System.Collections.Generic.List<Comunicacion>();
+            var lista = new System.Collections.Generic.List<Comunicacion>();
+            comunicacionesCargadas = lista;
             Console.WriteLine("-------------: " + personaSeleccionada.Id);
             // Tipo 2 is a student; its list is filled only when its level's config allows
             // publishing (Publicar == 1), and otherwise the list stays empty. Any other type uses
@@ -259,12 +268,12 @@ namespace ZalvoTra.AndroidPlatform
                 configComunicaciones = comunicacionesDataLayer.GetConfig((int)personaSeleccionada.Nivel);
                 if (configComunicaciones.Publicar == 1)
                 {
-                    comunicacionesList.AddRange(comunicacionesDataLayer.getByPersona((int)personaSeleccionada.Id, 2));
+                    lista.AddRange(comunicacionesDataLayer.getByPersona((int)personaSeleccionada.Id, 2));
                 }
             }
             else
             {
-                comunicacionesList.AddRange(comunicacionesDataLayer.getByPersona());
+                lista.AddRange(comunicacionesDataLayer.getByPersona());
             }
         }
         #region Eventos
