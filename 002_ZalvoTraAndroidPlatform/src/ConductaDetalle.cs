@@ -181,7 +181,8 @@ namespace ZalvoTra.AndroidPlatform
                 }
                 else
                 {
-                    Bitmap profesorIniciales = GenerateImageFromText(anotacion.NombreComunProf.Substring(0, 2) ?? "");
+                    string nombreProf = anotacion.NombreComunProf ?? "";
+                    Bitmap profesorIniciales = GenerateImageFromText(nombreProf.Length > 2 ? nombreProf.Substring(0, 2) : nombreProf);
                     fotoProfesor.SetImageBitmap(profesorIniciales);
                 }
 
