@@ -1162,7 +1162,7 @@ namespace ZalvoTra.AndroidPlatform
                 accion = updateMenu.Item1;
                 thereAreVisualChangesOnSections = updateMenu.Item2;
                 System.Console.WriteLine(meth + "accion: " + JsonConvert.SerializeObject(accion));
-                System.Console.WriteLine(meth + "mensaje de accion: " + accion.Mensaje);
+                System.Console.WriteLine(meth + "mensaje de accion: " + accion?.Mensaje);
                 if (accion == null)
                 {
                     System.Console.WriteLine(meth + "accion es null, accion: " + accion);
