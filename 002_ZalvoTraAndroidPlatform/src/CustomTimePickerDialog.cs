@@ -39,6 +39,13 @@ namespace ZalvoTra.AndroidPlatform
 
         public override void UpdateTime(int hourOfDay, int minuteOfHour)
         {
+            if (mTimePicker == null)
+                mTimePicker = FindViewById<TimePicker>(Context.Resources.GetIdentifier("timePicker", "id", "android"));
+            if (mTimePicker == null)
+            {
+                base.UpdateTime(hourOfDay, minuteOfHour);
+                return;
+            }
             mTimePicker.Hour = hourOfDay;
             // Stores the step index, e.g. 37 minutes with a step of 5 becomes 7.
             mTimePicker.Minute = (minuteOfHour / TIME_PICKER_INTERVAL);
@@ -47,6 +54,7 @@ namespace ZalvoTra.AndroidPlatform
         public override void OnAttachedToWindow()
         {
             base.OnAttachedToWindow();
+            mTimePicker = FindViewById<TimePicker>(Context.Resources.GetIdentifier("timePicker", "id", "android"));
         }
     }
 }
