@@ -30,6 +30,7 @@ namespace ZalvoTra.AndroidPlatform
         /// paused does not touch the UI.
         /// </summary>
         bool haveToCancelTasks = false;
+        bool? pendingResult = null;
         private string screenName = "DatosPersComentarioFragment";
 
         private EditText et_frag_comment_comment;
@@ -104,6 +105,7 @@ namespace ZalvoTra.AndroidPlatform
             // Cleared on every resume so that a send started after returning to the dialog can
             // update the UI again.
             haveToCancelTasks = false;
+            DeliverPendingResult();
         }
 
         public override void OnPause()
@@ -138,36 +140,44 @@ namespace ZalvoTra.AndroidPlatform
             Activity.RunOnUiThread(() => { ShowLoading(true); });
             DatosPersonalesController datosPersonalesController = new DatosPersonalesController();
             bool success = datosPersonalesController.sendComment(et_frag_comment_comment.Text, et_frag_comment_email.Text, et_frag_comment_phone.Text);
-            // When the dialog paused during the request, the result is dropped and no alert is
-            // shown.
+            // When the dialog paused during the request, the result is kept and shown when the
+            // dialog resumes.
+            pendingResult = success;
             if (haveToCancelTasks)
                 return;
 
-            Activity.RunOnUiThread(() => {
-                ShowLoading(false);
+            Activity.RunOnUiThread(DeliverPendingResult);
+        }
 
-                AlertDialog.Builder alert = new AlertDialog.Builder(Activity, Resource.Style.AlertDialogTheme);
-                alert.SetCancelable(false);
-                // Any failure from the controller shows the same generic payments error message.
+        void DeliverPendingResult()
+        {
+            if (haveToCancelTasks || !pendingResult.HasValue)
+                return;
+            bool success = pendingResult.Value;
+            pendingResult = null;
+            ShowLoading(false);
+
+            AlertDialog.Builder alert = new AlertDialog.Builder(Activity, Resource.Style.AlertDialogTheme);
+            alert.SetCancelable(false);
+            // Any failure from the controller shows the same generic payments error message.
+            if (success)
+            {
+                alert.SetMessage(Resources.GetString(Resource.String.dialog_response_comment_success));
+            }
+            else
+            {
+                alert.SetMessage(Resources.GetString(Resource.String.api_err_cobros_advice));
+            }
+
+            alert.SetPositiveButton(Resource.String.button_dialog_accept, (a, c) =>
+            {
+                alert.Dispose();
+                // The dialog closes only after a successful send. On failure it stays open so
+                // the user can retry.
                 if (success)
-                {
-                    alert.SetMessage(Resources.GetString(Resource.String.dialog_response_comment_success));
-                }
-                else
-                {
-                    alert.SetMessage(Resources.GetString(Resource.String.api_err_cobros_advice));
-                }
-
-                alert.SetPositiveButton(Resource.String.button_dialog_accept, (a, c) =>
-                {
-                    alert.Dispose();
-                    // The dialog closes only after a successful send. On failure it stays open so
-                    // the user can retry.
-                    if (success)
-                        Dialog.Dismiss();
-                });
-                alert.Show();
+                    Dialog.Dismiss();
             });
+            alert.Show();
         }
 
         /// <summary>
