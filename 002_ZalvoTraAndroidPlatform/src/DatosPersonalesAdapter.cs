@@ -38,11 +38,14 @@ namespace ZalvoTra.AndroidPlatform
     {
         private Alumno person;
         /// <summary>
-        /// Position of the row that should get focus on its next bind. It is also the row OnDateSet
-        /// writes to. Date clicks, typing and some selections all set it, so whichever set it last
-        /// decides where a picked date lands.
+        /// Position of the row that should get focus on its next bind. OnDateSet sets it to the
+        /// row whose date picker was opened. Date clicks, typing and some selections all set it.
         /// </summary>
         private int lastFocusPosition;
+        /// <summary>
+        /// Position of the row whose date picker was opened last. Binding does not reset it.
+        /// </summary>
+        private int datePickerPosition;
         private Context context;
         /// <summary>
         /// Entries for every student shown, not only this one. replicar walks all of them to copy
@@ -514,7 +517,7 @@ namespace ZalvoTra.AndroidPlatform
             int position = (int)((View)view).Tag;
             var selection = view.SelectedItem.ToString();
             System.Console.WriteLine("ItemIllnessSelected::invocado... position: " + position + " view.Text: " + selection);
-            if (Items[position].Title.Equals(selection))
+            if (selection.Equals(Items[position].Illness.Enfermedad))
             {
                 System.Console.WriteLine("ItemIllnessSelected::retorna sin modificaciones");
                 return;
@@ -700,6 +703,7 @@ namespace ZalvoTra.AndroidPlatform
             // The dialog reports its result through this adapter's OnDateSet, which has no
             // position argument. The position is kept here so OnDateSet can find the row.
             lastFocusPosition = position;
+            datePickerPosition = position;
         }
 
         private void OnTreatmentDateClick(object sender, EventArgs e)
@@ -711,6 +715,7 @@ namespace ZalvoTra.AndroidPlatform
             DatePickerDialog dialog = new DatePickerDialog(context, this, currentlyDate.Year, currentlyDate.Month - 1, currentlyDate.Day);
             dialog.Show();
             lastFocusPosition = position;
+            datePickerPosition = position;
         }
         /// <summary>
         /// Applies a date picked from either picker to the row at lastFocusPosition. A
@@ -721,6 +726,7 @@ namespace ZalvoTra.AndroidPlatform
         {
             // The month arrives zero-based. For example, month 0 is January, so DateTime gets 1.
             DateTime newDate = new DateTime(year, month + 1, dayOfMonth);
+            lastFocusPosition = datePickerPosition;
             String newValue = "";
             if (Items[lastFocusPosition].Type == DatosPersonalesType.NewTreatmentForm)
             {
