@@ -59,6 +59,7 @@ namespace ZalvoTra.AndroidPlatform
         string screenName = "Modulo_Datos_Personales";
         bool haveToCancelTasks;
         bool CargandoDatos;
+        bool recargaPendiente;
 
         void OnCloseModalClick(object sender, EventArgs e)
         {
@@ -128,6 +129,10 @@ namespace ZalvoTra.AndroidPlatform
             // With no people the carousel is never set up and carouselRecyclerView stays null.
             if (dataLayer.personas != null)
             {
+                mNames.Clear();
+                mCourses.Clear();
+                mImageUrls.Clear();
+                mPublic.Clear();
                 for (int i = 0; i < dataLayer.personas.Count; i++)
                 {
                     mNames.Add(dataLayer.personas[i].Nombres);
@@ -179,6 +184,11 @@ namespace ZalvoTra.AndroidPlatform
 
             // Cleared on resume so loads started after returning update the UI again.
             haveToCancelTasks = false;
+            if (recargaPendiente)
+            {
+                recargaPendiente = false;
+                ThreadPool.QueueUserWorkItem(o => cargaDatos(true));
+            }
         }
 
         public override void OnPause()
@@ -393,6 +403,7 @@ namespace ZalvoTra.AndroidPlatform
             // skipped, the update itself is not undone.
             if (haveToCancelTasks)
             {
+                HideLoadingNow();
                 return;
             }
 
@@ -479,6 +490,7 @@ namespace ZalvoTra.AndroidPlatform
             // feedback is skipped after a pause.
             if (haveToCancelTasks)
             {
+                HideLoadingNow();
                 return;
             }
 
@@ -592,11 +604,11 @@ namespace ZalvoTra.AndroidPlatform
                 // illness and vaccine sections are for pupils.
                 if (!person.isRelFam)
                 {
-                    // The sections below read this config without a null check, unlike the
+                    // With no config for the level the sections below are skipped, unlike the
                     // carousel setup, which falls back to published when no config exists.
                     ConfigVisualizacionDatosPersonales configVisualizacion = this.dataLayer.getConfig(person.NivelNumero);
 
-                    if (configVisualizacion.SaludActivo)
+                    if (configVisualizacion?.SaludActivo == true)
                     {
 
                         items.Add(new DatosPersonalesItem(Context.GetString(Resource.String.dp_datos_salud)));
@@ -607,7 +619,7 @@ namespace ZalvoTra.AndroidPlatform
                         }
                     }
 
-                    if (configVisualizacion.TratamientosActivo)
+                    if (configVisualizacion?.TratamientosActivo == true)
                     {
 
                         items.Add(new DatosPersonalesItem(Context.GetString(Resource.String.dp_datos_tratamientos)));
@@ -624,7 +636,7 @@ namespace ZalvoTra.AndroidPlatform
                         items.Add(treatButton);
                     }
 
-                    if (configVisualizacion.ContactosUrgenciaActivo)
+                    if (configVisualizacion?.ContactosUrgenciaActivo == true)
                     {
 
                         items.Add(new DatosPersonalesItem(Context.GetString(Resource.String.dp_datos_contactourgencia)));
@@ -641,7 +653,7 @@ namespace ZalvoTra.AndroidPlatform
 
                     }
 
-                    if (configVisualizacion.AlergiasActivo)
+                    if (configVisualizacion?.AlergiasActivo == true)
                     {
 
                         items.Add(new DatosPersonalesItem(Context.GetString(Resource.String.dp_datos_alergias)));
@@ -659,7 +671,7 @@ namespace ZalvoTra.AndroidPlatform
                         items.Add(allergButton);
                     }
 
-                    if (configVisualizacion.EnfermedadesActivo)
+                    if (configVisualizacion?.EnfermedadesActivo == true)
                     {
 
                         items.Add(new DatosPersonalesItem(Context.GetString(Resource.String.dp_datos_enfermedadesycronicas)));
@@ -675,7 +687,7 @@ namespace ZalvoTra.AndroidPlatform
                         items.Add(illButton);
                     }
 
-                    if (configVisualizacion.VacunasActivo)
+                    if (configVisualizacion?.VacunasActivo == true)
                     {
 
                         items.Add(new DatosPersonalesItem(Context.GetString(Resource.String.dp_datos_vacunas)));
@@ -737,6 +749,7 @@ namespace ZalvoTra.AndroidPlatform
                 if (haveToCancelTasks)
                 {
                     CargandoDatos = false;
+                    recargaPendiente = true;
                     return;
                 }
 
@@ -784,6 +797,22 @@ namespace ZalvoTra.AndroidPlatform
             catch (Exception ex)
             {
                 Console.WriteLine("cargaDatos::No se puede acceder a Activity para actualizar UI, error: " + ex.Message);
+            }
+        }
+
+        private void HideLoadingNow()
+        {
+            try
+            {
+                Activity.RunOnUiThread(() =>
+                {
+                    loadingIndicator.Visibility = ViewStates.Gone;
+                    linearLayoutLoadingIndicator.Visibility = ViewStates.Gone;
+                });
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("HideLoadingNow::No se puede acceder a Activity para ocultar loading, error: " + ex.Message);
             }
         }
 
