@@ -83,6 +83,10 @@ namespace ZalvoTra.AndroidPlatform
             _retiroAutorizadosAdapter = retiroAutorizadosAdapter;
         }
 
+        public EditarPersonaDialogFragment()
+        {
+        }
+
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             // Stored in a static field so the thread-pool callbacks in OnClick can marshal back to
@@ -98,6 +102,12 @@ namespace ZalvoTra.AndroidPlatform
         public override void OnViewCreated(View view, Bundle savedInstanceState)
         {
             base.OnViewCreated(view, savedInstanceState);
+
+            if (_autorizado == null || _retiroAutorizadosAdapter == null)
+            {
+                DismissAllowingStateLoss();
+                return;
+            }
 
             _view = view;
 

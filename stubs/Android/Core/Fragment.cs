@@ -177,6 +177,7 @@ public class DialogFragment : Fragment, IDialogInterfaceOnCancelListener, IDialo
     public virtual void Show(FragmentManager manager, string tag) { dismissed = false; manager.BeginTransaction().Add(this, tag).Commit(); }
     public virtual int Show(FragmentTransaction transaction, string tag) { dismissed = false; return transaction.Add(this, tag).Commit(); }
     public virtual void Dismiss() => DismissInternal();
+    public void DismissAllowingStateLoss() => DismissInternal();
     public virtual void OnCancel(IDialogInterface dialog) { }
     public virtual void OnDismiss(IDialogInterface dialog) => DismissInternal();
     public override void OnStart() => Dialog?.Show();
