@@ -48,8 +48,6 @@ namespace ZalvoTra.AndroidPlatform
         private ScrollView sv_detail;
         private Toolbar mToolbar;
 
-        private bool CancelTasks;
-
         protected override void OnCreate(Bundle bundle)
         {
             // The theme must be set before base.OnCreate and SetContentView, or the layout
@@ -120,17 +118,6 @@ namespace ZalvoTra.AndroidPlatform
         {
             base.OnResume();
             new UtilesFirebase().trackFirebaseAnalytics(this, this, screenName);
-            // The flag is reset on every resume, so work started before a pause and finished after
-            // the next resume still shows its result.
-            CancelTasks = false;
-        }
-
-        protected override void OnPause()
-        {
-            // Set before base.OnPause so background work that finishes from now on skips its UI
-            // updates.
-            CancelTasks = true;
-            base.OnPause();
         }
 
         public override bool OnOptionsItemSelected(IMenuItem item)
@@ -461,7 +448,7 @@ namespace ZalvoTra.AndroidPlatform
             ThreadPool.QueueUserWorkItem(o => {
                 var response = dataLayer.postulateOrEnrollActivities(activity);
 
-                if (CancelTasks)
+                if (IsDestroyed)
                     return;
 
                 RunOnUiThread(() => {
@@ -579,9 +566,9 @@ namespace ZalvoTra.AndroidPlatform
                 ThreadPool.QueueUserWorkItem(o => {
                     var response = dataLayer.deletePostulatedOrEnrolledActivity(activity);
 
-                    // Same pause check as in enrolment: a deletion that finishes while paused
-                    // gives no feedback and leaves the list without the reload result.
-                    if (CancelTasks)
+                    // Same check as in enrolment: results are skipped only once the screen is
+                    // destroyed.
+                    if (IsDestroyed)
                         return;
 
                     RunOnUiThread(() => {

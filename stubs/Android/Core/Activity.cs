@@ -65,6 +65,7 @@ namespace Android.App
         public View FindViewById(int id) => Content.FindViewById(id);
         public virtual void Finish() => Platform.Finish(this);
         public void FinishAffinity() => Platform.FinishAll();
+        public bool IsDestroyed => state == State.Destroyed;
         public void InvalidateOptionsMenu() { menuDirty = true; Platform.Post(BuildMenu); }
         public void OverridePendingTransition(int enterAnim, int exitAnim) { }
         public virtual void Recreate() => Platform.Recreate(this);
