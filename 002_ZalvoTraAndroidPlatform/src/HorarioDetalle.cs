@@ -277,8 +277,8 @@ namespace ZalvoTra.AndroidPlatform
                         v = ct.LayoutInflater.Inflate(Resource.Layout.layout_horario_detalle_header, null);
                     }
                     Console.WriteLine("HorarioDetalleListAdapter::GetView: 1");
-                    // The header reads element 0, so an empty horarioAsignatura would throw here.
-                    v.FindViewById<TextView>(Resource.Id.asignaturaHeader).Text = ct.horarioAsignatura[0].NombreAsignatura;
+                    // The header reads element 0, and stays blank when horarioAsignatura is empty.
+                    v.FindViewById<TextView>(Resource.Id.asignaturaHeader).Text = ct.horarioAsignatura.Count > 0 ? ct.horarioAsignatura[0].NombreAsignatura : string.Empty;
                     Console.WriteLine("HorarioDetalleListAdapter::GetView: 2");
                 }
                 else
