@@ -47,8 +47,8 @@ namespace ZalvoTra.AndroidPlatform
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
             View view = convertView;
-            // Reuses the recycled row view. Because of that, the date text view is overwritten
-            // only when DisponibleDesde is present, and a recycled row can keep an older date.
+            // Reuses the recycled row view. Because of that, the date text view is cleared
+            // when DisponibleDesde is missing, so a recycled row keeps no older date.
             if (view == null)
             {
                 view = context.LayoutInflater.Inflate(ZalvoTra.AndroidPlatform.Resource.Layout.informes_list_row, null);
@@ -60,6 +60,8 @@ namespace ZalvoTra.AndroidPlatform
                 // the device's culture with the year.
                 var date = System.DateTime.Parse(informe.DisponibleDesde, System.Globalization.CultureInfo.CreateSpecificCulture("en-US"));
                 view.FindViewById<TextView>(ZalvoTra.AndroidPlatform.Resource.Id.textView8).Text = new Utils().obtenerFechaPorCultura_conAnio(context, date, true);
+            } else {
+                view.FindViewById<TextView>(ZalvoTra.AndroidPlatform.Resource.Id.textView8).Text = "";
             }
 
             return view;
