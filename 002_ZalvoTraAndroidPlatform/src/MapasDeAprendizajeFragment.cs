@@ -399,6 +399,13 @@ namespace ZalvoTra.AndroidPlatform
                         _tabLayoutPeriodos.TabSelected -= _tabLayoutPeriodo_TabSelected;
                         _tabLayoutPeriodos.TabSelected += _tabLayoutPeriodo_TabSelected;
                     }
+                    else
+                    {
+                        _buttonAsignaturas.Visibility = ViewStates.Gone;
+                        _tabLayoutPeriodos.Visibility = ViewStates.Gone;
+                        _tabLayoutPeriodos.RemoveAllTabs();
+                        _recyclerViewPeriodos.SetAdapter(null);
+                    }
                 }
                 _cargandoDatos = false;
                 _carouselRecyclerView.Alpha = 1;
