@@ -85,6 +85,7 @@ namespace ZalvoTra.AndroidPlatform
             }
             else
             {
+                base.OnCreate(savedInstanceState);
                 RunOnUiThread(() =>
                     {
                         Toast.MakeText(this, Resource.String.MensajeEnvioInvalido, ToastLength.Long).Show();
