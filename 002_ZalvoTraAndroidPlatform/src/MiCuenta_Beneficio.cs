@@ -127,37 +127,40 @@ namespace ZalvoTra.AndroidPlatform
             await Task.Run(() =>
             {
                 string codigo = beneficioColegioController.getCodigoCanjeServicio(beneficioMostar.uuid_beneficio, _thiscontext.PackageName);
-                if (!codigo.Equals(""))
+                Activity.RunOnUiThread(() =>
                 {
-                    beneficio_label_principal.Visibility = ViewStates.Visible;
-                    beneficio_codigo.Visibility = ViewStates.Visible;
-                    beneficio_codigo.Text = codigo;
-
-                    beneficio_mensaje_principal.Visibility = ViewStates.Visible;
-
-                    beneficio_linea.Visibility = ViewStates.Visible;
-                    beneficio_imagen.SetImageDrawable(Resources.GetDrawable(Resource.Drawable.icono_benefiicios_2));
-                    contenedorCodigo.Visibility = ViewStates.Visible;
-
-                    contenedorCodigo.Click += (s, e) =>
+                    if (!codigo.Equals(""))
                     {
-                        ClipboardManager clipboard = (ClipboardManager)Activity.GetSystemService(Context.ClipboardService);
-                        ClipData clip = ClipData.NewPlainText("ok", beneficio_codigo.Text);
-                        clipboard.PrimaryClip = clip;
-                    };
+                        beneficio_label_principal.Visibility = ViewStates.Visible;
+                        beneficio_codigo.Visibility = ViewStates.Visible;
+                        beneficio_codigo.Text = codigo;
 
-                }
-                else
-                {
-                    beneficio_label_principal.Visibility = ViewStates.Invisible;
-                    beneficio_codigo.Visibility = ViewStates.Invisible;
-                    beneficio_mensaje_principal.Visibility = ViewStates.Visible;
-                    beneficio_mensaje_principal.Text = Resources.GetString(Resource.String.cod_cupon_desc);
-                    beneficio_imagen.SetImageDrawable(Resources.GetDrawable(Resource.Drawable.cupon));
-                    beneficio_linea.Visibility = ViewStates.Invisible;
-                    contenedorCodigo.Visibility = ViewStates.Invisible;
+                        beneficio_mensaje_principal.Visibility = ViewStates.Visible;
 
-                }
+                        beneficio_linea.Visibility = ViewStates.Visible;
+                        beneficio_imagen.SetImageDrawable(Resources.GetDrawable(Resource.Drawable.icono_benefiicios_2));
+                        contenedorCodigo.Visibility = ViewStates.Visible;
+
+                        contenedorCodigo.Click += (s, e) =>
+                        {
+                            ClipboardManager clipboard = (ClipboardManager)Activity.GetSystemService(Context.ClipboardService);
+                            ClipData clip = ClipData.NewPlainText("ok", beneficio_codigo.Text);
+                            clipboard.PrimaryClip = clip;
+                        };
+
+                    }
+                    else
+                    {
+                        beneficio_label_principal.Visibility = ViewStates.Invisible;
+                        beneficio_codigo.Visibility = ViewStates.Invisible;
+                        beneficio_mensaje_principal.Visibility = ViewStates.Visible;
+                        beneficio_mensaje_principal.Text = Resources.GetString(Resource.String.cod_cupon_desc);
+                        beneficio_imagen.SetImageDrawable(Resources.GetDrawable(Resource.Drawable.cupon));
+                        beneficio_linea.Visibility = ViewStates.Invisible;
+                        contenedorCodigo.Visibility = ViewStates.Invisible;
+
+                    }
+                });
             });
 
         }
