@@ -126,50 +126,56 @@ namespace ZalvoTra.AndroidPlatform
             }
         }
 
-        // This is async void and is not awaited by the caller, so exceptions after the first await
-        // escape the try in OnMessageReceivedSNM and the service may return before the sync
-        // finishes.
+        // This is async void and is not awaited by the caller, so it catches its own exceptions;
+        // the service may return before the sync finishes.
         private async void procesaNovedades()
         {
-            NotificacionDao notiDao = new NotificacionDao();
-
-            var session = ZalvoTra.AL.LoginController.Instance.getSession();
-            if (session != null)
+            try
             {
-                var novedadesController = new NovedadesController();
+                NotificacionDao notiDao = new NotificacionDao();
 
-                // Sync must complete before GetNotificacionesParaEnvio2, which reads what the sync
-                // stored.
-                await novedadesController.SyncNotificaciones(true, true);
-
-                List<Notificacion> notifs = novedadesController.GetNotificacionesParaEnvio2();
-                // notifs.Count is read before the null check below, so a null list throws here
-                // rather than being skipped.
-                Android.Util.Log.Debug(className, "Cantidad de novedades encontradas para mostrar: " + notifs.Count.ToString());
-
-                if (notifs != null)
+                var session = ZalvoTra.AL.LoginController.Instance.getSession();
+                if (session != null)
                 {
-                    System.Console.WriteLine("Creando notificacion local...");
-                    foreach (Notificacion notif in notifs)
-                    {
-                        System.Console.WriteLine(1);
-                        novedadesController = new NovedadesController();
-                        System.Console.WriteLine(2);
-                        System.Console.WriteLine(JsonConvert.SerializeObject(notif));
-                        NotificacionParaUI nUI = NovedadesController.GetNotificacionParaCategorias(notif);
-                        System.Console.WriteLine(3);
-                        System.Console.WriteLine("Enviando notificación local...");
-                        System.Console.WriteLine(4);
-                        SendNotificationSNM("SchoolNet Mobile", nUI.Subtitulo1);
-                        System.Console.WriteLine(5);
-                        System.Console.WriteLine("Llama enviar notificacion");
-                        System.Console.WriteLine(6);
-                    }
+                    var novedadesController = new NovedadesController();
 
-                    // Stored notifications are cleared after showing them so the next push does
-                    // not show them again; this runs even if the list was empty.
-                    notiDao.deleteAllNotificaciones();
+                    // Sync must complete before GetNotificacionesParaEnvio2, which reads what the sync
+                    // stored.
+                    await novedadesController.SyncNotificaciones(true, true);
+
+                    List<Notificacion> notifs = novedadesController.GetNotificacionesParaEnvio2();
+                    // notifs.Count is read before the null check below, so a null list throws here
+                    // rather than being skipped.
+                    Android.Util.Log.Debug(className, "Cantidad de novedades encontradas para mostrar: " + notifs.Count.ToString());
+
+                    if (notifs != null)
+                    {
+                        System.Console.WriteLine("Creando notificacion local...");
+                        foreach (Notificacion notif in notifs)
+                        {
+                            System.Console.WriteLine(1);
+                            novedadesController = new NovedadesController();
+                            System.Console.WriteLine(2);
+                            System.Console.WriteLine(JsonConvert.SerializeObject(notif));
+                            NotificacionParaUI nUI = NovedadesController.GetNotificacionParaCategorias(notif);
+                            System.Console.WriteLine(3);
+                            System.Console.WriteLine("Enviando notificación local...");
+                            System.Console.WriteLine(4);
+                            SendNotificationSNM("SchoolNet Mobile", nUI.Subtitulo1);
+                            System.Console.WriteLine(5);
+                            System.Console.WriteLine("Llama enviar notificacion");
+                            System.Console.WriteLine(6);
+                        }
+
+                        // Stored notifications are cleared after showing them so the next push does
+                        // not show them again; this runs even if the list was empty.
+                        notiDao.deleteAllNotificaciones();
+                    }
                 }
+            }
+            catch (System.Exception ex)
+            {
+                Android.Util.Log.Info(className, "Error: " + ex.Message);
             }
         }
 
@@ -243,19 +249,19 @@ namespace ZalvoTra.AndroidPlatform
             try
             {
                 PendingIntent pendingIntent;
+                long timestamp = JavaSystem.CurrentTimeMillis();
                 // From Android 12 (S) a PendingIntent must declare mutability, so Immutable is
                 // used there; earlier versions use OneShot.
                 if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.S)
                 {
-                    // The same request code is used for every notification, so a new PendingIntent
-                    // with an equal intent may replace the extras of earlier ones still showing.
-                    pendingIntent = PendingIntent.GetActivity(this, SplashActivity.NOTIFICATION_ID, intent, PendingIntentFlags.Immutable);
+                    // The request code comes from the timestamp, so each notification keeps its
+                    // own PendingIntent and extras.
+                    pendingIntent = PendingIntent.GetActivity(this, (int)timestamp, intent, PendingIntentFlags.Immutable);
                 }
                 else
                 {
-                    pendingIntent = PendingIntent.GetActivity(this, SplashActivity.NOTIFICATION_ID, intent, PendingIntentFlags.OneShot);
+                    pendingIntent = PendingIntent.GetActivity(this, (int)timestamp, intent, PendingIntentFlags.OneShot);
                 }
-                long timestamp = JavaSystem.CurrentTimeMillis();
 
                 var notificationBuilder = new NotificationCompat.Builder(this, SplashActivity.CHANNEL_ID)
                                 .SetSmallIcon(Resource.Drawable.notificationSmallIcon)
