@@ -88,6 +88,8 @@ namespace ZalvoTra.AndroidPlatform
         LinearLayout relativeLayoutMenu;
 
         bool haveToCancelTasks = false;
+        bool cargaPendiente = false;
+        EventHandler verObservacionProfJefeClick;
 
 
         List<string> mNames = new List<string>();
@@ -177,7 +179,7 @@ namespace ZalvoTra.AndroidPlatform
 
                     // Equality on Id picks the carousel index to highlight; with no match the
                     // first child (index 0) stays selected.
-                    if (alumnoSeleccionado.Id == alumnos[i].Id)
+                    if (alumnoSeleccionado != null && alumnoSeleccionado.Id == alumnos[i].Id)
                     {
                         selectedAlumno = i;
                     }
@@ -191,8 +193,9 @@ namespace ZalvoTra.AndroidPlatform
                 }
                 initCarousel(selectedAlumno);
             }
-            // Runs even when alumnos is null, and carouselRecyclerView is only assigned inside
-            // initCarousel; the carousel stays hidden until a load finishes.
+            // Runs even when alumnos is null, so the carousel view is looked up here as well;
+            // the carousel stays hidden until a load finishes.
+            carouselRecyclerView = _rootView.FindViewById(Resource.Id.carousel_recycler_view) as RecyclerView;
             carouselRecyclerView.Alpha = 0;
 
 
@@ -256,6 +259,11 @@ namespace ZalvoTra.AndroidPlatform
 
             // Cleared on resume so loads started after returning can touch the UI again.
             haveToCancelTasks = false;
+            if (cargaPendiente)
+            {
+                cargaPendiente = false;
+                System.Threading.ThreadPool.QueueUserWorkItem(o => cargaDatos(false));
+            }
 
         }
 
@@ -306,7 +314,15 @@ namespace ZalvoTra.AndroidPlatform
                     // A false result means the session is being closed or the fragment paused, so
                     // nothing else is loaded.
                     if (updateData() == false)
+                    {
+                        cargaPendiente = haveToCancelTasks;
+                        _activity.RunOnUiThread(() =>
+                        {
+                            ShowLoading(false);
+                            refresher.Refreshing = false;
+                        });
                         return;
+                    }
                 }
                 Console.WriteLine("cargaDatos: 11");
                 alumnos = menuDataLayer.getAlumnos();
@@ -326,7 +342,10 @@ namespace ZalvoTra.AndroidPlatform
                     // Checked after the storage reads and before posting to the UI, so a paused
                     // fragment does not update its views.
                     if (haveToCancelTasks)
+                    {
+                        cargaPendiente = true;
                         return;
+                    }
 
 
                     Console.WriteLine("cargaDatos: 17");
@@ -360,9 +379,11 @@ namespace ZalvoTra.AndroidPlatform
                             listView.Visibility = ViewStates.Visible;
                         }
 
-                        // A handler is added on every load without removing the previous ones, so
-                        // after several loads one tap runs the launch that many times.
-                        btn_verObservacionProfJefe.Click += (sender, e) =>
+                        // The previous load's handler is removed before the new one is added, so
+                        // one tap runs the launch once.
+                        if (verObservacionProfJefeClick != null)
+                            btn_verObservacionProfJefe.Click -= verObservacionProfJefeClick;
+                        verObservacionProfJefeClick = (sender, e) =>
                         {
                             Intent intent = new Intent(View.Context, typeof(ObservacionesDetalle));
                             intent.AddFlags(ActivityFlags.ClearTop);
@@ -373,6 +394,7 @@ namespace ZalvoTra.AndroidPlatform
                             vs.PutInt(vs.OBSERVACION_TIPO, ObservacionesController.OBSERVACION_PJ);
                             StartActivity(intent);
                         };
+                        btn_verObservacionProfJefe.Click += verObservacionProfJefeClick;
                         ShowLoading(false);
                         refresher.Refreshing = false;
 
@@ -410,7 +432,8 @@ namespace ZalvoTra.AndroidPlatform
             int idPeriodoSeleccionado = vs.GetInt(vs.OBSERVACION_PERIODO, -1);
             // Periods are read for alumnoSeleccionado, so this must run after the selected student
             // has been loaded in OnCreateView.
-            periodosList.AddRange(menuDataLayer.getPeriodos(alumnoSeleccionado.NivelNumero));
+            if (alumnoSeleccionado != null)
+                periodosList.AddRange(menuDataLayer.getPeriodos(alumnoSeleccionado.NivelNumero));
             // Find returns null when no period carries the stored number; setUIElement and the
             // detail launches read periodoSeleccionado.Nombre and depend on a match.
             periodoSeleccionado = periodosList.Find(x => x.Numero == idPeriodoSeleccionado);
