@@ -155,7 +155,7 @@ namespace ZalvoTra.AndroidPlatform
 
 
                         //carga la meta
-                        meta = observacionesController.getMeta(observacion.NombreInternoAsig, alumnoSeleccionado.Id, idPeriodo);
+                        meta = observacion != null ? observacionesController.getMeta(observacion.NombreInternoAsig, alumnoSeleccionado.Id, idPeriodo) : null;
                         Console.WriteLine("2");
 
 
@@ -192,10 +192,12 @@ namespace ZalvoTra.AndroidPlatform
                 observacionText.Text = observacionProfJefe;
 
                 //texto del nombre del alumno en la tarjeta
-                alumnoText.Text = alumnoSeleccionado.Nombres + " - " + alumnoSeleccionado.Curso;
+                if (alumnoSeleccionado != null) alumnoText.Text = alumnoSeleccionado.Nombres + " - " + alumnoSeleccionado.Curso;
 
                 //texto del boton del periodo
                 periodoButton.Text = periodo;
+
+                if (alumnoSeleccionado == null) return;
 
                 //imagen del alumno
                 if (alumnoSeleccionado.Foto != null && alumnoSeleccionado.Foto != string.Empty)
