@@ -52,7 +52,7 @@ namespace ZalvoTra.AndroidPlatform
             // Clearing the component and the selector and adding the browsable category means the
             // link can only reach activities that accept browsable intents, not a specific class
             // it names.
-            var intent = Intent.ParseUri(url, IntentUriType.Action);
+            var intent = Intent.ParseUri(url, IntentUriType.Scheme);
             intent.AddCategory(Intent.CategoryBrowsable);
             intent.SetComponent(null);
             intent.Selector = null;
@@ -70,7 +70,7 @@ namespace ZalvoTra.AndroidPlatform
         {
             var info = obtainInfoFromIntent(context, intent);
             // The app is launched only when some activity resolves the intent. Otherwise the
-            // link's browser_fallback_url extra, if present, loads in this WebView.
+            // link's browser_fallback_url extra, if present and http or https, loads in this WebView.
             if (info != null)
             {
                 context.StartActivity(intent);
@@ -79,7 +79,11 @@ namespace ZalvoTra.AndroidPlatform
             {
                 var fallbackUrl = intent.GetStringExtra(FALLBACK_URL);
                 Console.WriteLine(className + "fallbackUrl: " + fallbackUrl);
-                view.LoadUrl(fallbackUrl);
+                var fallbackScheme = Android.Net.Uri.Parse(fallbackUrl).Scheme;
+                if ("http".Equals(fallbackScheme, StringComparison.OrdinalIgnoreCase) || "https".Equals(fallbackScheme, StringComparison.OrdinalIgnoreCase))
+                {
+                    view.LoadUrl(fallbackUrl);
+                }
             }
 
         }

@@ -7,7 +7,7 @@ using Android.OS;
 namespace Android.Content
 {
     [Flags] public enum ActivityFlags { NoHistory = 0x40000000, NewTask = 0x10000000, ClearTop = 0x04000000, ClearWhenTaskReset = 0x00080000, GrantReadUriPermission = 1 }
-    public enum IntentUriType { None = 0, Scheme = 1, Action = 0 }
+    public enum IntentUriType { None = 0, Scheme = 1 }
 
     public class Intent : Java.Lang.Object, IParcelable
     {
