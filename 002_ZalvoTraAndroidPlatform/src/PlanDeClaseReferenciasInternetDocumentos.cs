@@ -331,10 +331,10 @@ namespace ZalvoTra.AndroidPlatform
 						Console.WriteLine("----------------------------");
 
 						intentLocal.SetDataAndType(path, mimeTypeLocal);
-						// SetFlags replaces the flags rather than adding to them, so after the
-						// next line only NewTask is set.
+						// SetFlags replaces the flags rather than adding to them, so NewTask is
+						// added to keep the read grant as well.
 						intentLocal.SetFlags(ActivityFlags.GrantReadUriPermission);
-						intentLocal.SetFlags(ActivityFlags.NewTask);
+						intentLocal.AddFlags(ActivityFlags.NewTask);
 						try
 						{
 							Console.WriteLine("001");
