@@ -165,8 +165,11 @@ namespace ZalvoTra.AndroidPlatform
                 initCarousel(initialSelect);
             }
             // The carousel stays invisible until ShowLoading(false) sets its alpha to 1. If
-            // alumnos is null, carouselRecyclerView was never assigned and this line throws.
-            carouselRecyclerView.Alpha = 0;
+            // alumnos is null, carouselRecyclerView was never assigned and this line is skipped.
+            if (carouselRecyclerView != null)
+            {
+                carouselRecyclerView.Alpha = 0;
+            }
             return _rootView;
         }
 
@@ -357,14 +360,17 @@ namespace ZalvoTra.AndroidPlatform
                 // remaining syncs are stopped.
                 if (accion.IdAccion == ManejadorDeErrores.accion_sesion_bloqueada)
                 {
-                    AndroidX.AppCompat.App.AlertDialog.Builder alert = new AndroidX.AppCompat.App.AlertDialog.Builder(this.Context);
-                    alert.SetCancelable(false);
-                    alert.SetMessage(base.Resources.GetString(Resource.String.session_blocked_sb_forzar_logout));
-                    alert.SetPositiveButton(Resource.String.lbl_ok, (senderAlert, args) =>
+                    _activity.RunOnUiThread(() =>
                     {
-                        alert.Dispose();
+                        AndroidX.AppCompat.App.AlertDialog.Builder alert = new AndroidX.AppCompat.App.AlertDialog.Builder(this.Context);
+                        alert.SetCancelable(false);
+                        alert.SetMessage(base.Resources.GetString(Resource.String.session_blocked_sb_forzar_logout));
+                        alert.SetPositiveButton(Resource.String.lbl_ok, (senderAlert, args) =>
+                        {
+                            alert.Dispose();
+                        });
+                        alert.Show();
                     });
-                    alert.Show();
                     return false;
                 }
                 else
@@ -598,6 +604,21 @@ namespace ZalvoTra.AndroidPlatform
                 this.sContext = context;
             }
 
+            private class ClickListener : Java.Lang.Object, View.IOnClickListener
+            {
+                private readonly Action accion;
+
+                public ClickListener(Action accion)
+                {
+                    this.accion = accion;
+                }
+
+                public void OnClick(View v)
+                {
+                    accion();
+                }
+            }
+
             public override long GetItemId(int position)
             {
                 if (this.listAP == null)
@@ -709,17 +730,15 @@ namespace ZalvoTra.AndroidPlatform
                                     asignatura.Text = ct.GetString(Resource.String.desconocida);
                                     id.Text = "";
                                 }
-                                // A reused convertView keeps the Click handlers added on earlier
-                                // calls. A recycled row can therefore hold several delegates, each
-                                // bound to the subject it showed before, and all of them run on a
-                                // single tap.
-                                containerBtnSeleccionar.Click += delegate
+                                // Setting the listener replaces the one from earlier calls, so a
+                                // recycled row opens only the subject it shows now.
+                                containerBtnSeleccionar.SetOnClickListener(new ClickListener(() =>
                                 {
                                     Console.WriteLine("ID DE ASIGNATURA ------ IF" + asignatura_todo.idasig);
                                     var activity3 = new Intent(sContext, typeof(PlanDeClaseReferenciasInternetDocumentos));
                                     activity3.PutExtra("idAsignaturaSeleccionada", asignatura_todo.idasig);
                                     sContext.StartActivity(activity3);
-                                };
+                                }));
                             }
                         }
 
@@ -787,17 +806,17 @@ namespace ZalvoTra.AndroidPlatform
                                     asignatura.Text = ct.GetString(Resource.String.desconocida);
                                     id.Text = Convert.ToString(asignatura_todo.numero);
                                 }
-                                // A recycled row keeps the handlers added on earlier calls, in the
-                                // same way as the other branch. One tap can open a PlanDeClases
-                                // activity for every subject this row has shown.
-                                containerBtnSeleccionar.Click += delegate
+                                // Setting the listener replaces the one from earlier calls, in the
+                                // same way as the other branch. One tap opens a single PlanDeClases
+                                // activity for the subject this row shows now.
+                                containerBtnSeleccionar.SetOnClickListener(new ClickListener(() =>
                                 {
                                     Console.WriteLine("ID DE ASIGNATURA ------ ELSE" + asignatura_todo.idasig);
 
                                     var activity3 = new Intent(sContext, typeof(PlanDeClases));
                                     activity3.PutExtra("idAsignaturaSeleccionada", asignatura_todo.idasig);
                                     sContext.StartActivity(activity3);
-                                };
+                                }));
                             }
                         }
 
