@@ -75,6 +75,11 @@ namespace ZalvoTra.AndroidPlatform
         /// </summary>
         private bool haveToCancelTasks;
 
+        /// <summary>
+        /// Set when a refresh stops because the fragment was paused, so OnResume can run it again.
+        /// </summary>
+        private bool refreshPendiente;
+
         public override void OnCreate(Bundle savedState)
         {
             base.OnCreate(savedState);
@@ -90,6 +95,12 @@ namespace ZalvoTra.AndroidPlatform
             u.trackFirebaseAnalytics(_thiscontext, Activity, screenName);
 
             haveToCancelTasks = false;
+
+            if (refreshPendiente)
+            {
+                refreshPendiente = false;
+                ThreadPool.QueueUserWorkItem(o => updateData(true, "OnResume"));
+            }
         }
 
         public override void OnPause()
@@ -150,11 +161,16 @@ namespace ZalvoTra.AndroidPlatform
             alumnos = menuDataLayer.getAlumnos();
             alumnoSeleccionado = profesoresDataLayer.getAlumnoSeleccionado();
             int iSelected = 0;
+            carouselRecyclerView = (AndroidX.RecyclerView.Widget.RecyclerView)_rootView.FindViewById(Resource.Id.geeksTopicList);
             if (alumnos != null)
             {
                 // mNames, mCourses, mImageUrls and mPublic are filled in step with alumnos. A
                 // carousel position therefore indexes alumnos directly, as OnCarouselItemClick
                 // relies on.
+                mNames.Clear();
+                mCourses.Clear();
+                mImageUrls.Clear();
+                mPublic.Clear();
                 for (int i = 0; i < alumnos.Count; i++)
                 {
                     mNames.Add(alumnos[i].Nombres);
@@ -192,6 +208,7 @@ namespace ZalvoTra.AndroidPlatform
             base.OnActivityCreated(savedInstanceState);
 
             profesoresList = new List<Profesor>();
+            listAdapter = null;
 
             vs = new ZalvoTra.AL.VariablesSesionController();
 
@@ -246,7 +263,10 @@ namespace ZalvoTra.AndroidPlatform
             // The pause flag is checked again after the network calls. This keeps views of a
             // paused fragment from being touched.
             if (haveToCancelTasks)
+            {
+                refreshPendiente = true;
                 return;
+            }
 
             Activity.RunOnUiThread(() =>
             {
@@ -255,30 +275,30 @@ namespace ZalvoTra.AndroidPlatform
 
                 // The adapter is created once and keeps a reference to profesoresList. reloadList
                 // refills that same list, so later refreshes only need NotifyDataSetChanged. The
-                // empty-state views are chosen only when the adapter is first created.
+                // empty-state views are chosen after every reload.
                 if (listAdapter == null)
                 {
                     listAdapter = new ProfesoresListAdapter(Activity, profesoresList, configFotos, alumnoSeleccionado);
                     listView.Adapter = listAdapter;
-
-                    if (profesoresList.Count == 0)
-                    {
-                        textViewEmptyState.Visibility = ViewStates.Visible;
-                        imageViewEmptyState.Visibility = ViewStates.Visible;
-                        listView.Visibility = ViewStates.Gone;
-                    }
-                    else
-                    {
-                        textViewEmptyState.Visibility = ViewStates.Gone;
-                        imageViewEmptyState.Visibility = ViewStates.Gone;
-                        listView.Visibility = ViewStates.Visible;
-                    }
 
                     listView.OnItemClickListener = this;
                 }
                 else
                 {
                     listAdapter.NotifyDataSetChanged();
+                }
+
+                if (profesoresList.Count == 0)
+                {
+                    textViewEmptyState.Visibility = ViewStates.Visible;
+                    imageViewEmptyState.Visibility = ViewStates.Visible;
+                    listView.Visibility = ViewStates.Gone;
+                }
+                else
+                {
+                    textViewEmptyState.Visibility = ViewStates.Gone;
+                    imageViewEmptyState.Visibility = ViewStates.Gone;
+                    listView.Visibility = ViewStates.Visible;
                 }
 
                 ShowLoading(false);
