@@ -44,13 +44,19 @@ namespace ZalvoTra.AndroidPlatform
         }
 
         /// <summary>
-        /// async void, so a failing bind is not seen by RecyclerView. Because the await finishes
-        /// after binding returns, a fast scroll can let a late image land on a recycled row.
+        /// async void, so a failing bind is not seen by RecyclerView. The await finishes after
+        /// binding returns; bind drops a late image when the row was bound again meanwhile.
         /// </summary>
         public override async void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
         {
-
-            await ((holder as ViewHolderRetiroAutorizados).bind(resultAutorizados, position));
+            try
+            {
+                await ((holder as ViewHolderRetiroAutorizados).bind(resultAutorizados, position));
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("RetiroAutorizadosAdapter::OnBindViewHolder: " + e.Message);
+            }
         }
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
         {
@@ -146,6 +152,7 @@ namespace ZalvoTra.AndroidPlatform
         public async Task bind(List<AutorizadoTodo> resultAutorizados, int position)
         {
             autorizado = resultAutorizados[position];
+            var actual = autorizado;
 
             var textoski = autorizado.Foto;
             var imageString = textoski.Split(",").Count() > 1 ? textoski.Split(",")[1] : string.Empty;
@@ -155,6 +162,10 @@ namespace ZalvoTra.AndroidPlatform
                 try
                 {
                     var drawable = await Utils.base64ToDrawableAsync(imageString);
+                    if (!ReferenceEquals(autorizado, actual))
+                    {
+                        return;
+                    }
                     // The image view is never made visible again on a later successful bind. A row
                     // that once hid its image stays hidden after reuse.
                     imageViewParentesco.SetImageDrawable(drawable);
@@ -166,6 +177,10 @@ namespace ZalvoTra.AndroidPlatform
                     imageViewParentesco.Visibility = ViewStates.Gone;
                     Console.WriteLine("ViewHolderRetiroAutorizados::bind: 5");
                 }
+            }
+            else
+            {
+                imageViewParentesco.SetImageDrawable(null);
             }
 
 
