@@ -53,15 +53,15 @@ namespace ZalvoTra.AndroidPlatform
             Console.WriteLine("PATH2______" + path2);
             // When the primary file exists, the connection goes to the secondary file instead, so
             // the new account's data never mixes with the old one; if the primary is missing, the
-            // primary path is reused. ReadWrite without Create means opening fails if the chosen
-            // file does not already exist.
+            // primary path is reused and created. The secondary is opened with ReadWrite only, so
+            // opening fails if that file does not already exist.
             if (File.Exists(path))
             {
                 myconn = new SQLiteConnection(path2, SQLiteOpenFlags.ReadWrite);
             }
             else
             {
-                myconn = new SQLiteConnection(path, SQLiteOpenFlags.ReadWrite);
+                myconn = new SQLiteConnection(path, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create);
             }
             return myconn;
         }
