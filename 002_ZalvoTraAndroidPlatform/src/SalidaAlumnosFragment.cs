@@ -552,12 +552,13 @@ namespace ZalvoTra.AndroidPlatform
 
         /// <summary>
         /// Matches when the text appears in the lowercased motive, comment, description or state
-        /// uuid. Only the fields are lowercased, never the search text, so typed capitals never
+        /// uuid. The search text is lowercased too, so typed capitals still
         /// match. Null or empty fields are skipped.
         /// </summary>
         private void FiltrarSolicitudes(String texto)
         {
             List<Solicitud> listaFiltrada = new List<Solicitud>();
+            texto = texto.ToLower();
 
             foreach (Solicitud solicitud in _retiroController.GetRetiroSolicitudes(_alumnoSeleccionado.IDCloudUUIDAlumno, solicitudesOrdenamientoDesc))
             {
@@ -574,9 +575,8 @@ namespace ZalvoTra.AndroidPlatform
 
             Console.WriteLine("FiltrarSolicitudes__4_: " + JsonConvert.SerializeObject(listaFiltrada));
             // The filter uses a fresh query in the current sort order and replaces the adapter's
-            // list. The adapter must already exist, which means CargarSolicitudes must have run
-            // first.
-            retiroSolicitudesAdapter.filterList(listaFiltrada);
+            // list. Nothing is filtered until CargarSolicitudes has built the adapter.
+            retiroSolicitudesAdapter?.filterList(listaFiltrada);
         }
 
         private void FiltrarAutorizados(String texto)
@@ -589,7 +589,7 @@ namespace ZalvoTra.AndroidPlatform
             {
                 // NombreCompletoAutorizado is not checked for null here, unlike the request
                 // fields. The state match uses only Estados[0].
-                if (autorizadoTodo.NombreCompletoAutorizado.ToLower().Contains(texto) ||
+                if (autorizadoTodo.NombreCompletoAutorizado.ToLower().Contains(texto.ToLower()) ||
                     (autorizadoTodo.Estados.Count>0 && autorizadoTodo.Estados[0].Uuid==texto)
                     )
                 {
@@ -598,7 +598,7 @@ namespace ZalvoTra.AndroidPlatform
             }
 
             Console.WriteLine("FiltrarAutorizados__4_: " + JsonConvert.SerializeObject(listaFiltrada));
-            retiroAutorizadosAdapter.filterList(listaFiltrada);
+            retiroAutorizadosAdapter?.filterList(listaFiltrada);
         }
 
         private void _editTextBuscar_Click(object sender, EventArgs e)
@@ -622,9 +622,8 @@ namespace ZalvoTra.AndroidPlatform
         /// </summary>
         public async void recargaDatos(Boolean forceSync, Boolean mustShowLoading = true)
         {
-            // Only the reloadAlumnos-true branch below resets _cargandoDatos. If the screen is
-            // paused before that point, or reloadAlumnos returns false, the flag stays true and
-            // later calls return here without doing anything.
+            // Every exit path below resets _cargandoDatos, including a pause, a false
+            // reloadAlumnos result or a failed download.
             if (_cargandoDatos)
             {
                 return;
@@ -647,30 +646,47 @@ namespace ZalvoTra.AndroidPlatform
             // Store local control values.
             _retiroController.EliminarConfigsIniciales();
 
-            await _retiroController.GetCargaInicialConfig();
-            Console.WriteLine("SalidaAlumnosFragment: 1");
+            try
+            {
+                await _retiroController.GetCargaInicialConfig();
+                Console.WriteLine("SalidaAlumnosFragment: 1");
 
-            // The request download is scoped to the current calendar year, for example "2024" when
-            // DateTime.Now.Year is 2024.
-            await _retiroController.GetSolicitudesAlumno(_alumnoSeleccionado.IDCloudUUIDAlumno, "3892625f-a87c-4dba-8ea4-8efdf89993d4", System.DateTime.Now.Year.ToString());
-            Console.WriteLine("SalidaAlumnosFragment: 2");
+                // The request download is scoped to the current calendar year, for example "2024" when
+                // DateTime.Now.Year is 2024.
+                await _retiroController.GetSolicitudesAlumno(_alumnoSeleccionado.IDCloudUUIDAlumno, "3892625f-a87c-4dba-8ea4-8efdf89993d4", System.DateTime.Now.Year.ToString());
+                Console.WriteLine("SalidaAlumnosFragment: 2");
 
-            // The authorized list is fetched twice, once with "false" and once with "true". Both
-            // calls must finish before CargarAutorizados reads the combined list.
-            await _retiroController.GetAutorizadosAlumno(_alumnoSeleccionado.IDCloudUUIDAlumno, "58fd64fd-476a-4386-8aca-318bcda674d6", "false");
-            Console.WriteLine("SalidaAlumnosFragment: 3");
+                // The authorized list is fetched twice, once with "false" and once with "true". Both
+                // calls must finish before CargarAutorizados reads the combined list.
+                await _retiroController.GetAutorizadosAlumno(_alumnoSeleccionado.IDCloudUUIDAlumno, "58fd64fd-476a-4386-8aca-318bcda674d6", "false");
+                Console.WriteLine("SalidaAlumnosFragment: 3");
 
-            await _retiroController.GetAutorizadosAlumno(_alumnoSeleccionado.IDCloudUUIDAlumno, "58fd64fd-476a-4386-8aca-318bcda674d6", "true");
-            Console.WriteLine("SalidaAlumnosFragment: 4");
+                await _retiroController.GetAutorizadosAlumno(_alumnoSeleccionado.IDCloudUUIDAlumno, "58fd64fd-476a-4386-8aca-318bcda674d6", "true");
+                Console.WriteLine("SalidaAlumnosFragment: 4");
 
-            //Store motives
-            await _retiroController.GetMotivos("58fd64fd-476a-4386-8aca-318bcda674d6");
-            Console.WriteLine("SalidaAlumnosFragment: 5");
+                //Store motives
+                await _retiroController.GetMotivos("58fd64fd-476a-4386-8aca-318bcda674d6");
+                Console.WriteLine("SalidaAlumnosFragment: 5");
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("recargaDatos: " + ex.Message);
+                _cargandoDatos = false;
+                _activity?.RunOnUiThread(() => {
+                    refresher.Refreshing = false;
+                    if (mustShowLoading)
+                    {
+                        this.ShowLoading(false);
+                    }
+                });
+                return;
+            }
 
             // Set by OnPause, so results that arrive after the screen is left are not applied to
             // the views.
             if (this.haveToCancelTasks)
             {
+                _cargandoDatos = false;
                 return;
             }
 
@@ -720,6 +736,7 @@ namespace ZalvoTra.AndroidPlatform
                 else
                 {
                     Console.WriteLine("reloadAlumnos: false");
+                    _cargandoDatos = false;
                     ((ContainerActivity)_activity).ReloadMenuPrincipal();
                 }
             });

@@ -41,6 +41,13 @@ expect Rechazado | 2026-11-20
 item recyclerViewSelector 1
 expect Pedro Pérez Vidal | Padre | Familiar | Aprobado | 10.111.222-3 | +56933334444
 expect Rosa Lagos Mena | Abuela | Otro | Aprobado | 6.543.210-K | +56977778888
+type field_buscar Rosa
+expect recyclerViewRetiro [RecyclerView] 1 row
+expect Rosa Lagos Mena | Abuela
+item recyclerViewSelector 0
+type field_buscar Control
+expect recyclerViewRetiro [RecyclerView] 1 row
+expect Control dental
 item recyclerViewSelector 0
 item carouselRecyclerView 1
 expect No hay registros para mostrar.
