@@ -92,6 +92,8 @@ namespace ZalvoTra.AndroidPlatform
 
         private bool haveToCancelTasks = false;
 
+        private bool reloadOnResume = false;
+
         
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
@@ -169,7 +171,7 @@ namespace ZalvoTra.AndroidPlatform
                     mImageUrls.Add(menuDataLayer.getConfigFotos(alumnos[i].NivelNumero).Publicar == 1 ? alumnos[i].Foto : null);
 
                     //alumno seleccionado
-                    if (alumnoSeleccionado.Id == alumnos[i].Id)
+                    if (alumnoSeleccionado != null && alumnoSeleccionado.Id == alumnos[i].Id)
                     {
                         initialSelect = i;
                     }
@@ -184,7 +186,8 @@ namespace ZalvoTra.AndroidPlatform
             }
 
             // The carousel stays invisible until the first load finishes. carouselRecyclerView is
-            // only created by initCarousel, which runs only when alumnos is not null.
+            // looked up here when initCarousel did not run because alumnos is null.
+            carouselRecyclerView = carouselRecyclerView ?? (RecyclerView)_rootView.FindViewById(Resource.Id.recyclerView);
             carouselRecyclerView.Alpha = 0;
             ListaSalud();
             MostrarSalud();
@@ -209,6 +212,12 @@ namespace ZalvoTra.AndroidPlatform
 
             // Cleared on resume so loads started after returning can update the UI again.
             haveToCancelTasks = false;
+
+            if (reloadOnResume)
+            {
+                reloadOnResume = false;
+                ThreadPool.QueueUserWorkItem((o) => cargaDatos(false, true));
+            }
         }
 
 
@@ -264,6 +273,7 @@ namespace ZalvoTra.AndroidPlatform
                 // Work runs on a pool thread, so the fragment may have paused while updateData was
                 // blocking. If it did, we stop before touching the activity or the UI.
                 if(haveToCancelTasks) {
+                    reloadOnResume = true;
                     return;
                 }
 
@@ -288,20 +298,23 @@ namespace ZalvoTra.AndroidPlatform
 
                 // The third argument is true only while tab 0 is selected. So the tab choice
                 // decides which visits are loaded, while controls reload the same way either way.
-                visitasList = saludDataLayer.reloadVisitasList(visitasList, alumnoSeleccionado, menuSelected == 0);
-                controlesList = saludDataLayer.reloadControlesList(controlesList, alumnoSeleccionado);
+                var nuevasVisitas = saludDataLayer.reloadVisitasList(new List<VisitaEnfermeria>(visitasList), alumnoSeleccionado, menuSelected == 0);
+                var nuevosControles = saludDataLayer.reloadControlesList(new List<ControlMedico>(controlesList), alumnoSeleccionado);
                 configSalud = saludDataLayer.GetConfig(alumnoSeleccionado.NivelNumero);
 
                 // Checked again after the reloads, because these can also outlast OnPause. The UI
                 // post below must not run on a paused fragment.
                 if(haveToCancelTasks) {
+                    reloadOnResume = true;
                     return;    
                 }
 
-                // The lists were replaced on the worker thread. The adapter is rebuilt on the UI
-                // thread so Count and GetView read the new lists together.
+                // The lists are replaced on the UI thread, together with the adapter, so Count and
+                // GetView read the new lists together.
                 _activity.RunOnUiThread(() =>
                 {
+                    visitasList = nuevasVisitas;
+                    controlesList = nuevosControles;
                     setUIElement();
 
                     adapter = new SaludListAdapter(this);
@@ -336,7 +349,9 @@ namespace ZalvoTra.AndroidPlatform
                     // The message is the name of a string resource, looked up by reflection on
                     // Resource.String. A name that does not match a field makes GetField return
                     // null.
-                    Toast.MakeText(_activity, (int)typeof(Resource.String).GetField(message).GetValue(null), ToastLength.Long).Show();
+                    var field = typeof(Resource.String).GetField(message);
+                    if (field != null)
+                        Toast.MakeText(_activity, (int)field.GetValue(null), ToastLength.Long).Show();
                 }
             });
         }
@@ -895,8 +910,7 @@ namespace ZalvoTra.AndroidPlatform
 
                     break;
                 // Both of these package names share one palette, and this branch never applies
-                // custom colours. It also leaves _colorPrincipal unset, so the headers use the
-                // default Color.
+                // custom colours. It sets _colorPrincipal from its own primary colour.
                 case "cl.fenbetor.pelrefenfamilia":
                 case "com.fenbetor.pelrefenfamilia.huawei":
 
@@ -917,9 +931,12 @@ namespace ZalvoTra.AndroidPlatform
                     loadingIndicator.SetAnimation("lottie/effm/loading_pelrefen.json");
                     loadingIndicator.Loop(true);
 
+                    _colorPrincipal = Resources.GetColor(Resource.Color.colorPrimaryEffm);
+
                     break;
                 default:
 
+                    _colorPrincipal = Resources.GetColor(Resource.Color.picker_colorPrimary);
                     _colorSeleccionadoCarrusel = Resources.GetColor(Resource.Color.color_picker_primary);
                     _colorSeleccionadoTextoCarrusel = Resources.GetColor(Resource.Color.white);
                     _colorNoSeleccionadoCarrusel = Resources.GetColor(Resource.Color.picker_colorPrimaryFooter);
