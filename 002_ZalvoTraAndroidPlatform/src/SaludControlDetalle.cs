@@ -88,8 +88,11 @@ namespace ZalvoTra.AndroidPlatform
             // missing.
             controlMedico = controller.getControl(vs.GetInt(vs.SALUD_ID_CONTROL, -1));
             ZalvoTra.AL.MenuController menu = new ZalvoTra.AL.MenuController();
-            // controlMedico is dereferenced here, before the null check inside setUIElements.
-            alumno = menu.getAlumno(controlMedico.IdAlumno);
+            // The pupil is looked up only when a check-up was found.
+            if (controlMedico != null)
+            {
+                alumno = menu.getAlumno(controlMedico.IdAlumno);
+            }
 
             setUIElements();
         }
