@@ -103,9 +103,8 @@ namespace ZalvoTra.AndroidPlatform
             // When the session key is missing, -1 is passed to the controller as the visit id.
             visitaEnfermeria = controller.getVisita(vs.GetInt(vs.SALUD_ID_VISITA, -1));
             ZalvoTra.AL.MenuController menu = new ZalvoTra.AL.MenuController();
-            // The pupil is looked up from the visit's IdAlumno, so visitaEnfermeria is
-            // dereferenced here before setUIElements checks it for null.
-            alumno = menu.getAlumno(visitaEnfermeria.IdAlumno);
+            // The pupil is looked up from the visit's IdAlumno, and only when a visit was found.
+            alumno = visitaEnfermeria != null ? menu.getAlumno(visitaEnfermeria.IdAlumno) : null;
 
             setUIElements();
         }
