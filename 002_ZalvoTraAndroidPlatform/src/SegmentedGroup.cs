@@ -144,8 +144,9 @@ namespace ZalvoTra.AndroidPlatform
         {
             int[][] states = new int[][]
             {
-                new int[]{Android.Resource.Attribute.StatePressed, -Android.Resource.Attribute.StatePressed, -Android.Resource.Attribute.StatePressed},
-                new int[]{0, -Android.Resource.Attribute.StateChecked, Android.Resource.Attribute.StateChecked}
+                new int[]{Android.Resource.Attribute.StatePressed},
+                new int[]{-Android.Resource.Attribute.StatePressed, -Android.Resource.Attribute.StateChecked},
+                new int[]{-Android.Resource.Attribute.StatePressed, Android.Resource.Attribute.StateChecked}
             };
 
             int[] colors = new int[] {
