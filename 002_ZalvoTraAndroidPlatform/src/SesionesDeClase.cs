@@ -211,7 +211,8 @@ namespace ZalvoTra.AndroidPlatform
       }
 
       // The carousel stays invisible until the first successful reload sets Alpha back to 1.
-      carouselRecyclerView.Alpha = 0f;
+      if (carouselRecyclerView != null)
+        carouselRecyclerView.Alpha = 0f;
 
       return _rootView;
     }
@@ -240,7 +241,7 @@ namespace ZalvoTra.AndroidPlatform
 
     /// <summary>
     /// Runs on a worker thread. cargandoDatos makes overlapping calls return immediately; it is
-    /// cleared only in the success path's UI callback. Returning early on cancellation, on IdAccion
+    /// cleared in the success path's UI callback and on cancellation. Returning early on IdAccion
     /// 1, or through the reloadAlumnos false branch leaves it true, so later reloads are ignored.
     /// </summary>
     public void recargaDatos(bool forceSync, bool mustShowLoading = true)
@@ -263,6 +264,13 @@ namespace ZalvoTra.AndroidPlatform
       ManejadorDeErrores.Accion accion = this.dataLayer.SyncData(forceSync);
       if (haveToCancelTasks)
       {
+        _activity.RunOnUiThread((Action)(() =>
+        {
+          contenedor.ClearAnimation();
+          linearLayoutLoadingIndicator.Visibility = ViewStates.Gone;
+          this.refresher.Refreshing = false;
+        }));
+        this.cargandoDatos = false;
         return;
       }
       switch (accion.IdAccion)
@@ -307,7 +315,8 @@ namespace ZalvoTra.AndroidPlatform
           // Clears the pull-to-refresh spinner even when the reload was not started by a pull.
           this.refresher.Refreshing = false;
           this.cargandoDatos = false;
-          carouselRecyclerView.Alpha = 1f;
+          if (carouselRecyclerView != null)
+            carouselRecyclerView.Alpha = 1f;
         }));
       }
       else

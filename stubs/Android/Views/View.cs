@@ -75,6 +75,7 @@ namespace Android.Views
         public void SetBackgroundDrawable(Drawable d) => Background = d;
         public void SetBackgroundResource(int resid) => Background = resid == 0 ? null : Drawable.FromResource(resid);
         public void StartAnimation(Android.Views.Animations.Animation animation) { }
+        public void ClearAnimation() { }
         public bool RequestFocus() { Platform.Focus = this; return true; }
         public void ClearFocus() { if (Platform.Focus == this) Platform.Focus = null; }
         public void Invalidate() { }
