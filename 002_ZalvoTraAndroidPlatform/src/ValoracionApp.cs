@@ -113,7 +113,7 @@ namespace ZalvoTra.AndroidPlatform
                 {
                     // This branch is reached only when the campaign check failed and the two-week
                     // check passed.
-                    if (vg.GetInt(vg.VERSION_VALORACION, 0) == 0)
+                    if (vg.GetInt(vg.RESQUEST_VALORACION, 0) == 0)
                     {
                         Console.WriteLine("ValoracionApp::procesaValoracion: Pasaron más de 2 semanas (14 días) desde el primer uso y no se ha enviado valoración");
                         muestraValoracion(activity, context);
