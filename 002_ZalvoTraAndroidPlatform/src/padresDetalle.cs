@@ -97,8 +97,8 @@ namespace ZalvoTra.AndroidPlatform
             if (tipo.CompareTo("padre") == 0) {
                 nombre.Text = companero.PadreNombreCompleto;
                 // The initials take the first letter of first name and paternal surname; an empty
-                // name throws here.
-                profilePicture.SetImageBitmap(GenerateImageFromText(companero.PadreNombres.Substring(0, 1) + companero.PadreApPaterno.Substring(0, 1)));
+                // or missing name adds no letter.
+                profilePicture.SetImageBitmap(GenerateImageFromText(Inicial(companero.PadreNombres) + Inicial(companero.PadreApPaterno)));
                 if (companero.PadreCelular != null && configCompaneros.CelularPadre == 1) {
                     numeroCelular.Text = companero.PadreCelular;
                 } else {
@@ -126,7 +126,7 @@ namespace ZalvoTra.AndroidPlatform
                 
             } else {
                 nombre.Text = companero.MadreNombreCompleto;
-                profilePicture.SetImageBitmap(GenerateImageFromText(companero.MadreNombres.Substring(0, 1) + companero.MadreApPaterno.Substring(0, 1)));
+                profilePicture.SetImageBitmap(GenerateImageFromText(Inicial(companero.MadreNombres) + Inicial(companero.MadreApPaterno)));
                 if (companero.MadreCelular != null && configCompaneros.CelularMadre == 1) {
                     numeroCelular.Text = companero.MadreCelular;
                 } else {
@@ -200,9 +200,9 @@ namespace ZalvoTra.AndroidPlatform
                 var direccion = this.direccion.Text;
 
 
-                // The address is put into the query unencoded; geo:0,0 lets the map app search by
+                // The address is put into the query encoded; geo:0,0 lets the map app search by
                 // the text alone.
-                Android.Net.Uri uri = Android.Net.Uri.Parse("geo:0,0?q=" + direccion);
+                Android.Net.Uri uri = Android.Net.Uri.Parse("geo:0,0?q=" + Android.Net.Uri.Encode(direccion));
                 Intent intent = new Intent(Intent.ActionView, uri);
                 StartActivity(intent);
             };
@@ -290,6 +290,11 @@ namespace ZalvoTra.AndroidPlatform
                 contactIntent.PutExtra("postal", direccion.Text);
             }
             StartActivity(contactIntent);
+        }
+
+        private static string Inicial(string texto)
+        {
+            return string.IsNullOrEmpty(texto) ? "" : texto.Substring(0, 1);
         }
 
         public Bitmap GenerateImageFromText(string msg)

@@ -131,6 +131,7 @@ namespace Android.Net
             Path = System.Uri.UnescapeDataString(rest);
         }
         public static Uri Parse(string uriString) => new(uriString ?? throw new ArgumentNullException(nameof(uriString)));
+        public static string Encode(string s) => s == null ? null : System.Uri.EscapeDataString(s);
         public static Uri FromFile(Java.IO.File file) => new("file://" + file.AbsolutePath);
         internal static Uri ForFile(string authority, string path) => new("content://" + authority + "/_file" + string.Join("/", path.Split('/').Select(System.Uri.EscapeDataString)));
         public string Scheme { get; }
