@@ -605,18 +605,19 @@ namespace ZalvoTra.AndroidPlatform
 
         /// <summary>
         /// The message is the name of a string resource, not display text. It is resolved by
-        /// reflection on Resource.String, so an unknown name throws inside the UI callback.
+        /// reflection on Resource.String, so an unknown name shows no dialog.
         /// </summary>
         private void DisplayMessage(string message)
         {
             this.Activity.RunOnUiThread(() => {
-                if (!string.IsNullOrEmpty(message))
+                var campo = string.IsNullOrEmpty(message) ? null : typeof(Resource.String).GetField(message);
+                if (campo != null)
                 {
                     AlertDialog.Builder alert = new AlertDialog.Builder(this.Activity, Resource.Style.MyDialogTheme);
                     alert.SetTitle(Resources.GetString(Resource.String.message_dialog_title));
                     alert.SetCancelable(false);
 
-                    alert.SetMessage(Resources.GetString((int)typeof(Resource.String).GetField(message).GetValue(null)));
+                    alert.SetMessage(Resources.GetString((int)campo.GetValue(null)));
                     alert.SetPositiveButton(Resource.String.text_button_ok, (senderAlert, args) =>
                     {
                         alert.Dispose();

@@ -581,7 +581,11 @@ namespace ZalvoTra.AndroidPlatform
                     _activity.RunOnUiThread(() =>
                     {
                         if (!string.IsNullOrEmpty(accion.Mensaje))
-                            Toast.MakeText(_activity, (int)typeof(Resource.String).GetField(accion.Mensaje).GetValue(null), ToastLength.Long).Show();
+                        {
+                            var campo = typeof(Resource.String).GetField(accion.Mensaje);
+                            if (campo != null)
+                                Toast.MakeText(_activity, (int)campo.GetValue(null), ToastLength.Long).Show();
+                        }
                         ((ContainerActivity)_activity).closeSession();
                     });
                     return false;
@@ -590,7 +594,9 @@ namespace ZalvoTra.AndroidPlatform
                 {
                     _activity.RunOnUiThread(() =>
                     {
-                        Toast.MakeText(_activity, (int)typeof(Resource.String).GetField(accion.Mensaje).GetValue(null), ToastLength.Long).Show();
+                        var campo = typeof(Resource.String).GetField(accion.Mensaje);
+                        if (campo != null)
+                            Toast.MakeText(_activity, (int)campo.GetValue(null), ToastLength.Long).Show();
 
                     });
                 }

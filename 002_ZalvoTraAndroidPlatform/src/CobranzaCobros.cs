@@ -247,9 +247,10 @@ namespace ZalvoTra.AndroidPlatform
                             if (!string.IsNullOrEmpty(accion.Mensaje))
                             {
                                 // GetField returns null when the name is not a field of
-                                // Resource.String, and the GetValue call then throws on the UI
-                                // thread, outside this method's try block.
-                                Toast.MakeText(Activity, (int)typeof(Resource.String).GetField(accion.Mensaje).GetValue(null), ToastLength.Long).Show();
+                                // Resource.String, and then no message shows.
+                                var campo = typeof(Resource.String).GetField(accion.Mensaje);
+                                if (campo != null)
+                                    Toast.MakeText(Activity, (int)campo.GetValue(null), ToastLength.Long).Show();
                             }
                             ((ContainerActivity)Activity).closeSession();
                         });

@@ -220,9 +220,11 @@ namespace ZalvoTra.AndroidPlatform
                 {
                     if (!string.IsNullOrEmpty(accion.Mensaje))
                     {
-                        // Mensaje must match the name of a Resource.String field; otherwise
-                        // GetField returns null and this line throws.
-                        Toast.MakeText(_activity, (int)typeof(Resource.String).GetField(accion.Mensaje).GetValue(null), ToastLength.Long).Show();
+                        // Mensaje must match the name of a Resource.String field; otherwise no
+                        // message shows.
+                        var campo = typeof(Resource.String).GetField(accion.Mensaje);
+                        if (campo != null)
+                            Toast.MakeText(_activity, (int)campo.GetValue(null), ToastLength.Long).Show();
                     }
                     var Contenedor = (ContainerActivity)_activity;
                     Contenedor.closeSession();
@@ -235,7 +237,9 @@ namespace ZalvoTra.AndroidPlatform
                 {
                     _activity.RunOnUiThread(() =>
                     {
-                        Toast.MakeText(_activity, (int)typeof(Resource.String).GetField(accion.Mensaje).GetValue(null), ToastLength.Long).Show();
+                        var campo = typeof(Resource.String).GetField(accion.Mensaje);
+                        if (campo != null)
+                            Toast.MakeText(_activity, (int)campo.GetValue(null), ToastLength.Long).Show();
                     });
                 }
             }

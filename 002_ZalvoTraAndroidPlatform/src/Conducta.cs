@@ -655,7 +655,8 @@ namespace ZalvoTra.AndroidPlatform
 		{
 			_activity.RunOnUiThread(delegate {
 				// An empty or null message shows nothing.
-				if (!string.IsNullOrEmpty(message))
+				var campo = string.IsNullOrEmpty(message) ? null : typeof(Resource.String).GetField(message);
+				if (campo != null)
 				{
 					//Como mensaje se recibe el nombre de la constante, y el sistema busca
 					//la respectiva cadena en el aplication properties (resources)
@@ -664,9 +665,8 @@ namespace ZalvoTra.AndroidPlatform
 					alert.SetTitle(Resources.GetString(Resource.String.Alert));
 					alert.SetCancelable(false);//para que no cierre la ventana si se toca fuera de esta
 					// The message must be the exact name of a Resource.String field. It is looked
-					// up by reflection, and a name with no matching field leaves GetField
-					// returning null.
-					alert.SetMessage(Resources.GetString((int)typeof(Resource.String).GetField(message).GetValue(null)));
+					// up by reflection, and a name with no matching field shows no dialog.
+					alert.SetMessage(Resources.GetString((int)campo.GetValue(null)));
 					alert.SetPositiveButton(Resource.String.Accept,
 						delegate (object senderAlert, DialogClickEventArgs clickEvent)
 						{

@@ -221,7 +221,9 @@ namespace ZalvoTra.AndroidPlatform
                     {
                         if (!string.IsNullOrEmpty(ma.Mensaje))
                         {
-                            Toast.MakeText(_activity, (int)typeof(Resource.String).GetField(ma.Mensaje).GetValue(null), ToastLength.Long).Show();
+                            var campo = typeof(Resource.String).GetField(ma.Mensaje);
+                            if (campo != null)
+                                Toast.MakeText(_activity, (int)campo.GetValue(null), ToastLength.Long).Show();
                         }
                         ((ContainerActivity)_activity).closeSession();
                     });

@@ -325,15 +325,15 @@ namespace ZalvoTra.AndroidPlatform
         {
             _activity.RunOnUiThread(() =>
             {
-                if (!String.IsNullOrEmpty(message))
+                var campo = String.IsNullOrEmpty(message) ? null : typeof(Resource.String).GetField(message);
+                if (campo != null)
                 {
                     AlertDialog.Builder alert = new AlertDialog.Builder(_activity, Resource.Style.Dialog);
                     alert.SetTitle(Resources.GetString(Resource.String.error));
                     alert.SetCancelable(false);
                     // The message is a field name of Resource.String, looked up by reflection. A
-                    // name with no matching field makes GetField return null and throws inside the
-                    // UI callback.
-                    alert.SetMessage(Resources.GetString((int)typeof(Resource.String).GetField(message).GetValue(null)));
+                    // name with no matching field shows no dialog.
+                    alert.SetMessage(Resources.GetString((int)campo.GetValue(null)));
                     alert.SetPositiveButton(Resource.String.aceptar, delegate
                     {
                         alert.Dispose();

@@ -199,7 +199,9 @@ namespace ZalvoTra.AndroidPlatform
             {
                 if (!string.IsNullOrEmpty(message))
                 {
-                    Toast.MakeText(_activity, (int)typeof(Resource.String).GetField(message).GetValue(null), ToastLength.Long).Show();
+                    var campo = typeof(Resource.String).GetField(message);
+                    if (campo != null)
+                        Toast.MakeText(_activity, (int)campo.GetValue(null), ToastLength.Long).Show();
                 }
             });
         }

@@ -464,7 +464,9 @@ namespace ZalvoTra.AndroidPlatform
                 {
                     if (!System.String.IsNullOrEmpty(accion.Mensaje))
                     {
-                        Toast.MakeText(_activity, (int)stringType.GetField(accion.Mensaje).GetValue(null), ToastLength.Long).Show();
+                        var campo = stringType.GetField(accion.Mensaje);
+                        if (campo != null)
+                            Toast.MakeText(_activity, (int)campo.GetValue(null), ToastLength.Long).Show();
                     }
                     ((ContainerActivity)_activity).closeSession();
                 });
@@ -476,7 +478,9 @@ namespace ZalvoTra.AndroidPlatform
                 {
                     _activity.RunOnUiThread(() =>
                     {
-                        Toast.MakeText(_activity, (int)stringType.GetField(accion.Mensaje).GetValue(null), ToastLength.Long).Show();
+                        var campo = stringType.GetField(accion.Mensaje);
+                        if (campo != null)
+                            Toast.MakeText(_activity, (int)campo.GetValue(null), ToastLength.Long).Show();
                     });
                 }
             }

@@ -346,8 +346,10 @@ namespace ZalvoTra.AndroidPlatform
                     if (!string.IsNullOrEmpty(accion.Mensaje))
                     {
                         // accion.Mensaje must be the name of a field in Resource.String. A name
-                        // that does not exist makes GetField return null, and that throws here.
-                        Android.Widget.Toast.MakeText(_activity, (int)typeof(Resource.String).GetField(accion.Mensaje).GetValue(null), Android.Widget.ToastLength.Long).Show();
+                        // that does not exist shows no message.
+                        var campo = typeof(Resource.String).GetField(accion.Mensaje);
+                        if (campo != null)
+                            Android.Widget.Toast.MakeText(_activity, (int)campo.GetValue(null), Android.Widget.ToastLength.Long).Show();
                     }
                     ((ContainerActivity)_activity).closeSession();
                 });
@@ -382,7 +384,9 @@ namespace ZalvoTra.AndroidPlatform
                         if (!string.IsNullOrEmpty(accion.Mensaje))
                         {
                             Console.WriteLine(TAG + "acción mostrar mensaje");
-                            _activity.RunOnUiThread(() => Android.Widget.Toast.MakeText(_activity, (int)typeof(Resource.String).GetField(accion.Mensaje).GetValue(null), Android.Widget.ToastLength.Long).Show());
+                            var campo = typeof(Resource.String).GetField(accion.Mensaje);
+                            if (campo != null)
+                                _activity.RunOnUiThread(() => Android.Widget.Toast.MakeText(_activity, (int)campo.GetValue(null), Android.Widget.ToastLength.Long).Show());
                         }
                     }
                 }

@@ -352,7 +352,11 @@ namespace ZalvoTra.AndroidPlatform
                 Activity.RunOnUiThread(() =>
                 {
                     if (!String.IsNullOrEmpty(accion.Mensaje))
-                        Toast.MakeText(Activity, (int)typeof(Resource.String).GetField(accion.Mensaje).GetValue(null), ToastLength.Long).Show();
+                    {
+                        var campo = typeof(Resource.String).GetField(accion.Mensaje);
+                        if (campo != null)
+                            Toast.MakeText(Activity, (int)campo.GetValue(null), ToastLength.Long).Show();
+                    }
                     ((ContainerActivity)Activity).closeSession();
                 });
                 return false;
@@ -363,7 +367,9 @@ namespace ZalvoTra.AndroidPlatform
                 {
                     Activity.RunOnUiThread(() =>
                     {
-                        Toast.MakeText(Activity, (int)typeof(Resource.String).GetField(accion.Mensaje).GetValue(null), ToastLength.Long).Show();
+                        var campo = typeof(Resource.String).GetField(accion.Mensaje);
+                        if (campo != null)
+                            Toast.MakeText(Activity, (int)campo.GetValue(null), ToastLength.Long).Show();
                     });
                 }
             }
@@ -386,7 +392,11 @@ namespace ZalvoTra.AndroidPlatform
                 Activity.RunOnUiThread(() =>
                 {
                     if (!String.IsNullOrEmpty(accion.Mensaje))
-                        Toast.MakeText(Activity, (int)typeof(Resource.String).GetField(accion.Mensaje).GetValue(null), ToastLength.Long).Show();
+                    {
+                        var campo = typeof(Resource.String).GetField(accion.Mensaje);
+                        if (campo != null)
+                            Toast.MakeText(Activity, (int)campo.GetValue(null), ToastLength.Long).Show();
+                    }
                     ((ContainerActivity)Activity).closeSession();
                 });
                 return false;
@@ -397,7 +407,9 @@ namespace ZalvoTra.AndroidPlatform
                 {
                     Activity.RunOnUiThread(() =>
                     {
-                        Toast.MakeText(Activity, (int)typeof(Resource.String).GetField(accion.Mensaje).GetValue(null), ToastLength.Long).Show();
+                        var campo = typeof(Resource.String).GetField(accion.Mensaje);
+                        if (campo != null)
+                            Toast.MakeText(Activity, (int)campo.GetValue(null), ToastLength.Long).Show();
                     });
                 }
             }

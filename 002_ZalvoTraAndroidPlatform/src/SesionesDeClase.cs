@@ -328,7 +328,7 @@ namespace ZalvoTra.AndroidPlatform
 
     /// <summary>
     /// message is the name of a string resource field, resolved by reflection. A name with no
-    /// matching field makes GetField return null and throws inside the UI callback.
+    /// matching field shows no message.
     /// </summary>
     private void DisplayMessage(string message)
     {
@@ -336,7 +336,9 @@ namespace ZalvoTra.AndroidPlatform
       {
         if (string.IsNullOrEmpty(message))
           return;
-        Toast.MakeText(_activity,(int) typeof(Resource.String).GetField(message).GetValue((object) null),ToastLength.Long).Show();
+        var campo = typeof(Resource.String).GetField(message);
+        if (campo != null)
+          Toast.MakeText(_activity,(int)campo.GetValue(null),ToastLength.Long).Show();
       }));
     }
 
