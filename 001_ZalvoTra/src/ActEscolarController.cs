@@ -70,7 +70,7 @@ namespace ZalvoTra
             }
             else
             {
-                alumnoSeleccionado = alumnos.Find(x => x.Id == idAlumnoSeleccionado);
+                alumnoSeleccionado = alumnos.Find(x => x.Id == idAlumnoSeleccionado) ?? alumnos.Find(x => true);
             }
             return alumnoSeleccionado;
         }

@@ -1296,8 +1296,8 @@ namespace ZalvoTra
             }
             else
             {
-                // A stored id that is not in the list also gives null.
-                alumnoSeleccionado = alumnos.Find(x => x.Id == idAlumnoSeleccionado);
+                // A stored id that is not in the list also gives the first one.
+                alumnoSeleccionado = alumnos.Find(x => x.Id == idAlumnoSeleccionado) ?? alumnos.FirstOrDefault();
             }
             return alumnoSeleccionado;
         }

@@ -154,9 +154,9 @@ namespace ZalvoTra.AndroidPlatform
                     mNames.Add(alumnos[i].Nombres);
                     mCourses.Add(alumnos[i].Curso);
                     mImageUrls.Add(menuDataLayer.getConfigFotos(alumnos[i].NivelNumero).Publicar == 1 ? alumnos[i].Foto : null);
-                    // alumnoSeleccionado is dereferenced here without a null check, unlike in
-                    // cargaDatos.
-                    if (alumnoSeleccionado.Id == alumnos[i].Id)
+                    // alumnoSeleccionado is null when no child's level publishes, as cargaDatos
+                    // also checks.
+                    if (alumnoSeleccionado != null && alumnoSeleccionado.Id == alumnos[i].Id)
                     {
                         indexSelected = i;
                     }

@@ -183,7 +183,7 @@ namespace ZalvoTra.AndroidPlatform
 
                     // If the selected child's id is not in the list, the carousel starts on index
                     // 0.
-                    if (alumnoSeleccionado.Id == alumnos[i].Id) iSelected = i;
+                    if (alumnoSeleccionado != null && alumnoSeleccionado.Id == alumnos[i].Id) iSelected = i;
 
                     configProfesores = profesoresDataLayer.GetConfig(alumnos[i].NivelNumero);
                     mPublic.Add(configProfesores.Publicar);
