@@ -473,10 +473,11 @@ namespace ZalvoTra.AndroidPlatform
                 alumnos = menuDataLayer.getAlumnos();
                 alumnoSeleccionado = calificacionesDataLayer.getAlumnoSeleccionado();
                 reloadList();
-                // When cancelled, the loading indicator set above stays on screen until the next
-                // load.
+                // When cancelled, the loading indicator set above stays on screen until OnResume
+                // loads again.
                 if (haveToCancelTasks)
                 {
+                    pendingReload = true;
                     return;
                 }
                 _activity.RunOnUiThread(() =>

@@ -254,9 +254,12 @@ namespace ZalvoTra.AndroidPlatform
             if (actualiza && !updateData())
             {
                 // When the screen paused during the fetch, the load ends here without touching any
-                // view.
+                // view, and the refresh flag makes the next OnResume load again.
                 if(haveToCancelTasks)
+                {
+                    vs.PutInt(vs.COMUNICACION_REFRESH, 1);
                     return;
+                }
 
                 System.Console.WriteLine("Se cancela actualización de la UI por error en obtención de datos de servicios");
                 _activity.RunOnUiThread(() =>
@@ -268,7 +271,10 @@ namespace ZalvoTra.AndroidPlatform
             }
 
             if (haveToCancelTasks)
+            {
+                vs.PutInt(vs.COMUNICACION_REFRESH, 1);
                 return;
+            }
 
             vs.PutString(vs.COMUNICACION_PUEDE_RESPONDER_CLOUD, cloudConfiguracionController.getobtenerConfigComCloud().permiteRespuestas.ToString());
             // Clearing the flag here means a later OnResume skips the reload until something sets

@@ -120,6 +120,7 @@ namespace ZalvoTra.AndroidPlatform
 		/// the views while the fragment is paused.
 		/// </summary>
 		private Boolean haveToCancelTasks = false;
+		private bool cargaPendiente;
 		public override void OnCreate(Bundle savedState)
 		{
 			base.OnCreate(savedState);
@@ -133,6 +134,11 @@ namespace ZalvoTra.AndroidPlatform
 			UtilesFirebase utileFirebase = new UtilesFirebase();
 			utileFirebase.trackFirebaseAnalytics(_thiscontext, Activity, screenName);
 			haveToCancelTasks = false;
+			if (cargaPendiente)
+			{
+				cargaPendiente = false;
+				ThreadPool.QueueUserWorkItem(o => cargaDatos(false));
+			}
 		}
 
 		public override void OnPause()
@@ -285,6 +291,7 @@ namespace ZalvoTra.AndroidPlatform
 			// has been paused.
 			if (haveToCancelTasks)
 			{
+				cargaPendiente = true;
 				return;
 			}
 

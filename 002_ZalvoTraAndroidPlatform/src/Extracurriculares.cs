@@ -59,6 +59,11 @@ namespace ZalvoTra.AndroidPlatform
         View actionPayView;
         bool CartIconCreated;
         private bool haveToCancelTasks;
+        /// <summary>
+        /// Set when the pause stopped a load that showed the loading screen; OnResume forces the
+        /// next one, which hides it again.
+        /// </summary>
+        private bool recargaForzadaPendiente;
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
@@ -142,10 +147,12 @@ namespace ZalvoTra.AndroidPlatform
         {
             base.OnResume();
             new UtilesFirebase().trackFirebaseAnalytics(_thiscontext, Activity, screenName);
-            // Re-arms the work that OnPause cancelled. The reload here does not force a sync, so
-            // no loading screen is shown.
+            // Re-arms the work that OnPause cancelled. The reload here forces a sync only when the
+            // pause stopped one that showed the loading screen, so that screen is hidden again.
             haveToCancelTasks = false;
-            ThreadPool.QueueUserWorkItem(o => recargaDatos(false, "OnResume"));
+            bool forzar = recargaForzadaPendiente;
+            recargaForzadaPendiente = false;
+            ThreadPool.QueueUserWorkItem(o => recargaDatos(forzar, "OnResume"));
         }
         public override void OnPause()
         {
@@ -208,6 +215,7 @@ namespace ZalvoTra.AndroidPlatform
                 // adapter and views from being touched after OnPause.
                 if (haveToCancelTasks)
                 {
+                    recargaForzadaPendiente = recargaForzadaPendiente || forceSync;
                     cargandoDatos = false;
                     return;
                 }
@@ -861,9 +869,12 @@ namespace ZalvoTra.AndroidPlatform
             {
                 ExtracurricularesController.RespuestaPostulacion response = dataLayer.postulateOrEnrollActivities(activity);
                 // Skips every UI update if the fragment paused while the request was running, so
-                // no result alert is shown.
+                // no result alert is shown; OnResume then reloads with the loading screen.
                 if (haveToCancelTasks)
+                {
+                    recargaForzadaPendiente = true;
                     return;
+                }
                 _activity.RunOnUiThread(() =>
                 {
                     ShowLoading(false);

@@ -69,6 +69,7 @@ namespace ZalvoTra.AndroidPlatform
         private Color _colorPrincipal;
 
         private bool haveToCancelTasks = false;
+        private bool cargaPendiente;
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
@@ -144,6 +145,11 @@ namespace ZalvoTra.AndroidPlatform
             base.OnResume();
             new UtilesFirebase().trackFirebaseAnalytics(_thiscontext, Activity, screenName);
             haveToCancelTasks = false;
+            if (cargaPendiente)
+            {
+                cargaPendiente = false;
+                ThreadPool.QueueUserWorkItem(o => cargaDatos(false, true));
+            }
         }
 
         public override void OnPause()
@@ -164,6 +170,7 @@ namespace ZalvoTra.AndroidPlatform
                 var result = dataLayer.updateData(true);
                 if (haveToCancelTasks)
                 {
+                    cargaPendiente = true;
                     return;
                 }
                 switch ((int)result.IdAccion)
@@ -199,6 +206,7 @@ namespace ZalvoTra.AndroidPlatform
 
             if (haveToCancelTasks)
             {
+                cargaPendiente = true;
                 return;
             }
 

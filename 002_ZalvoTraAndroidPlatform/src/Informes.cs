@@ -78,6 +78,7 @@ namespace ZalvoTra.AndroidPlatform
         /// returns and leaves the spinner state as it was.
         /// </summary>
         private bool haveToCancelTasks = false;
+        private bool cargaPendiente;
 
         public Informes() { }
 
@@ -94,6 +95,11 @@ namespace ZalvoTra.AndroidPlatform
             base.OnResume();
             new UtilesFirebase().trackFirebaseAnalytics(_thiscontext, Activity, screenName);
             haveToCancelTasks = false;
+            if (cargaPendiente)
+            {
+                cargaPendiente = false;
+                ThreadPool.QueueUserWorkItem(o => cargaDatos(false));
+            }
         }
 
         public override void OnPause()
@@ -219,11 +225,13 @@ namespace ZalvoTra.AndroidPlatform
             {
                 if (!updateData())
                 {
+                    cargaPendiente = haveToCancelTasks;
                     return;
                 }
             }
             if (haveToCancelTasks)
             {
+                cargaPendiente = true;
                 return;
             }
             alumnos = menuDataLayer.getAlumnos();

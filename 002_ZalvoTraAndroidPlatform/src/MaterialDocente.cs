@@ -57,6 +57,7 @@ namespace ZalvoTra.AndroidPlatform
         private Color _colorPrincipal;
 
         private bool haveToCancelTasks = false;
+        private bool cargaPendiente;
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
@@ -129,6 +130,11 @@ namespace ZalvoTra.AndroidPlatform
             base.OnResume();
             new UtilesFirebase().trackFirebaseAnalytics(_thiscontext, Activity, screenName);
             haveToCancelTasks = false;
+            if (cargaPendiente)
+            {
+                cargaPendiente = false;
+                ThreadPool.QueueUserWorkItem(o => cargaDatos(false, true));
+            }
         }
 
         public override void OnPause()
@@ -149,6 +155,7 @@ namespace ZalvoTra.AndroidPlatform
                 var result = dataLayer.SyncData();
                 if (haveToCancelTasks)
                 {
+                    cargaPendiente = true;
                     return;
                 }
                 switch ((int)result.IdAccion)
@@ -174,6 +181,7 @@ namespace ZalvoTra.AndroidPlatform
 
             if (haveToCancelTasks)
             {
+                cargaPendiente = true;
                 return;
             }
 

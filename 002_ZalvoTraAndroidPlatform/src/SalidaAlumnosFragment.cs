@@ -101,12 +101,18 @@ namespace ZalvoTra.AndroidPlatform
         string screenName = "Modulo_Salida_Alumnos";
 
         private bool haveToCancelTasks;
+        private bool recargaPendiente;
 
         public override void OnResume()
         {
             base.OnResume();
             new UtilesFirebase().trackFirebaseAnalytics(_thiscontext, Activity, screenName);
             this.haveToCancelTasks = false;
+            if (recargaPendiente)
+            {
+                recargaPendiente = false;
+                System.Threading.ThreadPool.QueueUserWorkItem(o => recargaDatos(false, true));
+            }
         }
 
         public override void OnPause()
@@ -686,6 +692,7 @@ namespace ZalvoTra.AndroidPlatform
             // the views.
             if (this.haveToCancelTasks)
             {
+                recargaPendiente = true;
                 _cargandoDatos = false;
                 return;
             }
@@ -1008,9 +1015,10 @@ namespace ZalvoTra.AndroidPlatform
                     await _retiroController.GetCargaInicialConfig();
 
                     // Unlike the external-person branch, this returns when paused, before hiding
-                    // the loader.
+                    // the loader; OnResume reloads, which hides it.
                     if (this.haveToCancelTasks)
                     {
+                        recargaPendiente = true;
                         return;
                     }
 
