@@ -6,7 +6,7 @@ using Xunit;
 namespace ZalvoTra.Tests
 {
     /// <summary>
-    /// The academic sections (A7–A12): conduct, attendance, classmates, grades, reports and teachers,
+    /// The academic sections: conduct, attendance, classmates, grades, reports and teachers,
     /// run on the host against the server replacement.
     /// </summary>
     public class AcademicoTests : IClassFixture<ServidorEscuela>

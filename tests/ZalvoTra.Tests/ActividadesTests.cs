@@ -9,7 +9,7 @@ using Xunit;
 namespace ZalvoTra.Tests
 {
     /// <summary>
-    /// School activities (A28, A29), learning maps (A30) and the health survey (A31), run on the host against the server replacement.
+    /// School activities, learning maps and the health survey, run on the host against the server replacement.
     /// </summary>
     public class ActividadesTests : IClassFixture<ServidorEscuela>
     {

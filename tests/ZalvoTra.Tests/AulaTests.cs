@@ -5,7 +5,7 @@ using Xunit;
 namespace ZalvoTra.Tests
 {
     /// <summary>
-    /// The academic sections (A13–A19, A37): observations, agenda, health, timetable, teaching material, class plans,
+    /// The academic sections: observations, agenda, health, timetable, teaching material, class plans,
     /// class sessions and news, run on the host against the server replacement.
     /// </summary>
     public class AulaTests : IClassFixture<ServidorEscuela>

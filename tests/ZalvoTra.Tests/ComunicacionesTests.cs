@@ -4,7 +4,7 @@ using Xunit;
 namespace ZalvoTra.Tests
 {
     /// <summary>
-    /// Communications (A20–A23): reading, replying and sending in the cloud edition, reading in the EF edition,
+    /// Communications: reading, replying and sending in the cloud edition, reading in the EF edition,
     /// run on the host against the server replacement.
     /// </summary>
     public class ComunicacionesTests : IClassFixture<ServidorEscuela>

@@ -4,7 +4,7 @@ using Xunit;
 namespace ZalvoTra.Tests
 {
     /// <summary>
-    /// Policies, terms and "about", the language and the appearance (A39–A41), run on the host against the server replacement.
+    /// Policies, terms and "about", the language and the appearance, run on the host against the server replacement.
     /// </summary>
     public class ConfiguracionTests : IClassFixture<ServidorEscuela>
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace ZalvoTra.Tests
 {
     /// <summary>
-    /// The account, the session and the background work (A42–A51), run on the host against the server replacement.
+    /// The account, the session and the background work, run on the host against the server replacement.
     /// </summary>
     public class CuentaTests : IClassFixture<ServidorEscuela>
     {
@@ -18,7 +18,7 @@ namespace ZalvoTra.Tests
             this.servidor = servidor;
         }
 
-        /// <summary>Logs in; a guardian's start then asks to confirm e-mail and mobile (A36), which these tests dismiss.</summary>
+        /// <summary>Logs in; a guardian's start then asks to confirm e-mail and mobile, which these tests dismiss.</summary>
         private static string Ingresar(string usuario, string contrasena) =>
             $"type editTextUsuario {usuario}\ntype editTextContrasena {contrasena}\ntap buttonIngresar\n" + (usuario == "tperez" ? "" : "tap perdatbtncancelar\n");
 

@@ -5,7 +5,7 @@ using Xunit;
 namespace ZalvoTra.Tests
 {
     /// <summary>
-    /// Early pick-up, personal data, contact data and school benefits (A32–A36, A38), run on the host against the server replacement.
+    /// Early pick-up, personal data, contact data and school benefits, run on the host against the server replacement.
     /// </summary>
     public class FamiliaTests : IClassFixture<ServidorEscuela>
     {

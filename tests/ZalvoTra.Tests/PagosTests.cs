@@ -8,7 +8,7 @@ using Xunit;
 namespace ZalvoTra.Tests
 {
     /// <summary>
-    /// Payments and extracurricular activities (A24–A27), run on the host against the server replacement.
+    /// Payments and extracurricular activities, run on the host against the server replacement.
     /// mperez (family 301) reviews notices and enrols; lrojas (family 302) pays, so the tests don't share data.
     /// </summary>
     public class PagosTests : IClassFixture<ServidorEscuela>

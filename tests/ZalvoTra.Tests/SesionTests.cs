@@ -5,7 +5,7 @@ using Xunit;
 namespace ZalvoTra.Tests
 {
     /// <summary>
-    /// Starting the app, logging in, the drawer and Home (A1–A6), run on the host against the server replacement.
+    /// Starting the app, logging in, the drawer and Home, run on the host against the server replacement.
     /// </summary>
     public class SesionTests : IClassFixture<ServidorEscuela>
     {
@@ -16,7 +16,7 @@ namespace ZalvoTra.Tests
             this.servidor = servidor;
         }
 
-        /// <summary>Logs in; a guardian's start then asks to confirm e-mail and mobile (A36), which these tests dismiss.</summary>
+        /// <summary>Logs in; a guardian's start then asks to confirm e-mail and mobile, which these tests dismiss.</summary>
         private static string Ingresar(string usuario, string contrasena) =>
             $"type editTextUsuario {usuario}\ntype editTextContrasena {contrasena}\ntap buttonIngresar\n" + (usuario == "tperez" ? "" : "tap perdatbtncancelar\n");
 
