@@ -298,9 +298,12 @@ namespace ZalvoTra
             contentString = (string)content.SelectToken("html");
 
 
-            // The body is stored under the numeric id even when the message only has a string id.
-            // That leaves IdComunicacion at 0 in that case.
-            comunicacionesDao.addContent(comm.IdComunicacion, idPersonaSeleccionada, tipoPersonaSeleccionada, contentString);
+            // A message with only a string id (IdComunicacion 0) keeps its body under that id, as
+            // its attachments below.
+            if (comm.IdComunicacion != 0)
+                comunicacionesDao.addContent(comm.IdComunicacion, idPersonaSeleccionada, tipoPersonaSeleccionada, contentString);
+            else
+                comunicacionesDao.addContent(comm.IdComunicacionString, idPersonaSeleccionada, tipoPersonaSeleccionada, contentString);
             JArray adjuntos = (JArray)content.SelectToken("adjuntos");
             // Every stored attachment row is deleted, not just this message's, so only the last
             // fetched message's attachments stay available offline.

@@ -57,16 +57,16 @@ namespace ZalvoTra
         }
 
         /// <summary>
-        /// This overload matches only on the string id. idPersona and tipoUsuario are ignored, so
-        /// every row sharing that string id is marked read.
+        /// Same match as the numeric overload, on the string id: the same notice stored for another
+        /// person or user type stays unread.
         /// </summary>
         public int marcarComoLeida(string idComunicacion, int idPersona, int tipoUsuario)
         {
             // The string id goes in as a bound parameter, not concatenated.
-            string query = "UPDATE Comunicacion set Estado = 2 WHERE IdComunicacionString = ?;";
+            string query = "UPDATE Comunicacion set Estado = 2 WHERE IdComunicacionString = ? and IdPersona = ? and TipoUsuario = ?;";
             lock (locker)
             {
-                return conn.Execute(query, idComunicacion);
+                return conn.Execute(query, idComunicacion, idPersona, tipoUsuario);
             }
         }
 
@@ -82,6 +82,16 @@ namespace ZalvoTra
             lock (locker)
             {
                 return conn.Execute(query, content);
+            }
+        }
+
+        public int addContent(string idComunicacion, int idPersona, int tipoUsuario, string content)
+        {
+            string query = "UPDATE Comunicacion set Content = ? where IdPersona = ? and IdComunicacionString = ? and TipoUsuario = ?;";
+
+            lock (locker)
+            {
+                return conn.Execute(query, content, idPersona, idComunicacion, tipoUsuario);
             }
         }
 

@@ -157,7 +157,8 @@ namespace ZalvoTra
 		{
 			lock (locker)
 			{
-				conn.Update(n);
+				// The table has no key to update by, so the row is matched on its Id.
+				conn.Execute("UPDATE Notificacion SET PendienteDeNotificar = ? WHERE Id = ?", n.PendienteDeNotificar, n.Id);
 			}
 		}
 

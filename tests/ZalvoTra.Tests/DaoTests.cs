@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 using ZalvoTra.AndroidPlatform;
 using ZalvoTra.DAL;
@@ -7,7 +8,7 @@ using ZalvoTra.DAL;
 namespace ZalvoTra.Tests
 {
     /// <summary>
-    /// The DAOs written for the grades and cloud communications, and the notifications' one, on a temporary
+    /// The DAOs written for the grades and cloud communications, and those of the notifications and communications, on a temporary
     /// SQLite file opened through the app's own container and ISQLite implementation.
     /// </summary>
     public class DaoTests
@@ -65,6 +66,32 @@ namespace ZalvoTra.Tests
             var lista = dao.getNotificaciones();
             Assert.Single(lista);
             Assert.Equal("Nota corregida", lista[0].Mensaje);
+        }
+
+        [Fact]
+        public void Notificaciones_MarcarComoNotificadaQuitaSoloSuMarcaPendiente()
+        {
+            var dao = new NotificacionDao();
+            dao.deleteAllNotificaciones();
+            dao.InsertOrUpdateNotificacion(new Notificacion { Id = "n1", PendienteDeNotificar = true });
+            dao.InsertOrUpdateNotificacion(new Notificacion { Id = "n2", PendienteDeNotificar = true });
+
+            dao.MarcarComoNotificada(new Notificacion { Id = "n1", PendienteDeNotificar = false });
+
+            Assert.Equal(new[] { false, true }, dao.getNotificaciones().OrderBy(n => n.Id).Select(n => n.PendienteDeNotificar));
+        }
+
+        [Fact]
+        public void Comunicaciones_LeidaPorIdDeTextoSoloParaEsaPersona()
+        {
+            var dao = new ComunicacionesDAO();
+            dao.deleteAll();
+            dao.insert(new Comunicacion { IdComunicacionString = "c1", IdPersona = 5, TipoUsuario = 1, Estado = 1 });
+            dao.insert(new Comunicacion { IdComunicacionString = "c1", IdPersona = 6, TipoUsuario = 1, Estado = 1 });
+
+            dao.marcarComoLeida("c1", 5, 1);
+
+            Assert.Equal(new[] { 2, 1 }, dao.get().OrderBy(c => c.IdPersona).Select(c => c.Estado));
         }
     }
 }

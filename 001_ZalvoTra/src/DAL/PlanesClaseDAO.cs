@@ -74,15 +74,15 @@ namespace ZalvoTra.DAL
                 return this.conn.Query<PlanesDeClase>(query, idAsignaturaPlanes);
             }
         }
-        public List<PlanesDeClase> getCountPlanes(int idAsignaturaPlanes)
+        public int getCountPlanes(int idAsignaturaPlanes)
         {
-            // The query yields a single count column, but the rows are mapped onto PlanesDeClase.
+            // The query yields a single count column, read as a number.
             string query = "select count(*) from PlanesDeClase pc inner join Alumno a on pc.Idalumno = a.Id inner join ConfigPlanes config on a.NivelNumero = config.Nivel where config.publicar = 1 AND pc.idasignatura = ? ORDER BY pc.created_at ASC;";
 
             lock (locker)
             {
 
-                return this.conn.Query<PlanesDeClase>(query, idAsignaturaPlanes);
+                return this.conn.ExecuteScalar<int>(query, idAsignaturaPlanes);
             }
         }
         public List<Asignatura_Planes> getAsignaturaPlanes()
