@@ -102,7 +102,15 @@ namespace ZalvoTra.AndroidPlatform
                 {
                     // The second entry is sent to cambiarCorreo. Validation guarantees it is
                     // ordinally equal to the first.
-                    loginController.cambiarCorreo(nuevaPass2);
+                    ManejadorDeErrores.Accion accion = loginController.cambiarCorreo(nuevaPass2);
+
+                    // A change the server did not take keeps the session open.
+                    if (!accion.Procesar)
+                    {
+                        Android.Widget.Toast.MakeText(this, Resources.GetString(Resource.String.msj_error_conectar_server), Android.Widget.ToastLength.Long).Show();
+                        loadingDialog.Dismiss();
+                        return;
+                    }
 
                     afterCloseSession = _afterCloseSession;
 

@@ -97,6 +97,7 @@ public static class Cuenta
         var b = await Body(c);
         var u = Usuario(S(b, "login"));
         if (u == null) return Estado(10);
+        if (EstadoSiguiente.Remove(S(b, "login") + " usuario/cambiarcorreo", out int forzado)) return Estado(forzado);
         u["email"] = S(b, "email");
         var q = QuienDe(u);
         if (q.Tipo == 1) q.RelFam["email"] = S(b, "email"); else q.Alumnos[0]["email"] = S(b, "email");

@@ -85,12 +85,13 @@ public static class Web
             return Json(new JsonObject { ["results"] = results, ["status"] = results.Count > 0 ? "OK" : "ZERO_RESULTS" });
         });
 
-        // TEST-ONLY: {"login": "...", "codigo": N} makes the next v2 answer for that login carry estado.codigo N (forced logout, obsolete version...).
+        // TEST-ONLY: {"login": "...", "codigo": N} makes the next v2 answer for that login carry estado.codigo N (forced logout, obsolete version...);
+        // with "ruta": "usuario/cambiarcorreo" only the next answer of that path does (a rejected change).
         app.Post("/test/estado", async c =>
         {
             var b = await Body(c);
             if (Usuario(S(b, "login")) == null) return Results.NotFound();
-            EstadoSiguiente[S(b, "login")] = I(b, "codigo");
+            EstadoSiguiente[S(b, "login") + (S(b, "ruta") is string ruta ? " " + ruta : "")] = I(b, "codigo");
             return Results.Ok();
         });
         // TEST-ONLY: the usage statistics the app has sent so far, as stored.

@@ -60,6 +60,7 @@ expect Diego Rojas Muñoz | 8° Básico A
         public void CambiarContrasenaYCorreo_DesdeMiCuentaEnSNYDesdeConfiguracionEnEF()
         {
             using var telefono = new Telefono(servidor);
+            servidor.Post("test/estado", "{\"login\": \"tperez\", \"codigo\": 10, \"ruta\": \"usuario/cambiarcorreo\"}");
             telefono.Ejecutar(Ingresar("tperez", "Tomas2026") + @"
 tap ""Configuración""
 tap ""Mi cuenta""
@@ -80,6 +81,9 @@ type pass_nueva tomas.nuevo@correo.example
 tap buttonClave
 expect Completa todos los campos.
 type validar_pass tomas.nuevo@correo.example
+tap buttonClave
+expect No fue posible conectar con el servidor. Intenta nuevamente.
+expect validar_pass [EditText] ""tomas.nuevo@correo.example""
 tap buttonClave
 expect Tu correo fue actualizado.
 " + Ingresar("tperez", "Nueva2026") + @"

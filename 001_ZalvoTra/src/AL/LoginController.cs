@@ -218,8 +218,12 @@ namespace ZalvoTra.AL
 					}
 					JObject respuesta = (JObject)jsonresponse.GetValue ("respuesta");
 					JObject total = (JObject)jsonresponse.GetValue ("total");
-					// Returns 16 for any non-null response, whatever it contains. The message
-					// tells the caller the session will be closed.
+					// A change the server rejects comes back with its estado's action. Otherwise
+					// 16 tells the caller the session will be closed.
+					Accion accion = ManejadorDeErrores.Instance.ProcesarEstado ((JObject)jsonresponse.GetValue ("estado"));
+					if (!accion.Procesar) {
+						return accion;
+					}
 					return new Accion (16, true, "Se cerrará sesión");
 				} catch (DataLayerException dle) {
 					throw;
