@@ -253,6 +253,8 @@ namespace ZalvoTra.AndroidPlatform
                     // ocultar loading
                     loadingIndicator.Visibility = ViewStates.Gone;
                     container.Visibility = ViewStates.Visible;
+                    asuntoInput.Text = "";
+                    cuerpoComunicacion.Text = "";
 
                     alertaComunicacionEnviada();
 
@@ -689,19 +691,14 @@ namespace ZalvoTra.AndroidPlatform
                         // recipients are optional.
                         if (asuntoInput.Text.Length > 0 && cuerpoComunicacion.Text.Length > 0 && destinatarioSeleccionadoEliminar.Count > 0)
                         {
-                            // The text is copied into fields before the inputs are cleared below,
-                            // so the queued send still gets the entered values.
+                            // The text is copied into fields, and the inputs are cleared only
+                            // once the send succeeds.
                             asuntoString = asuntoInput.Text;
                             mensajeString = cuerpoComunicacion.Text;
                             // The network send runs on the thread pool to keep the UI thread free.
                             // enviarComunicacionFn does its own view changes through
                             // RunOnUiThread.
                             ThreadPool.QueueUserWorkItem(o => enviarComunicacionFn(idIntranetColegio, idPersonaSeleccionada, tipoPersonaSeleccionda, quienResponde, asuntoString, mensajeString));
-
-                            RunOnUiThread(() => { 
-                                asuntoInput.Text = "";
-                                cuerpoComunicacion.Text = "";
-                            });
                         }
                         else
                         {

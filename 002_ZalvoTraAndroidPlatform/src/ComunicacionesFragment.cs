@@ -891,7 +891,8 @@ namespace ZalvoTra.AndroidPlatform
                                         .FindAll(comunicacion => { if (seleccionadoEntrada == Resources.GetString(Resource.String.TODOS )) return true; return comunicacion.entrante.Equals(this.seleccionEntrada); })
                                         .FindAll(comunicacion => {
                                         if (seleccionadoAnio == "0") return true;
-                                        return (Convert.ToString(DateTime.ParseExact(comunicacion.fecha, "yyyy-MM-dd HH:mm:ss", null).Year)).Equals(seleccionadoAnio); });
+                                        // A message with no date matches no year, as extraerAnio skips it.
+                                        return comunicacion.fecha != null && (Convert.ToString(DateTime.ParseExact(comunicacion.fecha, "yyyy-MM-dd HH:mm:ss", null).Year)).Equals(seleccionadoAnio); });
             // This empties the source list. When it is the same instance as comunicacionesList, as
             // after reloadList, that list is empty too before the copy below.
             this.temporalComunicaciones.Clear();
@@ -1055,17 +1056,17 @@ namespace ZalvoTra.AndroidPlatform
         }
 
         /// <summary>
-        /// This runs on a pool thread. It fetches the page at the current offset, re-reads the
-        /// database and re-applies the current filters on the UI thread.
+        /// This runs on a pool thread. It fetches the page at the current offset and re-reads the
+        /// database; the lists the adapter shows are refilled and filtered on the UI thread.
         /// </summary>
         public void refreshResults()
         {
             comunicacionesDataLayer.getComunicacionesServicio(_thiscontext.PackageName, offset);
-            comunicacionesList.AddRange(comunicacionesDataLayer.getComunicacionesUsuarioBD(personaSeleccionada.Id, personaSeleccionada.Tipo));
-            temporalComunicaciones.Clear();
-            temporalComunicaciones.AddRange(comunicacionesDataLayer.getComunicacionesUsuarioBD(personaSeleccionada.Id, personaSeleccionada.Tipo));
+            List<ComunicacionCloud> guardadas = comunicacionesDataLayer.getComunicacionesUsuarioBD(personaSeleccionada.Id, personaSeleccionada.Tipo);
             _activity.RunOnUiThread(() =>
             {
+                temporalComunicaciones.Clear();
+                temporalComunicaciones.AddRange(guardadas);
                 // Re-filtering after the page arrives keeps the active search, year and direction
                 // applied to the newly loaded rows.
                 filtrarComunicaciones();

@@ -100,6 +100,12 @@ expect nombreDestinatariosCC [TextView] ""Carlos Fuentes Lara""
 menu menuItemAttach
 pick " + archivo + @"
 expect #0 certificado.pdf
+offline on
+menu menuItemSend
+expect Si sales ahora perderás la comunicación
+dialog neutral
+expect asuntoInput [EditText] ""Certificado médico""
+offline off
 menu menuItemSend
 expect Tu mensaje fue enviado.
 tap footer
