@@ -334,7 +334,7 @@ namespace ZalvoTra.AndroidPlatform
 
                     // With clashes allowed, the positive button still enrols, so this dialog
                     // doubles as the confirmation step.
-                    alert.SetPositiveButton(Resource.String.cerrar, (a, c) =>
+                    alert.SetPositiveButton(Resource.String.confirmar, (a, c) =>
                     {
                         alert.Dispose();
                         EnrollActivity(activity);
@@ -557,9 +557,8 @@ namespace ZalvoTra.AndroidPlatform
 
             alert.SetTitle(Resources.GetString(Resource.String.consultarActividad));
 
-            // The positive button goes ahead with the withdrawal even though its label is the
-            // close string.
-            alert.SetPositiveButton(Resource.String.cerrar, (a, c) =>
+            // The positive button goes ahead with the withdrawal.
+            alert.SetPositiveButton(Resource.String.confirmar, (a, c) =>
             {
                 alert.Dispose();
                 ShowLoading(true);

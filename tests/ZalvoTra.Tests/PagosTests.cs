@@ -105,6 +105,7 @@ expect #0 Coro | MI: 14:00 - 15:00 | Paula Herrera Silva | Inicio | 09/03/2027 |
 item rv_ext 0
 expect Canto coral.
 tap botonAccion
+expect positive ""Confirmar"" | negative ""Cancelar""
 dialog positive
 expect Eliminado correctamente
 dialog neutral
