@@ -1046,7 +1046,7 @@ namespace ZalvoTra
         {
             try
             {
-                await Task.Run<bool>(() =>
+                bool enviado = await Task.Run<bool>(() =>
                 {
                     if (!tokenValid("deleteAdjEntregaSN4Revision::"))
                         return false;
@@ -1062,8 +1062,8 @@ namespace ZalvoTra
                         JObject peticion = new JObject();
                         peticion["uuid_adjunto"] = uuidAdjunto;
                         peticion["uuid_cliente"] = uuidCloud;
-                        // Sent without waiting on a response, so the call reports success whatever
-                        // the server answers.
+                        // The server's answer is not read, so a sent request reports success
+                        // whatever the server answers; offline or without a token it is false.
                         this.conn.PostToAPICompleta(peticion, this.utils.getUrlSN4_ActividadesEscolares() + NL.Connection3.actividades_escolares_deleteAdjEntregaSN4Revision + "");
                         return true;
                     }
@@ -1072,7 +1072,7 @@ namespace ZalvoTra
                         return false;
                     }
                 });
-                return true;
+                return enviado;
             }
             catch (Exception ex)
             {

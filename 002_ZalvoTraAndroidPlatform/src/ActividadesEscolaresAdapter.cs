@@ -330,7 +330,7 @@ namespace ZalvoTra.AndroidPlatform
                 _textView_fechaEntrega.Text = $"{_context.GetString(Resource.String.actividadescolares_nuevo_label_fecha_entrega)} {_child.VCFechaInicio}";
                 _textView_diaTexto.Text = dateTime.ToString("ddd", _provider).ToUpper();
                 _textView_diaNumero.Text = dateTime.ToString("dd", _provider);
-                _textview_hora.Text = "33";
+                _textview_hora.Text = dateTime.ToString("HH:mm", _provider);
             }
             else
             {

@@ -408,7 +408,8 @@ namespace ZalvoTra.AndroidPlatform
 						// Sends an empty string when no photo was chosen, so the key is always
 						// present.
 						jobject["foto"]             = foto == null ? string.Empty : foto;
-                        jobject["genero"]           = new JObject() {{"genero", "Masculino"}, {"uuid","e606817b-7ca2-446d-b92b-80cfeb928953"}};
+                        Genero genero               = (Genero)arrayAdapterGenero.GetItem(spinner_retiroFamiliar.SelectedItemPosition);
+                        jobject["genero"]           = new JObject() {{"genero", genero.NombreGenero}, {"uuid", genero.UuidGenero}};
 						jobject["id"]               = editText_agregarRUT.Text;
 						jobject["nombres"]          = editText_agregarPersonaNombres.Text;
 						jobject["relacion"]         = editText_agregarParentesco.Text;

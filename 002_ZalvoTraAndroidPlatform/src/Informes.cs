@@ -240,11 +240,11 @@ namespace ZalvoTra.AndroidPlatform
             if (alumnoSeleccionado != null)
             {
                 configInformes = informesDataLayer.GetConfig(alumnoSeleccionado.NivelNumero);
-                // reloadList fills informesList off the UI thread. The adapter is rebuilt on the
-                // UI thread afterwards, over the same list instance.
-                reloadList();
                 _activity.RunOnUiThread(() =>
                 {
+                    // reloadList refills informesList, which the shown adapter and OnItemClick
+                    // read, so it runs on the UI thread; the adapter is then rebuilt over it.
+                    reloadList();
                     setUIElement();
                     listAdapter = new InformesListAdapter(_activity, informesList);
                     listView.Adapter = listAdapter;
@@ -377,8 +377,8 @@ namespace ZalvoTra.AndroidPlatform
 
         public void OnItemClick(AdapterView parent, View v, int position, long id)
         {
-            // Captured on the UI thread before queuing, because informesList is cleared and
-            // refilled on background threads.
+            // Captured on the UI thread before queuing, so the work item keeps this report if the
+            // list is reloaded meanwhile.
             Informe informe = informesList[position];
             ThreadPool.QueueUserWorkItem(o =>ShowInforme(informe));
 

@@ -58,13 +58,13 @@ namespace ZalvoTra.ControllerRealm
 
         /// <summary>
         /// Returns the stored text as object. Get returns "" rather than null for a missing entry,
-        /// so callers receive "" and not defValue.
+        /// and that gives defValue too.
         /// </summary>
         public object GetKey(string nombre_variable, string defValue)
         {
             string dato = vgDao.Get(nombre_variable);
 
-            if(dato == null)
+            if(string.IsNullOrEmpty(dato))
             {
                 return defValue;
             }
@@ -103,21 +103,20 @@ namespace ZalvoTra.ControllerRealm
         }
 
         /// <summary>
-        /// Hands back the raw text, not a long; callers must convert it themselves, and a missing
-        /// entry gives "" instead of defValue.
+        /// A missing entry, which Get returns as "", or text that is not a long gives defValue.
         /// </summary>
-        public object GetLong(string nombre_variable, long defValue)
+        public long GetLong(string nombre_variable, long defValue)
         {
             string dato = vgDao.Get(nombre_variable);
 
-            if (dato == null)
+            if (string.IsNullOrEmpty(dato))
             {
                 return defValue;
             }
 
             try
             {
-                return dato;
+                return long.Parse(dato);
             }
             catch (Exception ex)
             {
